@@ -1,0 +1,20 @@
+using Veldalin.Ditto.ViewModels;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Veldalin.Ditto
+{
+  /// <summary>
+  /// Interaction logic for MainWindow.xaml
+  /// </summary>
+  public partial class MainWindow : Window
+  {
+    /// <summary>
+    /// InitializeComponent creates the MainVm DataContext and the Pages host from the XAML.
+    /// </summary>
+    public MainWindow()
+    {
+      InitializeComponent();
+    }
+  }
+}

@@ -1,0 +1,88 @@
+using System;
+using Veldalin.Vdc.Navisworks.LogService;
+using Veldalin.Vdc.Navisworks.Helpers;
+using Veldalin.Vdc.Utilities.Helpers;
+using Veldalin.Vdc.Utilities.Logging;
+namespace Veldalin.Vdc.Navisworks.Mediators
+{
+    /// <summary>
+    /// Sends log messages to the background service, opening a fresh pipe for every message and
+    /// closing it afterwards.
+    /// </summary>
+    public class LoggerMediator : MediatorBase, IVeldalinLogger
+    { 
+        private const LogHelper.Project Project = LogHelper.Project.Navisworks;
+
+        public LoggerMediator()
+        {
+            try
+            {
+                // Registers itself as the global logger; failures go to Bugsnag because this
+                // logger isn't usable yet.
+                LogHelper.SetLog(this);
+            }
+            catch (Exception e)
+            {
+                BugsnagHelper.Error(e);
+            }
+        }
+
+        public void Debug(string message)
+        {
+            Log((serviceClient, msg) => serviceClient.Debug(Project, msg), message);
+        }
+
+        /// <summary>
+        /// Matches the interface overload that takes the exception first and forwards to the other
+        /// order.
+        /// </summary>
+        public void Error(Exception e, string message)
+        {
+            Error(message,e);
+        }
+
+        public void Error(string message, Exception exception = null)
+        {
+            Log((serviceClient, msg) => serviceClient.Error(Project, msg), LogHelper.FormatMessage(message, exception));
+        }
+
+        public void Information(string message)
+        {
+            Log((serviceClient, msg) => serviceClient.Information(Project, msg), message);
+        }
+
+        public void Verbose(string message)
+        {
+            Log((serviceClient, msg) => serviceClient.Verbose(Project, msg), message);
+        }
+
+
+        /// <summary>
+        /// Failures are logged only when the service is reachable, so a stopped service doesn't
+        /// cause a flood of error reports.
+        /// </summary>
+        private void Log(Action<LogServiceClient, string> log, string message, int failedAttempts = 0)
+        {
+            LogServiceClient serviceClient = null;
+
+            try
+            {
+
+                serviceClient = PipeFactory.CreateLogPipe();
+                log(serviceClient, message);
+            }
+            catch (Exception e)
+            {
+                if (ConnectivityChecks.VdcService())
+                {
+                    LogMediatorException(e, ++failedAttempts);
+                }
+            }
+            finally
+            {
+                // Runs even when creating the pipe failed, so serviceClient may be null here.
+                PipeFactory.EnsureClose(serviceClient);
+            }
+        }
+    }
+}

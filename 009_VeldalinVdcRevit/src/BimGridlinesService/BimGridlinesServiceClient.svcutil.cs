@@ -1,0 +1,48 @@
+namespace Veldalin.Vdc.Revit.BimGridlinesService
+{
+	[System.Diagnostics.DebuggerStepThroughAttribute()]
+	[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+	public class BimGridlinesServiceClient : System.ServiceModel.DuplexClientBase<IBimGridlinesService>,
+		IBimGridlinesService
+	{
+		public BimGridlinesServiceClient(System.ServiceModel.InstanceContext callbackInstance) :
+			base(callbackInstance)
+		{
+		}
+
+		public BimGridlinesServiceClient(System.ServiceModel.InstanceContext callbackInstance,
+			string endpointConfigurationName) :
+				base(callbackInstance, endpointConfigurationName)
+		{
+		}
+
+		public BimGridlinesServiceClient(System.ServiceModel.InstanceContext callbackInstance, string endpointConfigurationName,
+			string remoteAddress) :
+				base(callbackInstance, endpointConfigurationName, remoteAddress)
+		{
+		}
+
+		public BimGridlinesServiceClient(System.ServiceModel.InstanceContext callbackInstance, string endpointConfigurationName,
+			System.ServiceModel.EndpointAddress remoteAddress) :
+				base(callbackInstance, endpointConfigurationName, remoteAddress)
+		{
+		}
+
+		public BimGridlinesServiceClient(System.ServiceModel.InstanceContext callbackInstance,
+			System.ServiceModel.Channels.Binding binding,
+			System.ServiceModel.EndpointAddress remoteAddress) :
+				base(callbackInstance, binding, remoteAddress)
+		{
+		}
+
+		public void PostBimGridline(string bimGridlineData)
+		{
+			base.Channel.PostBimGridline(bimGridlineData);
+		}
+
+		public System.Threading.Tasks.Task PostBimGridlineAsync(string bimGridlineData)
+		{
+			return base.Channel.PostBimGridlineAsync(bimGridlineData);
+		}
+	}
+}

@@ -1,0 +1,41 @@
+#pragma warning disable 1591
+
+namespace Veldalin.Vdc.Revit.CompanyService {
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.ServiceContractAttribute(ConfigurationName="CompanyService.ICompanyService", CallbackContract=typeof(ICompanyServiceCallback))]
+    public interface ICompanyService {
+        
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/GetCompanies")]
+        void GetCompanies();
+        
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/GetCompanies")]
+        System.Threading.Tasks.Task GetCompaniesAsync();
+        
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/GetCompany")]
+        void GetCompany(long companyId);
+        
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/GetCompany")]
+        System.Threading.Tasks.Task GetCompanyAsync(long companyId);
+        
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/GetTrades")]
+        void GetTrades(long companyId);
+        
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/GetTrades")]
+        System.Threading.Tasks.Task GetTradesAsync(long companyId);
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public interface ICompanyServiceCallback {
+        
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/OnGetCompanies")]
+        void OnGetCompanies(Veldalin.Vdc.Utilities.VeldalinApiObjects.Company[] companies, bool success);
+        
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/OnGetCompany")]
+        void OnGetCompany(Veldalin.Vdc.Utilities.VeldalinApiObjects.Company company, bool success);
+        
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/OnGetTrades")]
+        void OnGetTrades(Veldalin.Vdc.Utilities.VeldalinApiObjects.CompanyTrade[] trades, bool success);
+    }
+}
+
+#pragma warning restore 1591

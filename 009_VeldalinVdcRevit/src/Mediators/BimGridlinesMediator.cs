@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+
+using Veldalin.Vdc.Revit.BimGridlinesService;
+using Veldalin.Vdc.Revit.Helpers;
+using Veldalin.Vdc.Utilities;
+using Veldalin.Vdc.Utilities.VeldalinApiObjects;
+
+namespace Veldalin.Vdc.Revit.Mediators
+{
+  /// <summary>
+  /// Posts gridlines over a duplex pipe; the service answers through the callback method on this
+  /// object.
+  /// </summary>
+  public class BimGridlinesMediator: MediatorBase, IBimGridlinesServiceCallback
+  {
+    private enum Method
+    {
+      OnPostBimGridline
+    }
+
+    /// <summary>
+    /// One open client per method: a second post before the callback arrives makes Add throw, and
+    /// that failure is reported as an unsuccessful post.
+    /// </summary>
+    private readonly Dictionary<Method, BimGridlinesServiceClient> _clients =
+            new Dictionary<Method, BimGridlinesServiceClient>();
+
+    public void PostBimGridline(long companyId, long projectId, BimGridline bimGridline)
+    {
+      try
+      {
+        _clients.Add(Method.OnPostBimGridline, PipeFactory.CreateBimGridlinesPipe(this));
+        _clients[Method.OnPostBimGridline].PostBimGridline(companyId, projectId, bimGridline);
+      }
+      catch (Exception ex)
+      {
+        HandleException(ex);
+        // A failed call reports through the same callback, so subscribers always get a result and
+        // the client entry is removed.
+        OnPostBimGridline(bimGridline, false);
+      }
+    }
+
+    public void OnPostBimGridline(BimGridline bimGridline, bool success)
+    {
+      // Closing and removing the client lets the same method be called again on this instance.
+      PipeFactory.EnsureClose(_clients[Method.OnPostBimGridline]);
+      _clients.Remove(Method.OnPostBimGridline);
+      PubSub.Instance.Publish(Notification.OnPostBimGridline, bimGridline, success);
+    }
+  }
+}

@@ -1,0 +1,50 @@
+using Veldalin.Vdc.Utilities.Logging;
+using Veldalin.Vdc.Revit.Helpers;
+using Veldalin.Vdc.Revit.UserService;
+using Veldalin.Vdc.Utilities.VeldalinApiObjects;
+using System;
+using System.Collections.Generic;
+
+namespace Veldalin.Vdc.Revit.Mediators
+{
+    /// <summary>
+    /// Fetches the current user from the helper service and publishes it on PubSub.
+    /// </summary>
+    public class UsersMediator : MediatorBase, IUserServiceCallback
+    {
+        private enum Method
+        {
+            OnGetUser,
+        }
+
+        private readonly Dictionary<Method, UserServiceClient> _clients = new Dictionary<Method, UserServiceClient>();
+
+        #region GetUser
+
+        public void GetUser()
+        {
+            try
+            {
+                _clients.Add(Method.OnGetUser, PipeFactory.CreateUserPipe(this));
+                // Passes null to the service, which returns the current user.
+                _clients[Method.OnGetUser].GetUser(null);
+            }
+            catch (Exception e)
+            {
+                HandleException(e);
+                // On failure, subscribers receive a null user with success set to false.
+                OnGetUser(null, false);
+            }
+        }
+
+        public void OnGetUser(VeldalinUser user, bool success)
+        {
+            // Throws KeyNotFoundException if CreateUserPipe failed before the client was stored.
+            PipeFactory.EnsureClose(_clients[Method.OnGetUser]);
+            _clients.Remove(Method.OnGetUser);
+
+            PubSub.Instance.Publish(Notification.OnGetUser, user, success);
+        }
+        #endregion
+    }
+}

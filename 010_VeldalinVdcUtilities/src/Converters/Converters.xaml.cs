@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Veldalin.Vdc.Utilities.Converters
+{
+	public partial class Converters : ResourceDictionary
+	{
+	}
+}

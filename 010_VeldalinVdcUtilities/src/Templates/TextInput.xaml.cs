@@ -1,0 +1,14 @@
+using System.Windows;
+
+namespace Veldalin.Vdc.Utilities.Templates
+{
+    public class TextInput : ResourceDictionary
+    {
+        /// <summary>
+        /// Code-behind class for the text input style resource dictionary, with no extra setup.
+        /// </summary>
+        public TextInput()
+        {
+        }
+    }
+}
