@@ -4,7 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 dotnet build Veldalin.slnx -nologo -v:q -clp:ErrorsOnly -nodeReuse:false
-dlls=$(ls tests/*/bin/Debug/net48/*.Tests.dll 2>/dev/null || true)
+dlls=$(grep -o 'tests/[^"]*\.csproj' Veldalin.slnx | sed -E 's#/([^/]*)\.csproj$#/bin/Debug/net48/\1.dll#' || true)
 if [ -z "$dlls" ]; then echo "0 passed, 0 failed"; exit 0; fi
 runner="$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)"
 rc=0

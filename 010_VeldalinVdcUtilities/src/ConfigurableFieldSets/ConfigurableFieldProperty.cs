@@ -20,15 +20,15 @@ namespace Veldalin.Vdc.Utilities.ConfigurableFieldSets
 		/// The value starts at the default, and ResetValue returns it there. Visibility, name and
 		/// required come from the server field definition.
 		/// </summary>
-		public ConfigurableFieldProperty(ConfigurableFieldSetField field, T defaultValue, IValueValidator<T> fieldValidator)
+		public ConfigurableFieldProperty(ConfigurableFieldSetField isActive, T falseValue, IValueValidator<T> validator)
 		{
-			_defaultValue = defaultValue;
-			_fieldValidator = fieldValidator;
+			_defaultValue = falseValue;
+			_fieldValidator = validator;
 			_value = _defaultValue;
 
-			IsVisible = field.Visible;
-			Name = field.Name;
-			Required = field.Required;
+			IsVisible = isActive.Visible;
+			Name = isActive.Name;
+			Required = isActive.Required;
 		}
 
 		#endregion

@@ -16,8 +16,8 @@ namespace Veldalin.Vdc.Utilities.Templates
         /// The default texts come from resources. The four-argument constructor overwrites them,
         /// even with null.
         /// </summary>
-        private string _firstButtonText = Resources.YesContinue; // First button default text
-        private string _secondButtonText = Resources.Cancel; // Second button default text
+        private string _firstButtonText = Properties.Resources.YesContinue; // First button default text
+        private string _secondButtonText = Properties.Resources.Cancel; // Second button default text
 
         /// <summary>
         /// Stays Cancel unless a button is clicked, so closing the window another way also counts

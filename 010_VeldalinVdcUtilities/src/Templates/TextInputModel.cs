@@ -677,7 +677,7 @@ namespace Veldalin.Vdc.Utilities.Templates
             FilteredItems.Clear();
 
             var items = _filterText == string.Empty
-                ? MentionableUsers
+                ? MentionableUsers.AsEnumerable()
                 : MentionableUsers.Where((user) => user.Name.ToLower().Contains(_filterText)).OrderBy(user => user.Name);
 
             foreach (var user in items)

@@ -1,0 +1,7 @@
+namespace Veldalin.Vdc.Utilities.ConfigurableFieldSets.Validators
+{
+	public interface IValueValidator<T>
+	{
+		bool IsValid(T value);
+	}
+}
