@@ -4,6 +4,7 @@ namespace Quarivel.Updater.Operations
     using System.Linq;
     using NuGet;
     using Shared;
+    using Constants = Shared.Constants;
     using Shared.Operations;
     using Shared.Validation;
 

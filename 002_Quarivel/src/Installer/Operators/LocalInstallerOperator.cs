@@ -79,11 +79,11 @@ namespace Quarivel.Installer.Operators
             new InitializeOperation<LocalInstallerState>(),
             new CreateDirectoriesOperation<LocalInstallerState>(),
             new CopyPackageFilesOperation<LocalInstallerState>(),
-            new ExtractNupkgOperation<LocalInstallerState>(),
+            new Operations.ExtractNupkgOperation<LocalInstallerState>(),
             new CopyExeFilesOperation<LocalInstallerState>(),
             new CopyConfigFileOperation<LocalInstallerState>(),
             new AddUninstallRegistryOperation<LocalInstallerState>(),
-            new QuarivelAwareOperation<LocalInstallerState>(),
+            new Operations.QuarivelAwareOperation<LocalInstallerState>(),
             new LaunchApplicationOperation<LocalInstallerState>()
         };
     }

@@ -81,13 +81,13 @@ namespace Quarivel.Installer.Operators
             new InitializeOperation<MachineInstallerState>(),
             new CreateDirectoriesOperation<MachineInstallerState>(),
             new CopyPackageFilesOperation<MachineInstallerState>(),
-            new ExtractNupkgOperation<MachineInstallerState>(),
+            new Operations.ExtractNupkgOperation<MachineInstallerState>(),
             new CopyExeFilesOperation<MachineInstallerState>(),
             new CopyConfigFileOperation<MachineInstallerState>(),
             new AddUninstallRegistryOperation<MachineInstallerState>(),
             new InstallServiceOperation(),
             new StartServiceOperation(),
-            new QuarivelAwareOperation<MachineInstallerState>(),
+            new Operations.QuarivelAwareOperation<MachineInstallerState>(),
             new LaunchApplicationOperation<MachineInstallerState>()
         };
     }

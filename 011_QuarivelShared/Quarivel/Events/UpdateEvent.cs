@@ -1,0 +1,9 @@
+using Quarivel.Shared;
+
+namespace Quarivel.Events
+{
+    public class UpdateEvent : QuarivelEvent
+    {
+        public override string Verb => Constants.UpdateVerb;
+    }
+}

@@ -1,0 +1,17 @@
+using Quarivel.Shared.Models;
+
+namespace Quarivel.Updates
+{
+    public class ReleaseInfo
+    {
+        internal ReleaseInfo(Release release)
+        {
+            Version = release.Version;
+            RequiredDotNetFramework = release.RequiredDotNetFramework;
+        }
+
+        public string Version { get; }
+
+        public int RequiredDotNetFramework { get; }
+    }
+}
