@@ -7,7 +7,7 @@ dotnet build Veldalin.slnx -nologo -v:q -clp:ErrorsOnly -nodeReuse:false
 dlls=$(grep -o 'tests/[^"]*\.csproj' Veldalin.slnx | sed -E 's#/([^/]*)\.csproj$#/bin/Debug/net48/\1.dll#' || true)
 if [ -z "$dlls" ]; then echo "0 passed, 0 failed"; exit 0; fi
 runner="$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)"
-rc=0
+rc=0; rm -f results.xml
 mono "$runner" $dlls -noshadow -parallel none -xml results.xml || rc=$?
 python3 - <<'PY'
 import xml.etree.ElementTree as ET

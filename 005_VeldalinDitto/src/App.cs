@@ -1,4 +1,5 @@
 using Veldalin.Ditto.Helpers;
+using CommandLine;
 using Serilog;
 using System;
 using System.Diagnostics;
@@ -28,6 +29,7 @@ namespace Veldalin.Ditto
       Veldalin.Ditto.Properties.Resources.Culture = System.Globalization.CultureInfo.CurrentCulture;
 
       _HandleQuarivelEvents();
+      _ShutdownIfRunning();
 
       CommandLine.Parser
       .Default

@@ -356,7 +356,7 @@ namespace Veldalin.DB.Repositories
                 {
                     // The subtraction uses a now captured once before the query, so every row is
                     // compared against the same instant.
-                    var requests = context.ExtractRequests.Where(request => (now.Subtract(request.StartTime).Days > daysOlder));
+                    var requests = context.ExtractRequests.AsEnumerable().Where(request => (now.Subtract(request.StartTime).Days > daysOlder));
 
                     // Nothing is saved when no run is old enough.
                     if (!requests.Any()) return;

@@ -20,8 +20,16 @@ namespace Veldalin.Ditto.Helpers
             if (itemAvailable)
             {
                 // When several consumers share the queue, an item seen as available can be taken
-                // by another consumer first, and DequeueAsync then waits or throws.
-                item = await queue.DequeueAsync(token);
+                // by another consumer first; DequeueAsync then waits, or throws once the queue is
+                // completed and empty, which ends this consumer like an empty queue.
+                try
+                {
+                    item = await queue.DequeueAsync(token);
+                }
+                catch (System.InvalidOperationException)
+                {
+                    return (false, item);
+                }
             }
 
             return (itemAvailable, item);

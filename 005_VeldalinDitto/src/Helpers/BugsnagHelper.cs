@@ -5,6 +5,7 @@ namespace Veldalin.Ditto.Helpers
 
     using Bugsnag;
     using Bugsnag.Payload;
+    using Exception = System.Exception;
 
     using Microsoft.VisualBasic.Devices;
     using Microsoft.Win32;
@@ -95,7 +96,7 @@ namespace Veldalin.Ditto.Helpers
             _project = string.Format("{0} - {1}", projectId, projectName);
         }
 
-        public static void Error(Exception ex)
+        public static void Error(this Exception ex)
         {
             _Notify(ex, Severity.Error);
         }

@@ -40,9 +40,10 @@ namespace Veldalin.Ditto.Helpers
 
         #region Miscellaneous Constants
         /// <summary>
-        /// Same prefix that File2 and Path2 define privately; all three must stay identical.
+        /// The prefix that File2, Path2 and Directory2 use; Windows only, so it is empty where the
+        /// directory separator is not a backslash (Mono on Linux).
         /// </summary>
-        public const string LongPathPrefix = @"\\?\";
+        public static readonly string LongPathPrefix = System.IO.Path.DirectorySeparatorChar == '\\' ? @"\\?\" : string.Empty;
         public const string AuthCodeEndpoint = "oauth/authorize";
         #endregion
 

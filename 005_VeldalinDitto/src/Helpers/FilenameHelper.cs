@@ -62,7 +62,8 @@ namespace Veldalin.Ditto.Helpers
 
             var pathRoot = Path2.GetPathRoot(pathName);
             var safePath = pathRoot;
-            foreach (var directory in pathName.Split(Path2.DirectorySeparatorChar).Skip(1))
+            // The handlers join segments with a backslash, which is not the separator under Mono.
+            foreach (var directory in pathName.Split(Path2.DirectorySeparatorChar, '\\').Skip(1))
             {
                 if (string.IsNullOrWhiteSpace(directory))
                     continue;

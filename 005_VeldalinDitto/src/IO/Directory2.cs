@@ -980,7 +980,7 @@ namespace Veldalin.Ditto.IO
         /// <summary>
         /// The Win32 prefix that turns off path parsing and the MAX_PATH limit for the call.
         /// </summary>
-        private const string LONG_PATH_PREFIX = @"\\?\";
+        private static readonly string LONG_PATH_PREFIX = Veldalin.Ditto.Helpers.Constants.LongPathPrefix;
 
         private static class Kernel
         {

@@ -13,7 +13,7 @@ namespace Veldalin.Ditto.IO
         /// With this prefix Windows does no path normalization, so relative paths, forward slashes
         /// and "." or ".." segments are not resolved and must not be passed in.
         /// </summary>
-        private const string LONG_PATH_PREFIX = @"\\?\";
+        private static readonly string LONG_PATH_PREFIX = Veldalin.Ditto.Helpers.Constants.LongPathPrefix;
 
         public static void AppendAllText(string path, string contents)
         {

@@ -9,7 +9,7 @@ namespace Veldalin.Ditto.IO
     /// </summary>
     public static class Path2
     {
-        private const string LONG_PATH_PREFIX = @"\\?\";
+        private static readonly string LONG_PATH_PREFIX = Veldalin.Ditto.Helpers.Constants.LongPathPrefix;
 
         public static char DirectorySeparatorChar
         {

@@ -11,6 +11,7 @@ using System.Xml.Serialization;
 using Veldalin.DB.Models;
 using Veldalin.Ditto.Helpers;
 using AttachmentInfo = Veldalin.Ditto.Models.AttachmentInfo;
+using TemplateInfo = Veldalin.DB.Models.TemplateInfo;
 
 namespace Veldalin.Ditto.Services
 {

@@ -130,7 +130,7 @@ namespace Veldalin.Ditto.Services
                                     _logger.LogFileMapping(Path2.GetDirectoryName(outputFileName), originalFileName + "," + outputFileName);
                                 }
 
-                                using (var timer = _analyticsService.TimeAndTrackEvent(drawing.Id, projectId, "ux.windows.ditto.sketch_downloaded", ("download_url", sketch.Attachment.Url), ("Extract_Request_Id", envelope.Item.ExtractRequestId)))
+                                using (var timer = _analyticsService.TimeAndTrackEvent(companyId, projectId, "ux.windows.ditto.sketch_downloaded", ("download_url", sketch.Attachment.Url), ("Extract_Request_Id", envelope.Item.ExtractRequestId)))
                                 {
                                     var sketchLength = await _fileDownloadService.DownloadUrlAsync(urlToDownload, outputFileName, GlobalCancellation.Token);
                                     timer.AddProperty("length", sketchLength);

@@ -8,6 +8,7 @@ using Veldalin.DB.Repositories;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using TemplateInfo = Veldalin.DB.Models.TemplateInfo;
 
 namespace Veldalin.Ditto.Services
 {
@@ -140,7 +141,7 @@ namespace Veldalin.Ditto.Services
         /// </summary>
         private async Task<bool> _ProcessExceptionAndRetry(ProcessingEnvelope<TemplateInfo> item, string urlToDownload, string outputFileName, Exception e)
         {
-            _extractsRepository.UpdateAttachment(item.Item.Id);
+            _extractsRepository.UpdateTemplate(item.Item.Id);
 
             if (!_retryService.IsLastAttempt)
             {

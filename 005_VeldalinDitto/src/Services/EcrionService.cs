@@ -19,8 +19,8 @@ namespace Veldalin.Ditto.Services
     /// </summary>
     public class EcrionService : IEcrionService
     {
-        private const string EcrionUrl = "https://ecrion.pdf-service.example/pdf/create";
-        private const string PdftsUrl = "https://api.pdf-service.example/pdfts/api/v1/pdf_reports/";
+        private static string EcrionUrl => Settings.DeveloperOptions.Default.EcrionUrl;
+        private static string PdftsUrl => Settings.DeveloperOptions.Default.PdftsUrl;
 
         private const string EcrionClientSecret = "YOUR_PDF_SERVICE_CLIENT_TOKEN";
 

@@ -17,6 +17,9 @@ using Veldalin.DB.Models;
 using Veldalin.DB.Repositories;
 using Serilog;
 using SimpleInjector;
+using AttachmentInfo = Veldalin.DB.Models.AttachmentInfo;
+using DrawingInfo = Veldalin.DB.Models.DrawingInfo;
+using TemplateInfo = Veldalin.DB.Models.TemplateInfo;
 
 namespace Veldalin.Ditto.Services
 {

@@ -85,7 +85,7 @@ namespace Veldalin.Ditto.Services
                             // The \\?\ prefix lifts the MAX_PATH limit, so outputFileName must be
                             // an absolute path.
                             using (var fileStream =
-                                new FileStream("\\\\?\\" + outputFileName, FileMode.Create, FileAccess.Write, FileShare.None) /*allow long paths*/)
+                                new FileStream(Constants.LongPathPrefix + outputFileName, FileMode.Create, FileAccess.Write, FileShare.None) /*allow long paths*/)
                             {
                                 await stream.CopyToAsync(fileStream, DefaultBufferSize, cancelToken).ConfigureAwait(false);
                                 // Returns the Content-Length header, not the bytes copied; 0 when

@@ -10,7 +10,7 @@ namespace Veldalin.Ditto.Settings
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9.0.0")]
     [global::System.Configuration.SettingsProviderAttribute(typeof(DeveloperOptionsSettingsProvider))]
-    public sealed class DeveloperOptions : global::System.Configuration.ApplicationSettingsBase
+    public sealed partial class DeveloperOptions : global::System.Configuration.ApplicationSettingsBase
     {
         /// <summary>
         /// Synchronized wraps the instance so that reading and writing settings from several

@@ -1,6 +1,7 @@
 using Humanizer;
 using Humanizer.Localisation;
 using Veldalin.Ditto.Properties;
+using Resources = Veldalin.Ditto.Properties.Resources;
 using System;
 
 namespace Veldalin.Ditto.ViewModels

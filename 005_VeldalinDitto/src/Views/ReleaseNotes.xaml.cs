@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace Veldalin.Ditto.Views
+{
+    public partial class ReleaseNotes : Window
+    {
+        public ReleaseNotes()
+        {
+            InitializeComponent();
+        }
+    }
+}
