@@ -52,7 +52,7 @@ public partial class BimModelRevisionGridlinesService : IBimModelRevisionGridlin
     /// </summary>
     public void PostBimModelRevisionGridline(long companyId, long projectId, BimModelRevisionGridlineAssociation bimModelRevisionGridlineAssociation)
     {
-        LogHelper.Log.Debug($"BimModelRevisionGridlinesService.PostBimModelRevisionGridline() company {companyId} project {projectId} bimModelRevisionId {bimModelRevisionGridlineAssociation.BimModelRevisionId} bimModelGridlineId {bimModelRevisionGridlineAssociation.BimModelRevisionId}");
+        LogHelper.Log.Debug($"BimModelRevisionGridlinesService.PostBimModelRevisionGridline() company {companyId} project {projectId} bimModelRevisionId {bimModelRevisionGridlineAssociation.BimModelRevisionId} bimModelGridlineId {bimModelRevisionGridlineAssociation.BimGridlineId}");
 
         try
         {

@@ -33,7 +33,7 @@ namespace Veldalin.Vdc.Pipes.Services
                 // The plan id goes in the path, but project_id still travels as a query parameter,
                 // so the request is scoped to a single project.
                 var path = $"/rest/v1.0/bim_model_revision_plans/{bimModelRevisionPlanId}?project_id={projectId}";
-                var success = RequestHelper.Send<bool>(RequestHelper.Create(HttpMethod.Delete, path, companyId)).success;
+                var success = RequestHelper.Send<bool>(RequestHelper.Create(HttpMethod.Delete, path, companyId)).Item2;
                 // The callback echoes the requested id rather than anything from the response,
                 // which lets the client match replies to concurrent deletes.
                 OperationContext.Current.GetCallbackChannel<IBimModelRevisionPlansCallback>().OnDeleteBimModelRevisionPlan(bimModelRevisionPlanId, success);

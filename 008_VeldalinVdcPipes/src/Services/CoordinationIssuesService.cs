@@ -62,7 +62,7 @@ namespace Veldalin.Vdc.Pipes.Services
             // Success and failure both answer over the captured channel, so the client always gets
             // exactly one OnGetIssues reply.
             TaskHelper.ExecuteTaskWithCallback(
-                getPromise: async () =>
+                task: async () =>
                 {
                     var response = await PaginationHelper.GetAllItems<CoordinationIssue>(
                         (int page, int perPage) =>
@@ -86,15 +86,15 @@ namespace Veldalin.Vdc.Pipes.Services
                         });
                     return response;
                 },
-                callback: response =>
+                onSuccess: response =>
                 {
                     var (issues, success) = response;
                     // Stamped after all pages are merged, so every issue carries the requesting
                     // company.
-                    issues.ForEach(ci => ci.CompanyId = companyId);
-                    context.GetCallbackChannel<ICoordinationIssuesCallback>().OnGetIssues(issues, success);
+                    issues?.ForEach(ci => ci.CompanyId = companyId);
+                    context.GetCallbackChannel<ICoordinationIssuesCallback>().OnGetIssues(issues ?? [], success);
                 },
-                error: e =>
+                onError: e =>
                 {
                     LogHelper.Log.Error(e, "CoordinationIssuesService.GetIssues error:");
                     // On failure the client gets an empty array and false, never null.

@@ -77,7 +77,7 @@ namespace Veldalin.Vdc.Pipes.Services
                   // Areas are sorted by name here before they are sent.
                   var (drawingAreas, error) = response;
                   // OrderByAscending because API doesn't do it on its own and is also not documented
-                  context.GetCallbackChannel<IDrawingsCallback>().OnGetDrawingAreas(drawingAreas.OrderBy(x => x.Name), error);
+                  context.GetCallbackChannel<IDrawingsCallback>().OnGetDrawingAreas((drawingAreas ?? []).OrderBy(x => x.Name), error);
               },
               e =>
               {

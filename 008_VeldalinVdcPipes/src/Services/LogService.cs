@@ -20,7 +20,7 @@ namespace Veldalin.Vdc.Pipes.Services
         /// </summary>
         private static readonly ILogger Logger = new LoggerConfiguration()
             .MinimumLevel.Verbose()
-            .Enrich.WithProperty("project", LogHelper.Project.Pipe)
+            .Enrich.WithProperty("project", LogHelper.Project.VDCPIP)
             .Enrich.WithProperty("version", AppInfo.Version)
             .WriteTo.File(
                 path: Path.Combine(SettingsHelper.GetTempPath(), "log.txt"),
