@@ -48,7 +48,7 @@ namespace Veldalin.Vdc.Navisworks
             // by now.
             if (_drawingPane.Visible == false)
             {
-                PubSub.Instance.Publish(Notification.DrawingWindowCloseClick, null, null);
+                PubSub.Instance.Publish(Notification.DrawingWindowCloseClick);
             }
         } // OnVisibleChanged
 

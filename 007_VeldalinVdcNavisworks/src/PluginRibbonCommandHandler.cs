@@ -121,7 +121,7 @@ namespace Veldalin.Vdc.Navisworks
                 // Archive opens the Issues pane first, then asks listeners to save the archive.
                 case "Archive NWD":
                     SetPaneToVisible("Issues");
-                    PubSub.Instance.Publish(Notification.SaveArchive, null, null);
+                    PubSub.Instance.Publish(Notification.SaveArchive);
                     break;
                 case "Settings":
                     SetPaneToVisible(command);

@@ -2,7 +2,6 @@ using System;
 using Veldalin.Vdc.Navisworks.Helpers;
 using Veldalin.Vdc.Utilities.Diagnostics;
 using Veldalin.Vdc.Utilities.Helpers;
-using Veldalin.Vdc.Navisworks.Configuration;
 using Veldalin.Vdc.Utilities.Exceptions;
 using Veldalin.Vdc.Utilities.Logging;
 using Veldalin.Vdc.Utilities.Models;

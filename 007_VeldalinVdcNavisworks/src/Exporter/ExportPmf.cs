@@ -78,11 +78,11 @@ namespace Veldalin.Vdc.Navisworks.Exporter
 		{
 			try
 			{
-				LogHelper.Log.Verbose(stringFormat: "Starting ExportPmf without bounding box.");
+				LogHelper.Log.Verbose("Starting ExportPmf without bounding box.");
 
 				Property = new PropertyInsert();
 				Property.Init(sqlPath);
-				LogHelper.Log.Verbose(stringFormat: "Sqlite initialize success.");
+				LogHelper.Log.Verbose("Sqlite initialize success.");
 
 				_modelItemList = new List<ModelItem>();
 				_unitScale = (float)UnitConversion.ScaleFactor(Application.ActiveDocument.Units, Units.Feet);
@@ -107,11 +107,11 @@ namespace Veldalin.Vdc.Navisworks.Exporter
 		{
 			try
 			{
-				LogHelper.Log.Verbose(stringFormat: "Starting ExportPmf with bounding box.");
+				LogHelper.Log.Verbose("Starting ExportPmf with bounding box.");
 
 				Property = new PropertyInsert();
 				Property.Init(sqlPath);
-				LogHelper.Log.Verbose(stringFormat: "Sqlite initialize success.");
+				LogHelper.Log.Verbose("Sqlite initialize success.");
 				_enableSection = true;
 
 				// A box whose six coordinates are all within tolerance of zero means no box was
@@ -137,7 +137,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
 				UnmanagedPmfMethods._SetUnit("Feet");
 				_filePath = filePath;
 				_exportProperty = true;
-				LogHelper.Log.Verbose(stringFormat: "File initialize success.");
+				LogHelper.Log.Verbose("File initialize success.");
 			}
 			catch (Exception e)
 			{

@@ -6,14 +6,11 @@ using System.Numerics;
 using System.Windows;
 using Veldalin.Vdc.Navisworks.Helpers;
 using Autodesk.Navisworks.Api.Interop.ComApi;
-using Veldalin.Vdc.Navisworks.Models.Project;
 using Veldalin.Vdc.Navisworks.Models;
 using Veldalin.Vdc.Utilities.Models;
 using System.Data;
-using Veldalin.Vdc.Navisworks.Exceptions;
 using Veldalin.Vdc.Utilities.Logging;
 using Veldalin.Vdc.Utilities.Constants;
-using Veldalin.Vdc.Navisworks.Constants;
 
 namespace Veldalin.Vdc.Navisworks.Exporter
 {

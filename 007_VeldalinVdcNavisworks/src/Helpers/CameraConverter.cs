@@ -75,7 +75,7 @@ namespace Veldalin.Vdc.Navisworks.Helpers
         /// Reads the viewer's own camera format first. If that fails, it falls back to BCF JSON
         /// laid over the current viewpoint's camera.
         /// </summary>
-        public static AutodeskCommonCamera ToAutodeskCommonCamera(string json)
+        public static AutodeskCommonCamera ToAutodeskCommonCamera(this string json)
         {
             try
             {

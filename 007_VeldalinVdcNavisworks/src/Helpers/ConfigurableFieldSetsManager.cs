@@ -103,6 +103,29 @@ namespace Veldalin.Vdc.Navisworks.Helpers
             return fieldSets;
         }
 
+        /// <summary>
+        /// The first set of type T whose category matches (any category when none is given).
+        /// </summary>
+        public T GetFieldSet<T>(string category = null) where T : FieldSet =>
+            GetFieldSetOrDefault<T>(category) ?? throw new KeyNotFoundException($"No {typeof(T).Name} for category '{category}'.");
+
+        /// <summary>
+        /// As GetFieldSet, falling back to the default set of type T; null when there is none.
+        /// </summary>
+        public T GetFieldSetOrDefault<T>(string category = null) where T : FieldSet =>
+            Find<T>(ConfigurableFieldSets, category) ?? Find<T>(_defaultFieldSets, category);
+
+        private static T Find<T>(IEnumerable<FieldSet> fieldSets, string category) where T : FieldSet
+        {
+            foreach (var fieldSet in fieldSets)
+            {
+                if (fieldSet is T match && (category == null || match.Category == null || match.Category == category))
+                    return match;
+            }
+
+            return null;
+        }
+
         private void RestoreDefaults()
         {
             // A fresh list each time so the shared static defaults list is never handed out for

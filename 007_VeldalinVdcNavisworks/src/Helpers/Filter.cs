@@ -19,6 +19,7 @@ namespace Veldalin.Vdc.Navisworks.Helpers
         public List<CoordinationIssueFilterItem> Sources { get; }
         public List<string> Statuses { get; }
         public List<VeldalinTrade> Trades { get; }
+        public bool FilterAssignee => Assignees.Count > 0 || AssigneeCompanies.Count > 0;
 
         /// <summary>
         /// Counts filter groups, not values: a date range counts once when either end is set, and

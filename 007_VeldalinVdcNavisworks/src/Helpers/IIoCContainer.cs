@@ -1,4 +1,3 @@
-using Veldalin.Vdc.Navisworks.Addin;
 using Unity;
 
 namespace Veldalin.Vdc.Navisworks.Helpers

@@ -4,11 +4,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Threading;
-using Veldalin.Vdc.Navisworks.Providers;
-using Veldalin.Vdc.Navisworks.Services;
 using Veldalin.Vdc.Navisworks.ViewModels;
 using Veldalin.Vdc.Navisworks.ViewModelsPublish;
-using Veldalin.Vdc.Navisworks.Views;
 using Veldalin.Vdc.Utilities;
 using Veldalin.Vdc.Utilities.VeldalinApiObjects;
 

@@ -9,6 +9,7 @@ using Veldalin.Vdc.Utilities.Helpers;
 using Veldalin.Vdc.Utilities.VeldalinApiObjects;
 using Veldalin.Vdc.Utilities.Properties;
 using Veldalin.Vdc.Utilities.Subscribers;
+using Mention = Veldalin.Vdc.Utilities.VeldalinApiObjects.Mention;
 
 namespace Veldalin.Vdc.Navisworks.Helpers;
 

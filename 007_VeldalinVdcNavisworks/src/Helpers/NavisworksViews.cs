@@ -1,4 +1,5 @@
 using Autodesk.Navisworks.Api;
+using Veldalin.Vdc.Navisworks.Models;
 using Newtonsoft.Json;
 using Veldalin.Vdc.Utilities.Logging;
 using Veldalin.Vdc.Utilities.VeldalinApiObjects;
@@ -9,6 +10,7 @@ using System.Windows.Threading;
 using Color = System.Drawing.Color;
 using Font = System.Drawing.Font;
 using Point = System.Drawing.Point;
+using Graphics = System.Drawing.Graphics;
 
 namespace Veldalin.Vdc.Navisworks.Helpers
 {

@@ -270,7 +270,7 @@ namespace Veldalin.Vdc.Navisworks.Helpers
                 pipe.Close();
             }
             catch {
-                pipe.Abort();
+                try { pipe.Abort(); } catch { }
             }
         }
 

@@ -137,6 +137,7 @@ namespace Veldalin.Vdc.Navisworks.Helpers
                                 (subscriber as ICalibrateEnd)?.CalibrateEnd((CalibrationSource)a, (Point2D)b, (Point2D)c);
                                 break;
                             case Notification.CalibrateStart:
+                            case Notification.CalibrateStartWithToolSet:
                                 (subscriber as ICalibrateStart)?.CalibrateStart((CalibrationSource)a);
                                 break;
                             case Notification.CalibrateResult:
@@ -303,6 +304,9 @@ namespace Veldalin.Vdc.Navisworks.Helpers
                             case Notification.OnGetFilterSources:
                                 (subscriber as IOnGetFilterSources)?.OnGetFilterSources((CoordinationIssueFilterItem[])a, (bool)b);
                                 break;
+                            case Notification.OnGetIssue:
+                                (subscriber as IOnGetIssue)?.OnGetIssue((CoordinationIssue)a, (bool)b);
+                                break;
                             case Notification.OnGetIssues:
                                 (subscriber as IOnGetIssues)?.OnGetIssues((CoordinationIssue[])a, (bool)b);
                                 break;
@@ -317,6 +321,9 @@ namespace Veldalin.Vdc.Navisworks.Helpers
                                 break;
                             case Notification.OnGetProjectConfiguration:
                                 (subscriber as IOnGetProjectConfiguration)?.OnGetProjectConfiguration((VeldalinProjectConfiguration)a, (bool)b);
+                                break;
+                            case Notification.OnGetRfi:
+                                (subscriber as IOnGetRfi)?.OnGetRfi((VeldalinRfi)a, (bool)b);
                                 break;
                             case Notification.OnGetRfis:
                                 (subscriber as IOnGetRfis)?.OnGetRfis((VeldalinRfi[])a, (bool)b);
@@ -450,6 +457,9 @@ namespace Veldalin.Vdc.Navisworks.Helpers
                                 break;
                             case Notification.PostBimPlans:
                                 (subscriber as IPostBimPlans)?.PostBimPlans((BimPlan[])a);
+                                break;
+                            case Notification.ProjectChange:
+                                (subscriber as IProjectChange)?.ProjectChange();
                                 break;
                             case Notification.PublishCancel:
                                 (subscriber as IPublishCancel)?.PublishCancel();

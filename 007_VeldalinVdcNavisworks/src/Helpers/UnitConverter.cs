@@ -154,7 +154,7 @@ namespace Veldalin.Vdc.Navisworks.Helpers
     /// pow scales the factor for squared or cubed quantities, e.g. a factor of 0.3048 with pow 2
     /// gives about 0.0929 for areas.
     /// </summary>
-    public static double UnitConvert(double value, Units targetunit, Units sourceunit, int pow)
+    public static double UnitConvert(double value, Units targetunit, Units sourceunit, int pow = 1)
     {
       double scale = UnitConversion.ScaleFactor(sourceunit, targetunit);
       scale = Math.Pow(scale, pow);

@@ -44,7 +44,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             try
             {
                 _clients.Add(Method.OnPatchComment, PipeFactory.CreateCommentsPipe(this));
-                _clients[Method.OnPatchComment].PatchComment(companyId, projectId, veldalinComment, "CoordinationIssue", objectId: coordinationIssueId);
+                _clients[Method.OnPatchComment].PatchComment(companyId, projectId, veldalinComment, "CoordinationIssue", topicId: coordinationIssueId);
             }
             catch (Exception ex)
             {

@@ -94,7 +94,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             catch (Exception ex)
             {
                 LogMediatorException(ex);
-                OnGetTrades(null, false);
+                OnGetTrades(Array.Empty<VeldalinTrade>(), false);
             }
         }
 

@@ -166,7 +166,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             catch (Exception exception)
             {
                 LogMediatorException(exception);
-                OnPostIssue(null, false);
+                OnPostIssue(issue, false);
             }
         }
 
@@ -201,7 +201,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             catch (Exception exception)
             {
                 LogMediatorException(exception);
-                OnPatchIssue(null, false);
+                OnPatchIssue(issue, false);
             }
         }
 
@@ -261,7 +261,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             catch (Exception exception)
             {
                 LogMediatorException(exception);
-                OnGetFilterAssignees(null, false);
+                OnGetFilterAssignees(Array.Empty<CoordinationIssueFilterItem>(), false);
             }
         }
 
@@ -275,7 +275,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             catch (Exception exception)
             {
                 LogMediatorException(exception);
-                OnGetFilterLocations(null, false);
+                OnGetFilterLocations(Array.Empty<CoordinationIssueFilterItem>(), false);
             }
         }
 
@@ -289,7 +289,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             catch (Exception exception)
             {
                 LogMediatorException(exception);
-                OnGetFilterSources(null, false);
+                OnGetFilterSources(Array.Empty<CoordinationIssueFilterItem>(), false);
             }
         }
 

@@ -11,7 +11,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
     /// </summary>
     public class LoggerMediator : MediatorBase, IVeldalinLogger
     { 
-        private const LogHelper.Project Project = LogHelper.Project.Navisworks;
+        private const LogHelper.Project Project = LogHelper.Project.NAVIS;
 
         public LoggerMediator()
         {

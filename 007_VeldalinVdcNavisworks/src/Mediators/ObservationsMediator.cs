@@ -49,7 +49,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             catch (Exception ex)
             { 
                 LogMediatorException(ex);
-                PubSub.Instance.Publish(Notification.OnGetObservationAssignees, null, false);
+                PubSub.Instance.Publish(Notification.OnGetObservationAssignees, a: null, b: false);
             }
             finally { PipeFactory.EnsureClose(pipe); }
             // Reached only after an exception; returns an empty result instead of null.
@@ -71,7 +71,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             {
                 LogMediatorException(ex);
                 PubSub.Instance.Publish(
-                    Notification.OnGetObservationTypes, null, false);
+                    Notification.OnGetObservationTypes, a: null, b: false);
             }
             finally { PipeFactory.EnsureClose(pipe); }
             return new Result<List<VeldalinObservationType>>();
@@ -112,7 +112,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                 // On exception the failure is published with null data and the default result is
                 // returned.
                 PubSub.Instance.Publish(
-                    Notification.OnPostObservation, null, false);
+                    Notification.OnPostObservation, a: null, b: false);
             }
             finally { PipeFactory.EnsureClose(pipe); }
             return new Result<VeldalinObservation>();

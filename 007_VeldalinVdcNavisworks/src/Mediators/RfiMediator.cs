@@ -126,7 +126,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             catch (System.Exception e)
             {
                 LogMediatorException(e);
-                OnGetRfis(null, false);
+                OnGetRfis(System.Array.Empty<VeldalinRfi>(), false);
             }
         }
     }

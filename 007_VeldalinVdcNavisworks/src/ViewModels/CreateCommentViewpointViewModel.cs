@@ -42,7 +42,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
             set
             {
                 _pathSnapshot = value;
-                NotifyPropertyChanged();
+                NotifyPropertyChanged(nameof(PathSnapshot));
             }
         }
 

@@ -474,10 +474,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
         private void TakeSnapshot()
         {
             // Set bim viewpoint details
-            string sectionData = NavisworksViews.GetClipPlanesJson(includeHexId: false);
+            string sectionData = NavisworksViews.GetClipPlanesJson(convertToFeet: false);
             // The camera is read from a copy of the current viewpoint rather than from the live
             // one.
-            string cameraData = CameraConverter.ToBcfCamera(Autodesk.Navisworks.Api.Application.ActiveDocument.CurrentViewpoint.CreateCopy().GetCamera(), includeHexId: false);
+            string cameraData = CameraConverter.ToBcfCamera(Autodesk.Navisworks.Api.Application.ActiveDocument.CurrentViewpoint.CreateCopy().GetCamera(), needUnitConvert: false);
             string redlinesData = Autodesk.Navisworks.Api.Application.ActiveDocument.ActiveView.GetRedlines();
 
             _bimViewpoint = new BimViewpoint
@@ -597,8 +597,8 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                 if (PathSnapshot != null)
                 {
                     // Set bim viewpoint details
-                    string sectionData = NavisworksViews.GetClipPlanesJson(includeHexId: false);
-                    string cameraData = CameraConverter.ToBcfCamera(Autodesk.Navisworks.Api.Application.ActiveDocument.CurrentViewpoint.CreateCopy().GetCamera(), includeHexId: false);
+                    string sectionData = NavisworksViews.GetClipPlanesJson(convertToFeet: false);
+                    string cameraData = CameraConverter.ToBcfCamera(Autodesk.Navisworks.Api.Application.ActiveDocument.CurrentViewpoint.CreateCopy().GetCamera(), needUnitConvert: false);
                     string redlinesData = Autodesk.Navisworks.Api.Application.ActiveDocument.ActiveView.GetRedlines();
 
                     // The viewpoint is built from the camera, sections and redlines as they are

@@ -283,31 +283,31 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
         public string SearchTermAssignees
         {
             get => _searchTermAssignees;
-            set => SetField(ref _searchTermAssignees, value, (_) => OnSearchAssignees());
+            set => SetField(ref _searchTermAssignees, value, onChanged: (_) => OnSearchAssignees());
         }
 
         public string SearchTermAssigneeCompanies
         {
             get => _searchTermAssigneeCompanies;
-            set => SetField(ref _searchTermAssigneeCompanies, value, (_) => OnSearchAssigneeCompanies());
+            set => SetField(ref _searchTermAssigneeCompanies, value, onChanged: (_) => OnSearchAssigneeCompanies());
         }
 
         public string SearchTermLocations
         {
             get => _searchTermLocations;
-            set => SetField(ref _searchTermLocations, value, (_) => OnSearchLocations());
+            set => SetField(ref _searchTermLocations, value, onChanged: (_) => OnSearchLocations());
         }
 
         public string SearchTermSources
         {
             get => _searchTermSources;
-            set => SetField(ref _searchTermSources, value, (_) => OnSearchSources());
+            set => SetField(ref _searchTermSources, value, onChanged: (_) => OnSearchSources());
         }
 
         public string SearchTermTrades
         {
             get => _searchTermTrades;
-            set => SetField(ref _searchTermTrades, value, (_) => OnSearchTrades());
+            set => SetField(ref _searchTermTrades, value, onChanged: (_) => OnSearchTrades());
         }
 
         public RelayCommand ApplyClick { get; }
@@ -1352,6 +1352,32 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
             NotifyPropertyChanged(nameof(CountStatusesChecked));
 
             IsStatusesExpanded = CountStatusesChecked > 0;
+        }
+
+        private void RestoreCreatedAt()
+        {
+            if (_previousFilter?.CreatedAtStart == null && _previousFilter?.CreatedAtEnd == null)
+            {
+                return;
+            }
+
+            CreatedAtStart = _previousFilter.CreatedAtStart;
+            CreatedAtEnd = _previousFilter.CreatedAtEnd;
+
+            IsCreatedAtExpanded = true;
+        }
+
+        private void RestoreDueDate()
+        {
+            if (_previousFilter?.DueDateStart == null && _previousFilter?.DueDateEnd == null)
+            {
+                return;
+            }
+
+            DueDateStart = _previousFilter.DueDateStart;
+            DueDateEnd = _previousFilter.DueDateEnd;
+
+            IsDueDateExpanded = true;
         }
 
         private void RestoreTrades()

@@ -53,14 +53,14 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
         {
             get => _commentCount;
             // A count of zero hides the counter, so the flag follows every assignment.
-            set => SetField(ref _commentCount, value, _ => IsCommentCountVisible = value != 0);
+            set => SetField(ref _commentCount, value, onChanged: _ => IsCommentCountVisible = value != 0);
         }
 
 
         public DateTime? DueDate
         {
             get => _dueDate;
-            set => SetField(ref _dueDate, value, _ => UpdateDueDateVisible());
+            set => SetField(ref _dueDate, value, onChanged: _ => UpdateDueDateVisible());
         }
 
         public string Title
@@ -74,7 +74,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
             get => _status;
             // Changing the status recomputes the released, mark-complete and due-date flags.
             // Elevate is not recomputed here; it is set only in the constructor.
-            set => SetField(ref _status, value, _ =>
+            set => SetField(ref _status, value, onChanged: _ =>
             {
                 // A null status throws here.
                 IsReleased = value.Equals("unblocked");
@@ -86,7 +86,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
         public string AssigneeCompany
         {
             get => _assigneeCompany;
-            set => SetField(ref _assigneeCompany, value, _ => UpdateGroupName());
+            set => SetField(ref _assigneeCompany, value, onChanged: _ => UpdateGroupName());
         }
 
         public string Tooltip

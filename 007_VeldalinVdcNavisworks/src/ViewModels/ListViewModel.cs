@@ -12,7 +12,6 @@ using System.Windows.Data;
 using System.Windows.Forms.VisualStyles;
 using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.ComApi;
-using Microsoft.Practices.Unity;
 using Microsoft.Win32;
 using Veldalin.Vdc.Navisworks.Helpers;
 using Veldalin.Vdc.Navisworks.Mediators;
@@ -1091,9 +1090,9 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                    (_filter.Count <= 0 ||
                     (_filter.Sources.Exists(i => i.Id == issue.CoordinationIssueFileId) &&
                      (_filter.FilterAssignee && (
-                     _filter.Assignee.Exists(i => i.Id == issue.AssigneeId) ||
-                         _filter.Companies.Exists(i => i.Name.Equals(issue.AssigneeCompany, StringComparison.OrdinalIgnoreCase))) ||
-                         _filter.Disciplines.Exists(i => i == issue.IssueType) ||
+                     _filter.Assignees.Exists(i => i.Id == issue.AssigneeId) ||
+                         _filter.AssigneeCompanies.Exists(i => i.Name.Equals(issue.AssigneeCompany, StringComparison.OrdinalIgnoreCase))) ||
+                         _filter.IssueTypes.Exists(i => i == issue.IssueType) ||
                          _filter.Locations.Exists(i => i.Id == issue.LocationId) ||
                          _filter.Priorities.Exists(i => i == issue.Priority) ||
                          _filter.Statuses.Exists(i => i == issue.Status) ||

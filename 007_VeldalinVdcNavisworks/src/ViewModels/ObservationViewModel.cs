@@ -417,7 +417,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                     {
                         NotifyPropertyChanged(nameof(FormIsValid));
                     }
-                    else if (e.PropertyName == nameof(ConfigurableFieldProperty.Value))
+                    else if (e.PropertyName == nameof(ConfigurableFieldProperty<VeldalinObservationType>.Value))
                     {
                         UpdateConfigurableFields();
                     }

@@ -83,7 +83,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
         public bool ShowSpinner
         {
             get => _showSpinner;
-            set => SetField(ref _showSpinner, value, _ => ValidateUpdateButton());
+            set => SetField(ref _showSpinner, value, onChanged: _ => ValidateUpdateButton());
         }
 
         public string PathSnapshot
@@ -95,7 +95,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
         public VeldalinUser Assignee
         {
             get => _assignee;
-            set => SetField(ref _assignee, value, _ => ValidateUpdateButton());
+            set => SetField(ref _assignee, value, onChanged: _ => ValidateUpdateButton());
         }
 
         public string CommentBody

@@ -185,14 +185,14 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
             // These URL forms are reduced to one path segment so that the comparison with
             // _currentFileName uses a stable identifier. For Bim360 it is the third segment from
             // the end; for the other two it is the last.
-            if (Constants.Bim360Regex.IsMatch(filename))
+            if (Helpers.Constants.Bim360Regex.IsMatch(filename))
             {
                 // url convention:
                 // https://{region}.autodesk.com/docs/files/projects/{projectGuid}?folderUrn={folderGuid}&entityId={modelGuid}
                 var split = filename.Split('/');
                 filename = split[split.Length - 3];
             }
-            else if (Constants.NwAccRegex.IsMatch(filename) || Constants.XyleneRegex.IsMatch(filename))
+            else if (Helpers.Constants.NwAccRegex.IsMatch(filename) || Helpers.Constants.XyleneRegex.IsMatch(filename))
             {
                 // https://acc.autodesk.com/{hubGuid}/projects/{projectGuid}/modelderivative/{osGuid}
                 var split = filename.Split('/');

@@ -143,7 +143,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsIssueActivity
             set
             {
                 _pathSnapshot = value;
-                NotifyPropertyChanged();
+                NotifyPropertyChanged(nameof(PathSnapshot));
             }
         }
 

@@ -246,7 +246,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
         public void ModelViewChange(ModelViewChangeEventData modelViewChangeEventData)
         {
-            if (modelViewChangeEventData.NavigatingTo != PublishPaneView.AddSheets) return;
+            if (modelViewChangeEventData.NavigatingTo != PublishPaneView.AddSheet) return;
             _navigatedFromView = modelViewChangeEventData.NavigatingFrom;
         }
 
@@ -308,7 +308,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
         public void ViewChangePublishPane(PublishPaneView paneView)
         {
             _currentPublishView = paneView;
-            if (paneView == PublishPaneView.AddSheets)
+            if (paneView == PublishPaneView.AddSheet)
             {
                 Unit = Autodesk.Navisworks.Gui.UnitWatcher.LinearUnitAbbreviation;
 
@@ -359,7 +359,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
         {
             // Off this pane, Next is left untouched. Setting fields from Reset or from callbacks
             // therefore cannot enable the button.
-            if (_currentPublishView != PublishPaneView.AddSheets) return;
+            if (_currentPublishView != PublishPaneView.AddSheet) return;
 
             // Creating a new level needs only a Location, and reusing a level needs a Level. The
             // other choice is ignored.
@@ -564,7 +564,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
         public void ModelChanged(string name)
         {
-            if (_currentPublishView == PublishPaneView.AddSheets)
+            if (_currentPublishView == PublishPaneView.AddSheet)
             {
                 _modelChanged = true;
                 _modelName = name;

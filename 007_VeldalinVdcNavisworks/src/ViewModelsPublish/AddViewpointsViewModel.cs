@@ -176,7 +176,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             PubSub.Instance.Publish(Notification.ViewChangePublishPane, _navigatedFromView);
             // Cancel publishes null instead of the list, after removing the footer error and
             // switching back to the previous pane.
-            PubSub.Instance.Publish(Notification.AddViewpoints, null);
+            PubSub.Instance.Publish(Notification.AddViewpoints, a: null);
         }
 
         private void OnCheckboxClick(ViewpointItemModel item)

@@ -4,17 +4,17 @@ using System.Drawing.Imaging;
 using System.IO;
 using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.Plugins;
-using Microsoft.Practices.Unity;
 using Veldalin.Vdc.Navisworks.Helpers;
 using Veldalin.Vdc.Navisworks.Mediators;
 using Veldalin.Vdc.Navisworks.ViewModels;
-using Veldalin.Vdc.Navisworks.Windows;
 using Veldalin.Vdc.Utilities;
 using Veldalin.Vdc.Utilities.Helpers;
 using Veldalin.Vdc.Utilities.Logging;
 using Veldalin.Vdc.Utilities.VeldalinApiObjects;
 using ApplicationHelper = Veldalin.Vdc.Utilities.Helpers.ApplicationHelper;
 using Point2D = Autodesk.Navisworks.Api.Point2D;
+using Color = System.Drawing.Color;
+using Graphics = System.Drawing.Graphics;
 using Veldalin.Vdc.Utilities.Properties;
 
 namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
@@ -167,13 +167,9 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             ModelSaveClick = new RelayCommand(_ => OnModelSaveClick());
             ModelCancelClick = new RelayCommand(_ => OnModelCancelClick());
 
-            // The calibrate tool is loaded only when it is not loaded yet. If it is already
-            // loaded, _calibratePlugin stays null.
+            // The calibrate tool is loaded only when it is not loaded yet; otherwise the loaded one is used.
             ToolPluginRecord calibrateRecord = (ToolPluginRecord)Application.Plugins.FindPlugin("PluginCalibrate.PRCR");
-            if (calibrateRecord.LoadedPlugin == null)
-            {
-                _calibratePlugin = calibrateRecord.LoadPlugin();
-            }
+            _calibratePlugin = (ToolPlugin)calibrateRecord.LoadedPlugin ?? calibrateRecord.LoadPlugin();
 
             PluginRecord drawingRecord = Application.Plugins.FindPlugin("Veldalin.Vdc.Navisworks.DrawingDockPane.PRCR");
             _drawingPlugin = drawingRecord.LoadPlugin();

@@ -154,12 +154,12 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 			// For this pattern the name is taken as the third segment from the end of the
 			// slash-separated path; with fewer than three segments this index would be out of
 			// range.
-			if (Constants.Bim360Regex.IsMatch(fileName))
+			if (Helpers.Constants.Bim360Regex.IsMatch(fileName))
 			{
 				var split = fileName.Split('/');
 				fileName = split[split.Length - 3];
 			}
-			else if (Constants.NwAccRegex.IsMatch(fileName) || Constants.XyleneRegex.IsMatch(fileName))
+			else if (Helpers.Constants.NwAccRegex.IsMatch(fileName) || Helpers.Constants.XyleneRegex.IsMatch(fileName))
 			{
 				var split = fileName.Split('/');
 				fileName = split[split.Length - 1];

@@ -712,7 +712,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
             foreach (var bimViewpoint in _bimViewpoints)
             {
-                createViewNavigationParameter.Viewpoints.Add(new ViewpointItemModel(bimViewpoint.Id, bimViewpoint.Name));
+                createViewNavigationParameter.Viewpoints.Add(new ViewpointItemModel(bimViewpoint.Id, bimViewpoint.Name, false, 0, Guid.Empty));
             }
 
             PubSub.Instance.Publish(Notification.ModelViewChange, new[] { typeof(UploadFileViewModel) }, new ModelViewChangeEventData

@@ -182,7 +182,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsSettings
       var fileName = document.FileName;
 
       // if file is from any Autodesk source get just the file name
-      if (Constants.Bim360Regex.IsMatch(fileName))
+      if (Helpers.Constants.Bim360Regex.IsMatch(fileName))
       {
         // Autodesk BIM 360 URL format: https://docs.b360.autodesk.com/projects/<projectId>/folders/<folderId>;/detail/fs/<fileId>/<version>/<filename>
         var linkParts = fileName.Split('/');
@@ -190,7 +190,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsSettings
         // shape above; a URL with fewer than three segments throws IndexOutOfRangeException.
         fileName = linkParts[linkParts.Length - 3]; // Third from the end is <filename>.
       }
-      else if (Constants.NwAccRegex.IsMatch(fileName) || Constants.XyleneRegex.IsMatch(fileName))
+      else if (Helpers.Constants.NwAccRegex.IsMatch(fileName) || Helpers.Constants.XyleneRegex.IsMatch(fileName))
       {
         // ACC/Xylene URL format: https://acc.autodesk.com/docs/files/projects/<projectId>?folderUrn=<folderId>&entityId=<fileId>
         var linkParts = fileName.Split('/');
@@ -207,7 +207,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsSettings
       if (fileName != _currentFileName ||
           _currentGuid.Equals(Guid.Empty) && !sourceGuid.Equals(Guid.Empty))
       {
-        PubSub.Instance.Publish(Notification.FileNameChanged, null, null);
+        PubSub.Instance.Publish(Notification.FileNameChanged);
         ShowSettings(true);
       }
 

@@ -1,0 +1,13 @@
+namespace Veldalin.Vdc.Navisworks.Helpers
+{
+    /// <summary>
+    /// Views the settings pane can show.
+    /// </summary>
+    public enum SettingsPaneView
+    {
+        AddLevel,
+        Projects,
+        Settings,
+        Start
+    }
+}
