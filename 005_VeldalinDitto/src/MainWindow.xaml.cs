@@ -1,4 +1,5 @@
 using Veldalin.Ditto.ViewModels;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -16,5 +17,7 @@ namespace Veldalin.Ditto
     {
       InitializeComponent();
     }
+
+    private void Window_Closing(object sender, CancelEventArgs e) => ((MainVm)DataContext).WindowClosingCommand.Execute(e);
   }
 }

@@ -56,10 +56,10 @@ namespace Veldalin.Ditto.ViewModels
         private void _SetSandboxMonthlySettings()
         {
             VeldalinApiConfiguration.Protocol = "https";
-            VeldalinApiConfiguration.Host = "api-sandbox-monthly.veldalin.example";
+            VeldalinApiConfiguration.Host = "api-sandbox-monthly.veldalin.com";
             VeldalinApiConfiguration.Port = 443;
             VeldalinOAuthConfiguration.Protocol = "https";
-            VeldalinOAuthConfiguration.Host = "api-sandbox-monthly.veldalin.example";
+            VeldalinOAuthConfiguration.Host = "api-sandbox-monthly.veldalin.com";
             VeldalinOAuthConfiguration.Port = 443;
         }
 
@@ -77,10 +77,10 @@ namespace Veldalin.Ditto.ViewModels
         private void _RestoreDefaults()
         {
             VeldalinApiConfiguration.Protocol = "https";
-            VeldalinApiConfiguration.Host = "api.veldalin.example";
+            VeldalinApiConfiguration.Host = "api.veldalin.com";
             VeldalinApiConfiguration.Port = 443;
             VeldalinOAuthConfiguration.Protocol = "https";
-            VeldalinOAuthConfiguration.Host = "login.veldalin.example";
+            VeldalinOAuthConfiguration.Host = "login.veldalin.com";
             VeldalinOAuthConfiguration.Port = 443;
         }
     }
