@@ -28,13 +28,13 @@ namespace Veldalin.Vdc.Revit.CompanyService {
     public interface ICompanyServiceCallback {
         
         [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/OnGetCompanies")]
-        void OnGetCompanies(Veldalin.Vdc.Utilities.VeldalinApiObjects.Company[] companies, bool success);
+        void OnGetCompanies(Veldalin.Vdc.Utilities.VeldalinApiObjects.VeldalinCompany[] companies, bool success);
         
         [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/OnGetCompany")]
-        void OnGetCompany(Veldalin.Vdc.Utilities.VeldalinApiObjects.Company company, bool success);
+        void OnGetCompany(Veldalin.Vdc.Utilities.VeldalinApiObjects.VeldalinCompany company, bool success);
         
         [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICompanyService/OnGetTrades")]
-        void OnGetTrades(Veldalin.Vdc.Utilities.VeldalinApiObjects.CompanyTrade[] trades, bool success);
+        void OnGetTrades(Veldalin.Vdc.Utilities.VeldalinApiObjects.VeldalinTrade[] trades, bool success);
     }
 }
 

@@ -27,7 +27,7 @@ namespace Veldalin.Vdc.Revit.Helpers
 		{
 			// Endpoint paths must match those the companion service listens on; a mismatch fails
 			// only when the channel opens.
-			var uri = new Uri("net.pipe://localhost/veldalin/Analytics");
+			var uri = new Uri("net.pipe://localhost/veldalin/analytics");
 
 			return new AnalyticsServiceClient(CreateBinding(), new EndpointAddress(uri));
 		}

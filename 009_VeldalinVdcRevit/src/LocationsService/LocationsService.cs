@@ -21,5 +21,8 @@ namespace Veldalin.Vdc.Revit.LocationsService {
         
         [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ILocationsService/OnGetLocations")]
         void OnGetLocations(Veldalin.Vdc.Utilities.VeldalinApiObjects.VeldalinLocation[] locations, bool success);
+        
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ILocationsService/OnPostLocation")]
+        void OnPostLocation(Veldalin.Vdc.Utilities.VeldalinApiObjects.VeldalinLocation location, bool success);
     }
 }

@@ -31,10 +31,8 @@ namespace Veldalin.Vdc.Revit.Mediators
             catch (Exception e)
             {
                 HandleException(e);
-                // A failed post completes through OnGetLocations. That throws KeyNotFoundException
-                // unless a GetLocations call is pending, and the PostLocation key is left
-                // occupied.
-                OnGetLocations(null, false);
+                // A failed post completes through its own callback, which frees the PostLocation key.
+                OnPostLocation(null, false);
             }
         }
 

@@ -12,7 +12,7 @@ namespace Veldalin.Vdc.Revit.Mediators
     /// </summary>
     public class LoggerMediator : MediatorBase, IVeldalinLogger
     {
-        private readonly LogHelper.Project project = LogHelper.Project.Revit;
+        private readonly LogHelper.Project project = LogHelper.Project.REVIT;
 
         public void Error(
             string message,

@@ -534,7 +534,8 @@ namespace Veldalin.Vdc.Revit.ViewModels
 
         private void OnUploadFail(string failedPath, string s)
         {
-            ProcessExportGridsFailure(failedPath, "OnUploadFail path - " + failedPath);
+            // Exports are keyed by the file name, not the full path.
+            ProcessExportGridsFailure(Path.GetFileName(failedPath), "OnUploadFail path - " + failedPath);
         }
 
         /// <summary>
@@ -603,17 +604,20 @@ namespace Veldalin.Vdc.Revit.ViewModels
             }
             else
             {
-                ProcessExportGridsFailure(bimGridline.GridlineFile.Name, "OnPostBimGridline returned failure");
+                // A failed post may come back without its file.
+                ProcessExportGridsFailure(bimGridline.GridlineFile?.Name ?? string.Empty, "OnPostBimGridline returned failure");
             }
         }
 
         public void OnPostBimModelRevisionGridline(BimModelRevisionGridline bimModelRevisionGridline, bool success)
         {
-            // The entry is removed before checking success, so each export gets one final result.
-            _currentExports.TryGetValue(bimModelRevisionGridline.BimGridline.GridlineFile.Name, out var wrapper);
+            // The entry is removed before checking success, so each export gets one final result. A
+            // failed post may come back without its gridline.
+            var fileName = bimModelRevisionGridline.BimGridline?.GridlineFile?.Name ?? string.Empty;
+            _currentExports.TryGetValue(fileName, out var wrapper);
             if (wrapper != null)
             {
-                _currentExports.Remove(bimModelRevisionGridline.BimGridline.GridlineFile.Name);
+                _currentExports.Remove(fileName);
             }
 
             if (success)
@@ -627,7 +631,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
             }
             else
             {
-                ProcessExportGridsFailure(bimModelRevisionGridline.BimGridline.GridlineFile.Name, "OnPostBimModelRevisionGridline returned failure");
+                ProcessExportGridsFailure(fileName, "OnPostBimModelRevisionGridline returned failure");
             }
         }
 

@@ -1,5 +1,5 @@
 using Veldalin.Vdc.Revit.Helpers;
-using Veldalin.Vdc.Revit.Helpers.Constants;
+using static Veldalin.Vdc.Revit.Helpers.Constants;
 using Veldalin.Vdc.Revit.Mediators;
 using System.Collections.Generic;
 using System.ComponentModel;

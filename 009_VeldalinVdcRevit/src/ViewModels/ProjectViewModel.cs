@@ -1,7 +1,7 @@
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Veldalin.Vdc.Revit.Helpers;
-using Veldalin.Vdc.Revit.Helpers.Constants;
+using static Veldalin.Vdc.Revit.Helpers.Constants;
 using Veldalin.Vdc.Revit.Mediators;
 using Veldalin.Vdc.Utilities;
 using Veldalin.Vdc.Utilities.Helpers;
@@ -150,6 +150,13 @@ namespace Veldalin.Vdc.Revit.ViewModels
         {
             // Replies that arrive after leaving the view are ignored.
             if (_currentView != PluginView.Projects) return;
+
+            // A failed request carries no configuration; it is retried like a failed permission check.
+            if (!success)
+            {
+                PubSub.Instance.Publish(Notification.MessageAdd, _permissionsFail);
+                return;
+            }
 
             // The project may forbid creating locations from here even if the user holds
             // permission.

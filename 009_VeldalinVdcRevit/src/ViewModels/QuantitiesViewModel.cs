@@ -49,10 +49,10 @@ namespace Veldalin.Vdc.Revit.ViewModels
 
             // Start the JSON formatting
             quantJSON.Append("{\"objects\":[");
-            // _quants must hold at least one entry here, or indexing Count - 1 throws. The comma
-            // between objects is skipped by value, so a later entry with the same text as the last
-            // one also loses its comma.
-            string ult = _quants[_quants.Count - 1];
+            // With no entries there is no last one and the list stays empty. The comma between
+            // objects is skipped by value, so a later entry with the same text as the last one also
+            // loses its comma.
+            string ult = _quants.LastOrDefault();
 
             // Each entry is a " | " separated list of key:value pairs built by CollectQuantities;
             // each pair becomes one member of a JSON object.

@@ -1,0 +1,10 @@
+namespace Veldalin.Vdc.Revit.Views
+{
+    public partial class FooterView
+    {
+        public FooterView()
+        {
+            InitializeComponent();
+        }
+    }
+}

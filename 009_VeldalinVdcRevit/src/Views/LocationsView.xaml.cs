@@ -1,0 +1,10 @@
+namespace Veldalin.Vdc.Revit.Views
+{
+    public partial class LocationsView
+    {
+        public LocationsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
