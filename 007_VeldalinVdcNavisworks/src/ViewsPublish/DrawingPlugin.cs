@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using System.Windows.Forms.Integration;
 
 namespace Veldalin.Vdc.Navisworks.ViewsPublish
 {
@@ -7,5 +8,10 @@ namespace Veldalin.Vdc.Navisworks.ViewsPublish
     /// </summary>
     public class DrawingPlugin : UserControl
     {
+        public DrawingPlugin()
+        {
+            // The WPF view is hosted once the control loads, as in WinformActivity.
+            Load += (sender, e) => Controls.Add(new ElementHost { Dock = DockStyle.Fill, Child = new DrawingView() });
+        }
     }
 }

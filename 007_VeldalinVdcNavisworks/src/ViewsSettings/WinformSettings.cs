@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using System.Windows.Forms.Integration;
 
 namespace Veldalin.Vdc.Navisworks.ViewsSettings
 {
@@ -7,5 +8,10 @@ namespace Veldalin.Vdc.Navisworks.ViewsSettings
     /// </summary>
     public class WinformSettings : UserControl
     {
+        public WinformSettings()
+        {
+            // The WPF view is hosted once the control loads, as in WinformActivity.
+            Load += (sender, e) => Controls.Add(new ElementHost { Dock = DockStyle.Fill, Child = new SettingsMainView() });
+        }
     }
 }
