@@ -93,6 +93,9 @@ namespace Veldalin.Vdc.Pipes.Tests
             var bytes = Encoding.UTF8.GetBytes(reply.Body);
             context.Response.StatusCode = reply.Status;
             context.Response.ContentType = "application/json";
+            // One connection a request: Mono's listener drops a kept-alive connection 15 s after its
+            // last answer, even when the next request has just come in on it.
+            context.Response.KeepAlive = false;
             foreach (var header in reply.Headers)
             {
                 context.Response.Headers[header.Key] = header.Value;
