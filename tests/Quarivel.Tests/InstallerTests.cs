@@ -16,7 +16,7 @@ namespace Quarivel.Tests
                 File.WriteAllText(Path.Combine(setup, "CONFIG"), "{\"Company\":\"Co\",\"Product\":\"Prod\",\"AppName\":\"App\"}");
                 box.BuildAppNupkg(setup, "1.0.0");
                 Sandbox.CompileExe(Path.Combine(setup, "Uninstaller.exe"), "1.0.0.0", false);
-                Sandbox.CompileExe(Path.Combine(setup, "Updater.exe"), "1.0.0.0", false);
+                File.Copy(Path.Combine(Sandbox.BinDir, "Quarivel.Updater.exe"), Path.Combine(setup, "Updater.exe"));
 
                 var first = box.Run(Path.Combine(setup, "Quarivel.Installer.exe"), "", setup);
 

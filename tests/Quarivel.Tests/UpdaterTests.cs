@@ -13,6 +13,14 @@ namespace Quarivel.Tests
     {
         static readonly string Updater = Path.Combine(Sandbox.BinDir, "Quarivel.Updater.exe");
 
+        /// <summary>The built updater exe alone in the install folder, as the installer lays it out.</summary>
+        static string InstallUpdater(string installDir)
+        {
+            var updater = Path.Combine(installDir, "ProdUpdater.exe");
+            File.Copy(Updater, updater);
+            return updater;
+        }
+
         static string UpdateAppArgs(string installDir, string manifestUrl) =>
             $"updateApp --installDirectoryPath \"{installDir}\" --company Co --product Prod --releaseManifestUrl {manifestUrl} --appName App";
 
@@ -39,7 +47,7 @@ namespace Quarivel.Tests
                 using (var feed = new Feed(feedDir))
                 {
                     feed.WriteManifest();
-                    box.Run(Updater, UpdateAppArgs(install, feed.Url + "RELEASES"));
+                    box.Run(InstallUpdater(install), UpdateAppArgs(install, feed.Url + "RELEASES"));
                 }
 
                 Assert.True(File.Exists(Path.Combine(install, "app-2.0.0", "App.exe")));
@@ -71,10 +79,10 @@ namespace Quarivel.Tests
                 using (var feed = new Feed(feedDir))
                 {
                     feed.WriteManifest();
-                    box.Run(Updater, UpdateAppArgs(install, feed.Url + "RELEASES"));
+                    box.Run(InstallUpdater(install), UpdateAppArgs(install, feed.Url + "RELEASES"));
                 }
 
-                Assert.Equal(new[] { "app-2.0.0", "logs" }, Directory.GetFileSystemEntries(install).Select(Path.GetFileName).OrderBy(n => n));
+                Assert.Equal(new[] { "app-2.0.0", "logs", "ProdUpdater.exe" }, Directory.GetFileSystemEntries(install).Select(Path.GetFileName).OrderBy(n => n));
                 Assert.Empty(UpdateTempDirs(box));
             }
         }
@@ -104,14 +112,13 @@ namespace Quarivel.Tests
             using (var box = new Sandbox())
             {
                 var install = box.Dir("install");
-                Sandbox.CopyProgram("Quarivel.Updater.exe", install, "Quarivel.Updater.exe");
                 Sandbox.CompileExe(Path.Combine(install, "ProdUpdater.exe"), "0.5.0.0", false);
                 Sandbox.CompileExe(Path.Combine(install, "ProdUninstaller.exe"), "1.0.0.0", false);
                 var temp = box.Dir("update");
                 Sandbox.CompileExe(Path.Combine(temp, "quarivel", "ProdUninstaller.exe"), "2.0.0.0", false);
                 File.Copy(Updater, Path.Combine(temp, "quarivel", "ProdUpdater.exe"));
 
-                var result = box.Run(Updater, $"updateQuarivel --installDirectoryPath {install} --company Co --product Prod --tempDirectoryPath {temp}");
+                var result = box.Run(Path.Combine(temp, "quarivel", "ProdUpdater.exe"), $"updateQuarivel --installDirectoryPath {install} --company Co --product Prod --tempDirectoryPath {temp}");
 
                 Assert.Equal("2.0.0.0", AssemblyName.GetAssemblyName(Path.Combine(install, "ProdUninstaller.exe")).Version.ToString());
                 Assert.Equal(AssemblyName.GetAssemblyName(Updater).Version, AssemblyName.GetAssemblyName(Path.Combine(install, "ProdUpdater.exe")).Version);
