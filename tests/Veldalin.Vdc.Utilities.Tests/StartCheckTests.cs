@@ -1,8 +1,11 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
+using System.Resources;
 using System.Threading.Tasks;
 using Veldalin.Vdc.Utilities.Helpers;
+using Veldalin.Vdc.Utilities.Properties;
 using Xunit;
 
 namespace Veldalin.Vdc.Utilities.Tests
@@ -58,6 +61,14 @@ namespace Veldalin.Vdc.Utilities.Tests
                 http.Stop();
                 Assert.False(ConnectivityChecks.VeldalinApi());
             }
+        }
+
+        [Fact]
+        public void TheStringsAreEnUs_WhichTheAppsLanguageListOffers()
+        {
+            // The VDC app's install page lists each culture that has a resource set of its own.
+            var rm = new ResourceManager(typeof(Resources));
+            Assert.NotNull(rm.GetResourceSet(CultureInfo.GetCultureInfo("en-US"), true, false));
         }
     }
 }

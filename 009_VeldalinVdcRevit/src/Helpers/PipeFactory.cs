@@ -167,7 +167,7 @@ namespace Veldalin.Vdc.Revit.Helpers
 			}
 			catch
 			{
-				pipe.Abort();
+				try { pipe.Abort(); } catch { }
 			}
 		}
 	}
