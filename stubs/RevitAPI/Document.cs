@@ -65,8 +65,6 @@ namespace Autodesk.Revit.DB
         public ParameterSet Parameters { get; } = new ParameterSet();
 
         public ElementId GetTypeId() => _typeId;
-
-        public void ChangeTypeId(ElementId typeId) => _typeId = typeId;
     }
 
     public class ElementType : Element
@@ -219,8 +217,6 @@ namespace Autodesk.Revit.DB
     public class ParameterSet : IEnumerable
     {
         private readonly List<Parameter> _parameters = new List<Parameter>();
-
-        public void Insert(Parameter parameter) => _parameters.Add(parameter);
 
         public IEnumerator GetEnumerator() => _parameters.GetEnumerator();
     }

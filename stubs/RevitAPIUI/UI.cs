@@ -86,14 +86,7 @@ namespace Autodesk.Revit.UI
                 _host.Contents[_id] = data;
             }
 
-            SetShown(true);
-        }
-
-        public void Hide() => SetShown(false);
-
-        private void SetShown(bool shown)
-        {
-            _host.VisibilityChanged?.Invoke(this, new DockableFrameVisibilityChangedEventArgs(_id, shown));
+            _host.VisibilityChanged?.Invoke(this, new DockableFrameVisibilityChangedEventArgs(_id, true));
         }
     }
 

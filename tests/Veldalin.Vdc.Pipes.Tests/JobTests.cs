@@ -280,6 +280,7 @@ namespace Veldalin.Vdc.Pipes.Tests
             Assert.True((bool)_calls.Wait(nameof(Calls.OnWriteSessions))[1]);
             Assert.Equal(login, new SettingsHelper().UserLogin);
             Assert.Equal(_api.Url, new SettingsHelper().ApiUrl);
+            Assert.Equal("wss://127.0.0.1", new SettingsHelper().EventsUrl);
             Assert.Contains(new SessionsHelper().Sessions, s => s.UserLogin == login && s.RefreshToken == "ref-9");
         }
 

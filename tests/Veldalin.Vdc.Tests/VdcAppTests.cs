@@ -250,10 +250,10 @@ namespace Veldalin.Vdc.Tests
             settings.SessionClick.Execute(settings.Sessions[0]);
             Assert.Equal(new object[] { AppView.Settings, AppView.Loading, Notification.Logout }, _recorder.Seen);
 
-            // The logout callback picks the session's server; only the write through the pipe,
-            // which needs Windows, is left.
-            var ex = Record.Exception(() => _pubSub.Publish(Notification.OnLogout, new VeldalinOAuthToken { RefreshToken = "out" }, true));
-            Assert.IsNotType<NullReferenceException>(ex);
+            // The logout callback picks the session's server and hands it to the settings pipe,
+            // whose duplex channel Mono can't make (the write needs Windows).
+            var ex = Assert.Throws<InvalidOperationException>(() => _pubSub.Publish(Notification.OnLogout, new VeldalinOAuthToken { RefreshToken = "out" }, true));
+            Assert.Contains("SettingsServiceClient.WriteSettings", ex.StackTrace);
             Assert.False(settings.UnknownServer);
         }
     }
