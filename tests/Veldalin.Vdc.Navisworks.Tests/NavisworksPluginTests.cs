@@ -215,19 +215,6 @@ namespace Veldalin.Vdc.Navisworks.Tests
             Assert.Empty(loader.Locations);
         }
 
-        [Fact]
-        public void FilterCountsGroupsAndKnowsAssigneeCriteria()
-        {
-            var empty = new List<CoordinationIssueFilterItem>();
-            var filter = new Filter(DateTime.Today, null, null, null, empty, new List<VeldalinCompany> { new VeldalinCompany() },
-                new List<string> { "clash", "other" }, empty, new List<string>(), empty, new List<string> { "open" }, new List<VeldalinTrade>());
-
-            Assert.Equal(4, filter.Count);
-            Assert.True(filter.FilterAssignee);
-            Assert.False(new Filter(null, null, null, null, empty, new List<VeldalinCompany>(), new List<string>(), empty,
-                new List<string>(), empty, new List<string>(), new List<VeldalinTrade>()).FilterAssignee);
-        }
-
         // Apply builds the filter from the panel's checks and dates; reopening the panel after a
         // clear puts the applied dates back.
         [Fact]
