@@ -46,8 +46,6 @@ namespace LaunchDarkly.Sdk
 
         public ContextBuilder Set(string name, long value) => SetValue(name, value);
 
-        public ContextBuilder Set(string name, double value) => SetValue(name, value);
-
         public Context Build() => new Context(_key, _anonymous, new Dictionary<string, object>(_attributes));
 
         private ContextBuilder SetValue(string name, object value)

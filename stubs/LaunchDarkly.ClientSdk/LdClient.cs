@@ -1,6 +1,10 @@
-// Stand-in for the LaunchDarkly client SDK's LdClient (package not served here): no flag service is reached, so every flag evaluates to the caller's default.
+// Stand-in for the LaunchDarkly client SDK's LdClient (package not served here): no flag service is reached; flags are read,
+// at each evaluation, from the JSON object of flag key -> value in the file that the LAUNCHDARKLY_FLAGS_FILE environment
+// variable names. A flag that the file doesn't hold, or no file, evaluates to the caller's default.
 using System;
+using System.IO;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using LaunchDarkly.Sdk.Client.Interfaces;
 
 namespace LaunchDarkly.Sdk.Client
@@ -76,7 +80,17 @@ namespace LaunchDarkly.Sdk.Client
 
         public Task<bool> IdentifyAsync(Context context) => Task.FromResult(Identify(context, TimeSpan.Zero));
 
-        public bool BoolVariation(string key, bool defaultValue = false) => defaultValue;
+        public bool BoolVariation(string key, bool defaultValue = false)
+        {
+            var path = Environment.GetEnvironmentVariable("LAUNCHDARKLY_FLAGS_FILE");
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            {
+                return defaultValue;
+            }
+
+            var value = JObject.Parse(File.ReadAllText(path))[key];
+            return value?.Type == JTokenType.Boolean ? (bool)value : defaultValue;
+        }
     }
 }
 

@@ -318,6 +318,26 @@ namespace Veldalin.Vdc.Pipes.Tests
         }
 
         [Fact]
+        public void A_flag_switched_on_in_the_flags_file_reaches_the_caller()
+        {
+            var flags = Path.GetTempFileName();
+            File.WriteAllText(flags, "{\"show-model-publishing\": true}");
+            var before = Environment.GetEnvironmentVariable("LAUNCHDARKLY_FLAGS_FILE");
+            Environment.SetEnvironmentVariable("LAUNCHDARKLY_FLAGS_FILE", flags);
+            try
+            {
+                var service = new LaunchDarklyService();
+                Assert.True(service.GetValue("show-model-publishing", "ann@example.com", "Navisworks"));
+                Assert.False(service.GetValue("show-archive-nwd", "ann@example.com", "Navisworks"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LAUNCHDARKLY_FLAGS_FILE", before);
+                File.Delete(flags);
+            }
+        }
+
+        [Fact]
         public void Log_messages_are_written_to_the_shared_log()
         {
             var marker = Guid.NewGuid().ToString("N");
