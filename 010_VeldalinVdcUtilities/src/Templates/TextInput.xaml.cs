@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace Veldalin.Vdc.Utilities.Templates
 {
-    public class TextInput : ResourceDictionary
+    public partial class TextInput : ResourceDictionary
     {
         /// <summary>
         /// Code-behind class for the text input style resource dictionary, with no extra setup.
