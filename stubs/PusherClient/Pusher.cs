@@ -1,8 +1,16 @@
-// Stand-in for the PusherClient package (not served here): channels are authorized through the HttpAuthorizer for real; there is no push server, so no event ever arrives.
+// Stand-in for the PusherClient package (not served here): speaks the push protocol (version 7) over a WebSocket to
+// the server named by the PUSHER_HOST environment variable (a ws:// base URL); private and presence channels are
+// authorized through the HttpAuthorizer, and each event on a channel goes to the listeners bound for its name.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace PusherClient
 {
@@ -67,6 +75,7 @@ namespace PusherClient
         private readonly object _lock = new object();
         private readonly Dictionary<string, Channel> _channels = new Dictionary<string, Channel>();
         private readonly Dictionary<string, List<Action<PusherEvent>>> _bindings = new Dictionary<string, List<Action<PusherEvent>>>();
+        private ClientWebSocket _socket;
 
         public Pusher(string applicationKey, PusherOptions options = null)
         {
@@ -84,14 +93,14 @@ namespace PusherClient
 
         public PusherOptions Options { get; }
 
-        /// <summary>Set on connect; null while disconnected.</summary>
+        /// <summary>Given by the server on connect; null while disconnected.</summary>
         public string SocketID { get; private set; }
 
         public ConnectionState State { get; private set; } = ConnectionState.Uninitialized;
 
         /// <summary>
-        /// No push server is reached: the connection is local, gets a socket id and then authorizes
-        /// every channel subscribed so far.
+        /// Opens the socket at PUSHER_HOST, takes the socket id from pusher:connection_established and then
+        /// subscribes every channel added so far. Throws when the server can't be reached.
         /// </summary>
         public async Task<ConnectionState> ConnectAsync()
         {
@@ -101,10 +110,15 @@ namespace PusherClient
             }
 
             SetState(ConnectionState.Connecting);
-            var random = new Random();
-            SocketID = $"{random.Next(1, int.MaxValue)}.{random.Next(1, int.MaxValue)}";
+            var host = Environment.GetEnvironmentVariable("PUSHER_HOST") ?? throw new PusherException("PUSHER_HOST is not set.", ErrorCodes.Unknown);
+            var socket = new ClientWebSocket();
+            await socket.ConnectAsync(new Uri($"{host.TrimEnd('/')}/app/{ApplicationKey}?protocol=7"), CancellationToken.None).ConfigureAwait(false);
+            var established = await ReceiveAsync(socket).ConfigureAwait(false);
+            _socket = socket;
+            SocketID = (string)JObject.Parse((string)established["data"])["socket_id"];
             SetState(ConnectionState.Connected);
             Connected?.Invoke(this);
+            _ = ReceiveEventsAsync(socket);
 
             Channel[] pending;
             lock (_lock)
@@ -114,17 +128,27 @@ namespace PusherClient
 
             foreach (var channel in pending)
             {
-                await AuthorizeAsync(channel).ConfigureAwait(false);
+                await SubscribeChannelAsync(channel).ConfigureAwait(false);
             }
 
             return State;
         }
 
-        public Task DisconnectAsync()
+        public async Task DisconnectAsync()
         {
             if (State == ConnectionState.Connected)
             {
                 SetState(ConnectionState.Disconnecting);
+                try
+                {
+                    await _socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).ConfigureAwait(false);
+                }
+                catch (Exception e)
+                {
+                    RaiseError(e);
+                }
+
+                _socket.Dispose();
                 SocketID = null;
                 lock (_lock)
                 {
@@ -137,13 +161,11 @@ namespace PusherClient
                 SetState(ConnectionState.Disconnected);
                 Disconnected?.Invoke(this);
             }
-
-            return Task.CompletedTask;
         }
 
         /// <summary>
-        /// Adds the channel; once connected it is authorized (private and presence channels) and
-        /// Subscribed is raised.
+        /// Adds the channel; once connected it is authorized (private and presence channels) and subscribed, and
+        /// Subscribed is raised when the server confirms it.
         /// </summary>
         public async Task<Channel> SubscribeAsync(string channelName)
         {
@@ -159,20 +181,37 @@ namespace PusherClient
 
             if (State == ConnectionState.Connected && !channel.IsSubscribed)
             {
-                await AuthorizeAsync(channel).ConfigureAwait(false);
+                await SubscribeChannelAsync(channel).ConfigureAwait(false);
             }
 
             return channel;
         }
 
-        public Task UnsubscribeAllAsync()
+        public async Task UnsubscribeAllAsync()
         {
+            Channel[] channels;
             lock (_lock)
             {
+                channels = _channels.Values.ToArray();
                 _channels.Clear();
             }
 
-            return Task.CompletedTask;
+            if (State != ConnectionState.Connected)
+            {
+                return;
+            }
+
+            try
+            {
+                foreach (var channel in channels)
+                {
+                    await SendAsync("pusher:unsubscribe", new JObject { ["channel"] = channel.Name }).ConfigureAwait(false);
+                }
+            }
+            catch (Exception e)
+            {
+                RaiseError(e);
+            }
         }
 
         public void Bind(string eventName, Action<PusherEvent> listener)
@@ -197,12 +236,13 @@ namespace PusherClient
             }
         }
 
-        private async Task AuthorizeAsync(Channel channel)
+        private async Task SubscribeChannelAsync(Channel channel)
         {
             var needsAuthorization = channel.Name.StartsWith("private-", StringComparison.Ordinal)
                 || channel.Name.StartsWith("presence-", StringComparison.Ordinal);
             try
             {
+                var data = new JObject();
                 if (needsAuthorization)
                 {
                     if (Options.Authorizer == null)
@@ -210,16 +250,102 @@ namespace PusherClient
                         throw new ChannelUnauthorizedException(channel.Name, SocketID, "No authorizer is set.");
                     }
 
-                    await Options.Authorizer.AuthorizeAsync(channel.Name, SocketID).ConfigureAwait(false);
+                    // The authorizer's answer holds "auth" (and "channel_data" for presence channels).
+                    data = JObject.Parse(await Options.Authorizer.AuthorizeAsync(channel.Name, SocketID).ConfigureAwait(false));
                 }
 
-                channel.IsSubscribed = true;
-                Subscribed?.Invoke(this, channel);
+                data["channel"] = channel.Name;
+                await SendAsync("pusher:subscribe", data).ConfigureAwait(false);
             }
-            catch (PusherException e)
+            catch (Exception e)
             {
-                Error?.Invoke(this, e);
+                RaiseError(e);
             }
+        }
+
+        /// <summary>Reads the socket until it closes or fails; a failure while connected raises Error.</summary>
+        private async Task ReceiveEventsAsync(ClientWebSocket socket)
+        {
+            try
+            {
+                while (true)
+                {
+                    var message = await ReceiveAsync(socket).ConfigureAwait(false);
+                    var eventName = (string)message["event"];
+                    var channelName = (string)message["channel"];
+                    if (eventName == "pusher:ping")
+                    {
+                        await SendAsync("pusher:pong", new JObject()).ConfigureAwait(false);
+                    }
+                    else if (eventName == "pusher:error")
+                    {
+                        RaiseError(new PusherException((string)message["data"]["message"], (ErrorCodes)((int?)message["data"]["code"] ?? 0)));
+                    }
+                    else if (eventName == "pusher_internal:subscription_succeeded")
+                    {
+                        Channel channel;
+                        lock (_lock)
+                        {
+                            _channels.TryGetValue(channelName, out channel);
+                        }
+
+                        if (channel != null)
+                        {
+                            channel.IsSubscribed = true;
+                            Subscribed?.Invoke(this, channel);
+                        }
+                    }
+                    else if (channelName != null)
+                    {
+                        Action<PusherEvent>[] listeners;
+                        lock (_lock)
+                        {
+                            listeners = _bindings.TryGetValue(eventName, out var bound) ? bound.ToArray() : new Action<PusherEvent>[0];
+                        }
+
+                        foreach (var listener in listeners)
+                        {
+                            listener(new PusherEvent(eventName, channelName, (string)message["data"]));
+                        }
+                    }
+                }
+            }
+            catch (Exception e) when (State == ConnectionState.Connected && socket == _socket)
+            {
+                RaiseError(e);
+            }
+        }
+
+        /// <summary>One whole text message as JSON; a close from the server throws.</summary>
+        private static async Task<JObject> ReceiveAsync(ClientWebSocket socket)
+        {
+            var buffer = new ArraySegment<byte>(new byte[8192]);
+            using var message = new MemoryStream();
+            WebSocketReceiveResult result;
+            do
+            {
+                result = await socket.ReceiveAsync(buffer, CancellationToken.None).ConfigureAwait(false);
+                if (result.MessageType == WebSocketMessageType.Close)
+                {
+                    throw new WebSocketException("The push server closed the connection.");
+                }
+
+                message.Write(buffer.Array, 0, result.Count);
+            }
+            while (!result.EndOfMessage);
+
+            return JObject.Parse(Encoding.UTF8.GetString(message.ToArray()));
+        }
+
+        private Task SendAsync(string eventName, JObject data)
+        {
+            var bytes = Encoding.UTF8.GetBytes(new JObject { ["event"] = eventName, ["data"] = data }.ToString(Formatting.None));
+            return _socket.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Text, true, CancellationToken.None);
+        }
+
+        private void RaiseError(Exception e)
+        {
+            Error?.Invoke(this, e as PusherException ?? new PusherException(e.Message, ErrorCodes.Unknown));
         }
 
         private void SetState(ConnectionState state)

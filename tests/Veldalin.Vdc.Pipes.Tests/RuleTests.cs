@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -9,7 +10,7 @@ using Xunit;
 
 namespace Veldalin.Vdc.Pipes.Tests
 {
-    /// <summary>The rules the jobs rest on: paging, token refresh and error callbacks.</summary>
+    /// <summary>The rules the jobs rest on: paging, token refresh, error callbacks and a push server out of reach.</summary>
     [Collection("vdc")]
     public class RuleTests
     {
@@ -90,6 +91,34 @@ namespace Veldalin.Vdc.Pipes.Tests
             Thread.Sleep(500);
             Assert.Equal(1, _calls.Count(nameof(Calls.OnGetUser)));
             Assert.Empty(_api.Sent("GET /rest/v1.0/me"));
+        }
+
+        [Fact]
+        public void An_unreachable_push_server_is_logged_and_the_service_still_answers()
+        {
+            _env.SignIn();
+            foreach (var domain in new[] { "bim", "coordination_issue" })
+            {
+                _api.On($"GET /rest/v1.0/{domain}_real_time_notifications/service_config", r => ApiStandIn.Json(new { auth_url = _api.Url + "/push/auth", channel = $"private-{domain}-11", key = "k" }));
+            }
+            var pusherHost = Environment.GetEnvironmentVariable("PUSHER_HOST");
+            Environment.SetEnvironmentVariable("PUSHER_HOST", $"ws://127.0.0.1:{ApiStandIn.FreePort()}");
+            using var host = new Hosted<IEventsService>(typeof(EventsService), _calls);
+            try
+            {
+                host.Client.Subscribe(5, 11, new[] { "bim-file-extraction:update:v1.0" }, new[] { "coordination-issue:create:v1.0" });
+                bool Logged() { lock (_env.Log.Lines) return _env.Log.Lines.Any(l => l.StartsWith("Could not open websocket for CoordinationIssue client:")); }
+                var deadline = DateTime.UtcNow.AddSeconds(30);
+                while (!Logged() && DateTime.UtcNow < deadline) Thread.Sleep(100);
+
+                Assert.True(Logged());
+                host.Client.GetEvents();
+                Assert.True((bool)_calls.Wait(nameof(Calls.OnGetEvents))[1]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PUSHER_HOST", pusherHost);
+            }
         }
     }
 }
