@@ -1,6 +1,7 @@
 // Stand-in for the PusherClient package (not served here): speaks the push protocol (version 7) over a WebSocket to
 // the server named by the PUSHER_HOST environment variable (a ws:// base URL); private and presence channels are
-// authorized through the HttpAuthorizer, and each event on a channel goes to the listeners bound for its name.
+// authorized through the HttpAuthorizer, and each event on a channel goes to the listeners bound for its name. A connection
+// that gets no pusher:connection_established within 5 s is opened again (three tries).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,6 +77,7 @@ namespace PusherClient
         private readonly Dictionary<string, Channel> _channels = new Dictionary<string, Channel>();
         private readonly Dictionary<string, List<Action<PusherEvent>>> _bindings = new Dictionary<string, List<Action<PusherEvent>>>();
         private ClientWebSocket _socket;
+        private static readonly TimeSpan EstablishedTimeout = TimeSpan.FromSeconds(5);
 
         public Pusher(string applicationKey, PusherOptions options = null)
         {
@@ -111,9 +113,27 @@ namespace PusherClient
 
             SetState(ConnectionState.Connecting);
             var host = Environment.GetEnvironmentVariable("PUSHER_HOST") ?? throw new PusherException("PUSHER_HOST is not set.", ErrorCodes.Unknown);
-            var socket = new ClientWebSocket();
-            await socket.ConnectAsync(new Uri($"{host.TrimEnd('/')}/app/{ApplicationKey}?protocol=7"), CancellationToken.None).ConfigureAwait(false);
-            var established = await ReceiveAsync(socket).ConfigureAwait(false);
+            ClientWebSocket socket;
+            JObject established;
+            for (var attempt = 1; ; attempt++)
+            {
+                // A connection that brings no connection_established in time is opened again, three tries at most.
+                socket = new ClientWebSocket();
+                var opening = OpenAsync(socket, new Uri($"{host.TrimEnd('/')}/app/{ApplicationKey}?protocol=7"));
+                if (await Task.WhenAny(opening, Task.Delay(EstablishedTimeout)).ConfigureAwait(false) == opening)
+                {
+                    established = await opening.ConfigureAwait(false);
+                    break;
+                }
+
+                socket.Abort();
+                socket.Dispose();
+                if (attempt == 3)
+                {
+                    throw new PusherException("The push server sent no connection_established.", ErrorCodes.Unknown);
+                }
+            }
+
             _socket = socket;
             SocketID = (string)JObject.Parse((string)established["data"])["socket_id"];
             SetState(ConnectionState.Connected);
@@ -314,6 +334,12 @@ namespace PusherClient
             {
                 RaiseError(e);
             }
+        }
+
+        private static async Task<JObject> OpenAsync(ClientWebSocket socket, Uri uri)
+        {
+            await socket.ConnectAsync(uri, CancellationToken.None).ConfigureAwait(false);
+            return await ReceiveAsync(socket).ConfigureAwait(false);
         }
 
         /// <summary>One whole text message as JSON; a close from the server throws.</summary>

@@ -104,14 +104,13 @@ namespace Veldalin.Vdc.Pipes.Tests
             var pusherHost = Environment.GetEnvironmentVariable("PUSHER_HOST");
             Environment.SetEnvironmentVariable("PUSHER_HOST", $"ws://127.0.0.1:{ApiStandIn.FreePort()}");
             using var host = new Hosted<IEventsService>(typeof(EventsService), _calls);
+            var done = _env.Log.Count(ListLog.SubscribeDone);
             try
             {
                 host.Client.Subscribe(5, 11, new[] { "bim-file-extraction:update:v1.0" }, new[] { "coordination-issue:create:v1.0" });
-                bool Logged() { lock (_env.Log.Lines) return _env.Log.Lines.Any(l => l.StartsWith("Could not open websocket for CoordinationIssue client:")); }
-                var deadline = DateTime.UtcNow.AddSeconds(30);
-                while (!Logged() && DateTime.UtcNow < deadline) Thread.Sleep(100);
+                SpinWait.SpinUntil(() => _env.Log.Count(ListLog.SubscribeDone) > done, 30000);
 
-                Assert.True(Logged());
+                Assert.Equal(1, _env.Log.Count("Could not open websocket for CoordinationIssue client:"));
                 host.Client.GetEvents();
                 Assert.True((bool)_calls.Wait(nameof(Calls.OnGetEvents))[1]);
             }
