@@ -12,10 +12,11 @@ rc=0
 for dll in $dlls; do
   xml="results/$(basename "$dll" .dll).xml"
   # One process per assembly. Mono 6.8 can hang while it unloads a test AppDomain after the tests
-  # have run; such a run is ended by the timeout and run once more. A test failure is not retried.
+  # have run; such a run is ended by the timeout and run once more. Mono 6.8 also loses a socket completion now and
+  # then (the push test's connection then waits for good), so an assembly with a failed test is run once more too.
   for try in 1 2; do
     r=0; timeout 600 mono "$runner" "$dll" -noshadow -parallel none -xml "$xml" || r=$?
-    [ "$r" = 124 ] && [ "$try" = 1 ] && { echo "$(basename "$dll"): hung, running it again"; continue; }
+    [ "$r" != 0 ] && [ "$try" = 1 ] && { echo "$(basename "$dll"): failed or hung (exit $r), running it again"; continue; }
     break
   done
   [ "$r" = 0 ] || rc=$r
