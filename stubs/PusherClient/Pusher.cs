@@ -113,13 +113,14 @@ namespace PusherClient
 
             SetState(ConnectionState.Connecting);
             var host = Environment.GetEnvironmentVariable("PUSHER_HOST") ?? throw new PusherException("PUSHER_HOST is not set.", ErrorCodes.Unknown);
+            var uri = new Uri($"{host.TrimEnd('/')}/app/{ApplicationKey}?protocol=7");
             ClientWebSocket socket;
             JObject established;
             for (var attempt = 1; ; attempt++)
             {
                 // A connection that brings no connection_established in time is opened again, three tries at most.
                 socket = new ClientWebSocket();
-                var opening = OpenAsync(socket, new Uri($"{host.TrimEnd('/')}/app/{ApplicationKey}?protocol=7"));
+                var opening = OpenAsync(socket, uri);
                 if (await Task.WhenAny(opening, Task.Delay(EstablishedTimeout)).ConfigureAwait(false) == opening)
                 {
                     established = await opening.ConfigureAwait(false);

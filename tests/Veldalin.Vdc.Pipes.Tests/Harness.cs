@@ -55,6 +55,15 @@ namespace Veldalin.Vdc.Pipes.Tests
             return RequestHelper.OAuth.RequestAccessGrant("code-1");
         }
 
+        /// <summary>Serves the push config of project 11's bim and coordination issue channels, authorized at /push/auth.</summary>
+        internal void ServePushConfig()
+        {
+            foreach (var domain in new[] { "bim", "coordination_issue" })
+            {
+                Api.On($"GET /rest/v1.0/{domain}_real_time_notifications/service_config", r => ApiStandIn.Json(new { auth_url = Api.Url + "/push/auth", channel = $"private-{domain}-11", key = "k" }));
+            }
+        }
+
         public void Dispose()
         {
             Api.Dispose();

@@ -290,10 +290,7 @@ namespace Veldalin.Vdc.Pipes.Tests
         public void Pushed_events_are_polled_with_their_ids_and_the_update_flag()
         {
             _env.SignIn("tok-events");
-            foreach (var domain in new[] { "bim", "coordination_issue" })
-            {
-                _api.On($"GET /rest/v1.0/{domain}_real_time_notifications/service_config", r => ApiStandIn.Json(new { auth_url = _api.Url + "/push/auth", channel = $"private-{domain}-11", key = "k" }));
-            }
+            _env.ServePushConfig();
             _api.On("POST /push/auth", r =>
             {
                 var form = System.Web.HttpUtility.ParseQueryString(r.Body);

@@ -97,10 +97,7 @@ namespace Veldalin.Vdc.Pipes.Tests
         public void An_unreachable_push_server_is_logged_and_the_service_still_answers()
         {
             _env.SignIn();
-            foreach (var domain in new[] { "bim", "coordination_issue" })
-            {
-                _api.On($"GET /rest/v1.0/{domain}_real_time_notifications/service_config", r => ApiStandIn.Json(new { auth_url = _api.Url + "/push/auth", channel = $"private-{domain}-11", key = "k" }));
-            }
+            _env.ServePushConfig();
             var pusherHost = Environment.GetEnvironmentVariable("PUSHER_HOST");
             Environment.SetEnvironmentVariable("PUSHER_HOST", $"ws://127.0.0.1:{ApiStandIn.FreePort()}");
             using var host = new Hosted<IEventsService>(typeof(EventsService), _calls);
