@@ -147,6 +147,11 @@ namespace Veldalin.Design
         private static void OnCompactChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var self = (EmptyState)d;
+            if (self.Image == EmptyStateImage.Custom)
+            {
+                return;
+            }
+
             self.UpdateImage();
         }
 
