@@ -125,14 +125,16 @@ namespace Veldalin.Ditto.Services
                     {
                         ExportData.AddRange(FilesPerFolder);
                     }
-                    // This appends instead of overwriting, so saving twice repeats the header and
-                    // all rows in the combined file.
-                    File2.AppendAllText(MappingFile, string.Join("\n", ExportData));
+                    // This appends instead of overwriting, so each save adds a header followed by
+                    // the rows logged since the previous save.
+                    File2.AppendAllText(MappingFile, string.Join("\n", ExportData) + "\n");
 
                     // After the combined file, each renamed file's directory also gets its own CSV
-                    // with just its rows. If a key equals outputDirectory, that file gets its rows
-                    // twice.
+                    // with just its rows. A key equal to outputDirectory is skipped, since the
+                    // combined file already holds its rows.
+                    FileMappingInfo.Remove(outputDirectory);
                     _SaveFileMappingInfoForEachFolder();
+                    FileMappingInfo.Clear();
                 }
             }
             catch (Exception ex)
@@ -162,7 +164,7 @@ namespace Veldalin.Ditto.Services
                     exportData.AddRange(_header);
                     exportData.AddRange(FileMappingInfo[directory]);
 
-                    File2.AppendAllText(Path2.Combine(directory, MappingFileName), string.Join("\n", exportData));
+                    File2.AppendAllText(Path2.Combine(directory, MappingFileName), string.Join("\n", exportData) + "\n");
                 }
                 catch(Exception ex)
                 {
