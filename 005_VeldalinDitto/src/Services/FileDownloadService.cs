@@ -97,9 +97,22 @@ namespace Veldalin.Ditto.Services
                 }
             }
             // Use when (cancelToken.IsCancellationRequested) to make sure it's only for internal cancellation
-            catch (WebException oce) when (cancelToken.IsCancellationRequested)
+            catch (OperationCanceledException oce) when (cancelToken.IsCancellationRequested)
             {
                 throw new OperationCanceledException("File download canceled", oce, cancelToken);
+            }
+            catch (TaskCanceledException timeoutException)
+            {
+                // HttpClient reports its own timeout as a TaskCanceledException.
+                var userMessage = Resources.DownloadFileTimeoutFormat(outputFileName);
+                BugsnagHelper.Error(timeoutException,
+                    ("Method", "FileDownloadService.DownloadUrlAsync"),
+                    ("Message", timeoutException.Message),
+                    ("User Message", userMessage),
+                    ("Download Url", url),
+                    ("Output file name", outputFileName));
+
+                throw new TimeoutException(userMessage, timeoutException);
             }
             catch (WebException webException)
             {
