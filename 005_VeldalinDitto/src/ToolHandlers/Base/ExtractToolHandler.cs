@@ -69,8 +69,7 @@ namespace Veldalin.Ditto.ToolHandlers.Base
             ResultPage resultPage,
             CancellationToken token)
         {
-            // A page with no extracts queues nothing. The caller still reads XmlExtracts.Length
-            // afterwards.
+            // A page with no extracts queues nothing; the caller counts it as zero extracts.
             if (resultPage?.Data?.XmlExtracts == null || resultPage.Data.XmlExtracts.Length == 0)
                 return;
 
@@ -170,7 +169,7 @@ namespace Veldalin.Ditto.ToolHandlers.Base
 
                 var numExtracted = _ReportProgress(progress, timeEstimate, pageNumber, result.TotalRecords);
 
-                totalRecordCount += result.Data.XmlExtracts.Length;
+                totalRecordCount += result.Data?.XmlExtracts?.Length ?? 0;
                 // On the last page, pages times PageSize reaches or passes the total. For example,
                 // 2 × 250 = 500 against 480 ends the loop.
                 hasAdditionalPages = (result.TotalRecords - numExtracted) > 0;
