@@ -77,12 +77,12 @@ namespace Veldalin.Ditto.ToolHandlers
                                     }
                                 } while (totalRecords - iteration * DEFAULT_PAGE_SIZE > 0);
                             }
-                            catch (Exception apiException)
+                            catch (Exception apiException) when (!(apiException is OperationCanceledException))
                             {
                                 var userVisibleError = Resources.ErrorProcessingPhotosFormat(album.Name);
                                 await ErrorLogger.LogError(userVisibleError, toolVm.Name);
                                 BugsnagHelper.Error(apiException, ("Method", "PhotosToolHandler.ExecuteAsync"), ("Tool", toolVm.Name), ("User Visible Error", userVisibleError));
-                                return;
+                                continue;
                             }
                         }
                     }
