@@ -103,13 +103,13 @@ namespace Veldalin.Ditto.ToolHandlers
                                 }
                             } while (totalRecords - iteration * DEFAULT_PAGE_SIZE > 0);
                         }
-                        catch (Exception apiException)
+                        catch (Exception apiException) when (!(apiException is OperationCanceledException))
                         {
                             var userVisibleError = Resources.ErrorProcessingSpecifications;
                             await ErrorLogger.LogError(userVisibleError, toolVm.Name);
                             BugsnagHelper.Error(apiException, ("Method", "SpecificationsToolHandler.ExecuteAsync"), ("Tool", toolVm.Name),
                                 ("User Visible Error", userVisibleError));
-                            return;
+                            continue;
                         }
                     }
 
