@@ -34,6 +34,7 @@ namespace Veldalin.Ditto.ViewModels
         private bool _isInitialized = false;
         private bool _isCompanyHasProjects;
         private Company _selectedCompany;
+        private int _projectsLoad;
         private Project _selectedProject;
         private bool _isCompanyDropDownOpen;
         private bool _isProjectDropDownOpen;
@@ -221,11 +222,16 @@ namespace Veldalin.Ditto.ViewModels
         {
             SelectedProject = null;
             Projects.Clear();
+            var load = ++_projectsLoad;
             try
             {
                 // Throws on a null SelectedCompany; the catch then logs it and the rest of the
                 // method runs against an empty list.
                 var projects = await _client.Projects.ListAllAsync(SelectedCompany.Id);
+                if (load != _projectsLoad)
+                {
+                    return;
+                }
                 foreach (var project in projects
                     .Select(project =>
                     {
@@ -246,6 +252,11 @@ namespace Veldalin.Ditto.ViewModels
             catch (Exception ex)
             {
                 BugsnagHelper.Error(ex, ("Method", "HeaderControlVm._LoadProjectsAsync"), ("Company Id", $"{SelectedCompany?.Id}"));
+            }
+
+            if (load != _projectsLoad)
+            {
+                return;
             }
 
             // Runs even after a failed load, so a startup project id not in the empty list resets
