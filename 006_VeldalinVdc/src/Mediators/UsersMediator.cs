@@ -25,6 +25,12 @@ namespace Veldalin.Vdc.Mediators
 
         public void GetUser()
         {
+            if (_clients.ContainsKey(Method.OnGetUser))
+            {
+                // A request is already pending; its callback publishes the result.
+                return;
+            }
+
             try
             {
                 _clients.Add(Method.OnGetUser, PipeFactory.CreateUserPipe(this));
@@ -41,8 +47,12 @@ namespace Veldalin.Vdc.Mediators
 
         public void OnGetUser(VeldalinUser user, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetUser]);
-            _clients.Remove(Method.OnGetUser);
+            UserServiceClient client;
+            if (_clients.TryGetValue(Method.OnGetUser, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnGetUser);
+            }
 
             Pubsub.Publish(Notification.OnGetUser, user, success);
         }
