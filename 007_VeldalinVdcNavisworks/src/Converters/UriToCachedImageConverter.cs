@@ -34,7 +34,7 @@ namespace Veldalin.Vdc.Navisworks.Converters
                     return LoadRemoteImage(uri);
                 }
 
-                if (uri.Scheme == Uri.UriSchemeFile && File.Exists(uriString))
+                if (uri.Scheme == Uri.UriSchemeFile && File.Exists(uri.LocalPath))
                 {
                     return LoadLocalImage(uri);
                 }
