@@ -54,7 +54,7 @@ namespace Veldalin.Vdc.Navisworks
 
         public override Control CreateControlPane()
         {
-            if (_drawingPane == null)
+            if (_drawingPane == null || _drawingPane.IsDisposed)
             {
                 _drawingPane = new DrawingPlugin { Dock = DockStyle.Fill };
                 return _drawingPane;
