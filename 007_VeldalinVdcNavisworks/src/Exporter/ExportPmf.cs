@@ -71,6 +71,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
 			_objectCount = 0;
 			Property = new PropertyInsert();
 			Property.Init(path);
+			SaveUnitSet();
 		}
 
 
@@ -576,7 +577,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
 				if (_cancellationToken.IsCancellationRequested)
 				{
 					UnmanagedPmfMethods.ReSet();
-					Property.ReSetSql();
+					Property?.ReSetSql();
 					return;
 				}
 
@@ -695,7 +696,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
 					// The group has reached the 65535-child limit, so its children are spread over
 					// intermediate nodes of at most _childrenCountThreshold each. For example,
 					// 140000 children give 2 full groups plus 8930, which makes 3 nodes.
-					var childrenArr = item.Children.ToArray();
+					var childrenArr = item.Children.Where(c => IsNeedToProcess(c) && (!c.HasGeometry || c.Geometry.PrimitiveTypes.HasFlag(PrimitiveTypes.Triangles))).ToArray();
 					var count = childrenCount / _childrenCountThreshold;
 					var nsCount = childrenCount % _childrenCountThreshold != 0 ? count + 1 : count;
 
@@ -928,7 +929,8 @@ namespace Veldalin.Vdc.Navisworks.Exporter
 				
 			// Closes the last Geometry node. The listener data and _meshIndex are then cleared, so
 			// the next item begins its vertex count at zero.
-			UnmanagedPmfMethods._EndNode();
+			if (_meshIndex.Count > 0)
+				UnmanagedPmfMethods._EndNode();
 			_callbackListener.ClearListData();
 			_meshIndex.Clear();
 		}
