@@ -308,15 +308,16 @@ namespace Veldalin.Vdc.Navisworks.Exporter
                 cmd.CommandText = "select id from strings where string is ? limit 1;";
                 var param = new SQLiteParameter { Value = s };
                 cmd.Parameters.Add(param);
-                // The reader is not disposed here. It stays open until the command is disposed at
-                // the end of the using block.
-                var ce = cmd.ExecuteReader();
-                if (ce.HasRows)
+                // The reader is disposed at the end of its own using block, before the command.
+                using (var ce = cmd.ExecuteReader())
                 {
-                    ce.Read();
-                    return (long)ce["id"];
+                    if (ce.HasRows)
+                    {
+                        ce.Read();
+                        return (long)ce["id"];
+                    }
+                    return -1;
                 }
-                return -1;
             }
         }
 
