@@ -538,10 +538,10 @@ public sealed class LazyLoader
 
     public void OnPostBimLevel(BimLevel bimLevel, bool success)
     {
+        if (!success) return;
+
         var newLevel = new BimLevel(bimLevel);
 
-        if (!success) return;
-        
         // A new level is scaled the same way as a loaded one, so every entry in BimLevels stays in
         // document units.
         newLevel.Elevation *= UnitConversion.ScaleFactor(Units.Feet, Application.ActiveDocument.Units);
@@ -552,6 +552,7 @@ public sealed class LazyLoader
     {
         // The patched level is copied and scaled only when an entry with the same Id is found; a
         // patch for an unknown Id changes nothing.
+        if (!success) return;
         var level = new BimLevel(bimLevel);
         var scale = UnitConversion.ScaleFactor(Units.Feet, Application.ActiveDocument.Units);
         for (var i = 0; i < BimLevels.Count; i++)
@@ -703,7 +704,7 @@ public sealed class LazyLoader
             {
                 //Remove any orphaned temporary comment
                 if (item is ActivityComment itemComment &&
-                    assignment.Details.Comment.Id != 0 &&
+                    (assignment.Details.Comment?.Id ?? 0) != 0 &&
                     assignment.Details.Comment.Id == itemComment.Details.Id)
                 {
                     // The first match ends the scan, so at most one entry is removed or replaced
@@ -713,8 +714,8 @@ public sealed class LazyLoader
                 }
 
                 if (item is ActivityAssignment itemAssignment &&
-                    assignment.Details.Comment.Id != 0 &&
-                    assignment.Details.Comment.Id == itemAssignment.Details.Comment.Id)
+                    (assignment.Details.Comment?.Id ?? 0) != 0 &&
+                    assignment.Details.Comment.Id == itemAssignment.Details.Comment?.Id)
                 {
                     updatedActivity = itemAssignment;
                     break;
@@ -753,7 +754,7 @@ public sealed class LazyLoader
             // do not raise the number.
             if (activity is ActivityComment)
                 count++;
-            else if (activity is ActivityAssignment a && !string.IsNullOrEmpty(a.Details.Comment.Body))
+            else if (activity is ActivityAssignment a && !string.IsNullOrEmpty(a.Details.Comment?.Body))
                 count++;
         }
 
@@ -782,7 +783,8 @@ public sealed class LazyLoader
     /// <param name="success">Data retreived successfully.</param>
     public void OnSelectFeed(VeldalinActivity[] activities, bool success)
     {
-        // This adds to the current feed without clearing it; a null array throws here.
+        // This adds to the current feed without clearing it.
+        if (!success || activities == null) return;
         foreach (var activity in activities) AddActivity(activity);
         UpdateActivityCountLabel();
     }
