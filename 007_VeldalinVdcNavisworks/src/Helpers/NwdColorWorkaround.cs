@@ -31,6 +31,7 @@ namespace Veldalin.Vdc.Navisworks.Helpers
 
         private readonly Dictionary<Color, ModelItemCollection> _originalPermanentColors;
         private readonly Dictionary<double?, ModelItemCollection> _originalPermanentTransparencies;
+        private readonly ModelItemCollection _itemsWithoutPermanentColor = new ModelItemCollection();
 
         /// <summary>
         /// Created by Start and removed again on Dispose; null if Start failed before creating it.
@@ -40,8 +41,8 @@ namespace Veldalin.Vdc.Navisworks.Helpers
 
         private bool _disposed;
         /// <summary>
-        /// Set only after the transaction commits, so Dispose does nothing when Start failed part
-        /// way.
+        /// Set only after the transaction commits; Dispose still restores what Start changed when
+        /// it failed part way.
         /// </summary>
         private bool _workaroundApplied;
 
@@ -125,15 +126,23 @@ namespace Veldalin.Vdc.Navisworks.Helpers
                             AddItemToGroup(toOverrideColors, modelItemOverride.Color, modelItemOverride.Item);
                             // The original is recorded per override entry, so an item listed twice
                             // is added twice to its group.
-                            AddItemToGroup(_originalPermanentColors, itemGeometry?.PermanentColor, modelItemOverride.Item);
+                            var originalColor = GetPermanentColorOrNull(itemGeometry);
+                            if (originalColor == null)
+                            {
+                                _itemsWithoutPermanentColor.Add(modelItemOverride.Item);
+                            }
+                            else
+                            {
+                                AddItemToGroup(_originalPermanentColors, originalColor, modelItemOverride.Item);
+                            }
                         }
 
                         if (modelItemOverride.Transparency != null)
                         {
                             AddItemToGroup(toOverrideTransparency, modelItemOverride.Transparency.Value, modelItemOverride.Item);
-                            // A null original transparency marks an item with no permanent
-                            // override; it is grouped under the null key and reset on Dispose.
-                            AddItemToGroup(_originalPermanentTransparencies, itemGeometry?.PermanentTransparency,
+                            // A missing or negative original transparency marks an item with no
+                            // permanent override; it is recorded as -1 and reset on Dispose.
+                            AddItemToGroup(_originalPermanentTransparencies, itemGeometry?.PermanentTransparency ?? -1,
                                 modelItemOverride.Item);
                         }
                     }
@@ -183,7 +192,7 @@ namespace Veldalin.Vdc.Navisworks.Helpers
                 return;
             }
 
-            if (!_workaroundApplied)
+            if (!_workaroundApplied && _originalSelection == null)
             {
                 return;
             }
@@ -198,6 +207,11 @@ namespace Veldalin.Vdc.Navisworks.Helpers
             try
             {
                 using var tx = _document.BeginTransaction("Undo NWD Color Workaround");
+
+                if (_itemsWithoutPermanentColor.Count > 0)
+                {
+                    _document.Models.ResetPermanentMaterials(_itemsWithoutPermanentColor);
+                }
 
                 foreach (var kvpTuple in _originalPermanentColors)
                 {
@@ -216,7 +230,7 @@ namespace Veldalin.Vdc.Navisworks.Helpers
                 {
                     // Resetting materials here also clears colour, so an item reset in either loop
                     // loses both overrides.
-                    if (!kvpTuple.Key.HasValue)
+                    if (!kvpTuple.Key.HasValue || kvpTuple.Key.Value < 0)
                     {
                         _document.Models.ResetPermanentMaterials(kvpTuple.Value);
                         continue;
@@ -249,6 +263,23 @@ namespace Veldalin.Vdc.Navisworks.Helpers
 
                 // Set in finally so a failed undo is never retried by a second Dispose.
                 _disposed = true;
+            }
+        }
+
+        private static Color GetPermanentColorOrNull(ModelGeometry geometry)
+        {
+            if (geometry == null)
+            {
+                return null;
+            }
+
+            try
+            {
+                return geometry.PermanentColor;
+            }
+            catch (InvalidOperationException)
+            {
+                return null;
             }
         }
 
