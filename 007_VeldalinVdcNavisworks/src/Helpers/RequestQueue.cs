@@ -216,7 +216,7 @@ namespace Veldalin.Vdc.Navisworks.Helpers
                     break;
 
                 case Notification.PostBimLevel:
-                    new BimLevelsMediator().PostBimLevel(lazyLoader.BimFile.CompanyId, lazyLoader.BimFile.ProjectId, (BimLevel)args);
+                    new BimLevelsMediator().PostBimLevelBatch(lazyLoader.BimFile.CompanyId, lazyLoader.BimFile.ProjectId, new[] { (BimLevel)args });
                     break;
 
                 case Notification.PostBimPlan:
@@ -429,9 +429,10 @@ namespace Veldalin.Vdc.Navisworks.Helpers
 
         public void OnPostBimLevels(BimLevel[] result, BimLevel[] errors, bool success)
         {
-            // The failed levels are queued again as a new batch. errors must not be null, and
-            // success alone decides whether a retry is needed.
-            if (errors.Length > 0)
+            // The failed levels are queued again as a new batch. A request that failed before
+            // reaching the service reports null errors and re-queues nothing; success alone
+            // decides whether a retry is needed.
+            if (errors?.Length > 0)
             {
                 PostBimLevels(errors);
             }
