@@ -71,8 +71,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetBimModels(BimModel[] bimModels, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetBimModels]);
-            _clients.Remove(Method.OnGetBimModels);
+            if (_clients.ContainsKey(Method.OnGetBimModels))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetBimModels]);
+                _clients.Remove(Method.OnGetBimModels);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetBimModels, bimModels, success);
         }
@@ -106,7 +109,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPatchBimModelRevision(BimModelRevision bimModel, bool success)
         {
-            // Guarded unlike OnGetBimModels, so a callback with no registered pipe still publishes
+            // Guarded, so a callback with no registered pipe still publishes
             // instead of throwing.
             if (_clients.ContainsKey(Method.OnPatchBimModelRevision))
             {
