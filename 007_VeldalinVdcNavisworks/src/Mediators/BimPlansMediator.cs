@@ -69,9 +69,9 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnDeletePlan(long bimPlanId, bool success)
         {
-            // Unguarded lookup: throws KeyNotFoundException if the pipe was never added because
+            // Guarded lookup: the pipe may never have been added because
             // creation failed.
-            PipeFactory.EnsureClose(_clients[Method.OnDeleteBimPlan]);
+            if (_clients.TryGetValue(Method.OnDeleteBimPlan, out var client)) PipeFactory.EnsureClose(client);
             _clients.Remove(Method.OnDeleteBimPlan);
 
             PubSub.Instance.Publish(Notification.OnDeleteBimPlan, bimPlanId, success);
@@ -79,7 +79,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimPlan(BimPlan bimplan, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimPlan]);
+            if (_clients.TryGetValue(Method.OnPostBimPlan, out var client)) PipeFactory.EnsureClose(client);
             _clients.Remove(Method.OnPostBimPlan);
 
             PubSub.Instance.Publish(Notification.OnPostBimPlan, bimplan, success);
@@ -87,7 +87,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimPlans(BimPlan[] plans, BimPlan[] errors, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimPlans]);
+            if (_clients.TryGetValue(Method.OnPostBimPlans, out var client)) PipeFactory.EnsureClose(client);
             _clients.Remove(Method.OnPostBimPlans);
 
             // Saved and rejected plans are published separately along with the overall flag.
