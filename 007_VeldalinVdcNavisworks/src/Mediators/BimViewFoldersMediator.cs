@@ -23,20 +23,28 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="bimFileId">The ID of the BIM file for which BIM view folders need to be returned</param>
         public void GetBimViewFolders(long companyId, long projectId, long bimFileId)
         {
+            BimViewFoldersServiceClient client = null;
             try
             {
                 // Dictionary.Add throws if a request of the same kind is still open, so only one
                 // get may be in flight at a time; a second call falls into the catch and publishes
                 // a failure.
-                _clients.Add(Method.OnGetBimViewFolders, PipeFactory.CreateBimViewFoldersPipe(this));
+                client = PipeFactory.CreateBimViewFoldersPipe(this);
+                _clients.Add(Method.OnGetBimViewFolders, client);
                 _clients[Method.OnGetBimViewFolders].GetBimViewFolders(companyId, projectId, bimFileId);
             }
             catch (Exception ex)
             {
                 LogMediatorException(ex);
-                // The catch calls the callback directly, which closes and removes the pipe stored
-                // under this key; listeners get an empty array, not null, on failure.
-                OnGetBimViewFolders(Array.Empty<BimViewFolder>(), false);
+                // When this call owns the stored pipe, the catch calls the callback directly, which
+                // closes and removes it; listeners get an empty array, not null, on failure.
+                if (_clients.TryGetValue(Method.OnGetBimViewFolders, out var open) && open != client)
+                {
+                    if (client != null) PipeFactory.EnsureClose(client);
+                    PubSub.Instance.Publish(Notification.OnGetBimViewFolders, Array.Empty<BimViewFolder>(), false);
+                }
+                else
+                    OnGetBimViewFolders(Array.Empty<BimViewFolder>(), false);
             }
         }
 
@@ -46,7 +54,8 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// </summary>
         public void OnGetBimViewFolders(BimViewFolder[] bimViewFolders, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetBimViewFolders]);
+            if (_clients.TryGetValue(Method.OnGetBimViewFolders, out var client))
+                PipeFactory.EnsureClose(client);
             // Removing the key frees this request kind for the next call.
             _clients.Remove(Method.OnGetBimViewFolders);
             PubSub.Instance.Publish(Notification.OnGetBimViewFolders, bimViewFolders, success);
@@ -77,7 +86,8 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostNestedBimViewFolders(BimViewFolder[] bimViewFolders, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostNestedBimViewFolders]);
+            if (_clients.TryGetValue(Method.OnPostNestedBimViewFolders, out var client))
+                PipeFactory.EnsureClose(client);
             _clients.Remove(Method.OnPostNestedBimViewFolders);
             PubSub.Instance.Publish(Notification.OnPostNestedBimViewFolders, bimViewFolders, success);
         }
