@@ -31,7 +31,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetBimModelRevisionViewpoints(BimModelRevisionViewpoint[] bimModelRevisionViewpoints, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetBimModelRevisionViewpoints]);
+            if (_clients.TryGetValue(Method.OnGetBimModelRevisionViewpoints, out var client))
+            {
+                PipeFactory.EnsureClose(client);
+            }
             _clients.Remove(Method.OnGetBimModelRevisionViewpoints);
             PubSub.Instance.Publish(Notification.OnGetBimModelRevisionViewpoints, bimModelRevisionViewpoints, success);
         }
@@ -61,7 +64,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimViewpoint(BimViewpoint bimViewpoint, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimViewpoint]);
+            if (_clients.TryGetValue(Method.OnPostBimViewpoint, out var client))
+            {
+                PipeFactory.EnsureClose(client);
+            }
             _clients.Remove(Method.OnPostBimViewpoint);
             // The published payload differs by whether callers were recorded: with callers it is
             // (callers, viewpoint, success), otherwise (viewpoint, success). Subscribers must
@@ -102,7 +108,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimViewpoints(BimViewpoint[] bimViewpoints, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimViewpoints]);
+            if (_clients.ContainsKey(Method.OnPostBimViewpoints))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostBimViewpoints]);
+            }
             _clients.Remove(Method.OnPostBimViewpoints);
             PubSub.Instance.Publish(Notification.OnPostBimViewpoints, bimViewpoints, success);
         }
@@ -129,7 +138,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimViewpointAssociation(bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimViewpointAssociation]);
+            if (_clients.ContainsKey(Method.OnPostBimViewpointAssociation))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostBimViewpointAssociation]);
+            }
             _clients.Remove(Method.OnPostBimViewpointAssociation);
             if (_callers.ContainsKey(Method.OnPostBimViewpointAssociation))
             {
@@ -168,7 +180,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimModelRevisionViewpointsAssociation(BimModelRevisionViewpointAssociation[] bimModelRevisionViewpointAssociations, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimModelRevisionViewpointsAssociation]);
+            if (_clients.ContainsKey(Method.OnPostBimModelRevisionViewpointsAssociation))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostBimModelRevisionViewpointsAssociation]);
+            }
             _clients.Remove(Method.OnPostBimModelRevisionViewpointsAssociation);
             if (_callers.ContainsKey(Method.OnPostBimModelRevisionViewpointsAssociation))
             {
@@ -205,7 +220,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnDeleteBimViewpointAssociation(VeldalinItem veldalinItem, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnDeleteBimViewpointAssociation]);
+            if (_clients.ContainsKey(Method.OnDeleteBimViewpointAssociation))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnDeleteBimViewpointAssociation]);
+            }
             _clients.Remove(Method.OnDeleteBimViewpointAssociation);
             if (_callers.ContainsKey(Method.OnDeleteBimViewpointAssociation))
             {
