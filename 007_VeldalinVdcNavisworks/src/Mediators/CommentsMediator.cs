@@ -16,11 +16,13 @@ namespace Veldalin.Vdc.Navisworks.Mediators
     {
         public void DeleteComment(long companyId, long projectId, long commentId, long coordinationIssueId)
         {
+            var added = false;
             try
             {
                 // Add throws when a delete is already pending; the catch then reports a failure
                 // for this call.
                 _clients.Add(Method.OnDeleteComment, PipeFactory.CreateCommentsPipe(this));
+                added = true;
                 _clients[Method.OnDeleteComment].DeleteComment(companyId, projectId, commentId,"CoordinationIssue", coordinationIssueId);
             }
             catch (Exception ex)
@@ -28,7 +30,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                 LogMediatorException(ex);
                 // -1 stands for no comment id in the failure notice, as the real id is not echoed
                 // back.
-                OnDeleteComment(commentId: -1, success: false);
+                if (added)
+                    OnDeleteComment(commentId: -1, success: false);
+                else
+                    PubSub.Instance.Publish(Notification.OnDeleteComment, -1L, false);
             }
         }
 
@@ -41,16 +46,21 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void PatchComment(long companyId, long projectId, VeldalinComment veldalinComment, long coordinationIssueId)
         {
+            var added = false;
             try
             {
                 _clients.Add(Method.OnPatchComment, PipeFactory.CreateCommentsPipe(this));
+                added = true;
                 _clients[Method.OnPatchComment].PatchComment(companyId, projectId, veldalinComment, "CoordinationIssue", topicId: coordinationIssueId);
             }
             catch (Exception ex)
             {
                 LogMediatorException(ex);
                 // A failed patch publishes a null comment.
-                OnPatchComment(null, false);
+                if (added)
+                    OnPatchComment(null, false);
+                else
+                    PubSub.Instance.Publish(Notification.OnPatchComment, (VeldalinComment)null, false);
             }
         }
 
@@ -63,15 +73,20 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void PostComment(long companyId, long projectId, VeldalinComment comment, string topicType, long topicId)
         {
+            var added = false;
             try
             {
                 _clients.Add(Method.OnPostComment, PipeFactory.CreateCommentsPipe(this));
+                added = true;
                 _clients[Method.OnPostComment].PostComment(companyId, projectId, comment, topicType, topicId);
             }
             catch (Exception ex)
             {
                 LogMediatorException(ex);
-                OnPostComment(null, false);
+                if (added)
+                    OnPostComment(null, false);
+                else
+                    PubSub.Instance.Publish(Notification.OnPostComment, (VeldalinComment)null, false);
             }
         }
 
@@ -96,7 +111,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostComment(VeldalinComment comment, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostComment]);
+            if (_clients.ContainsKey(Method.OnPostComment))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostComment]);
+            }
             _clients.Remove(Method.OnPostComment);
             // Listeners get a null comment when posting failed before reaching the service.
             PubSub.Instance.Publish(Notification.OnPostComment, comment, success);
@@ -104,16 +122,21 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void GetMentionableUsers(long companyId, long projectId)
         {
+            var added = false;
             try
             {
                 _clients.Add(Method.OnGetMentionableUsers, PipeFactory.CreateCommentsPipe(this));
+                added = true;
                 // Mentionable users are always asked for in the coordination issue context.
                 _clients[Method.OnGetMentionableUsers].GetMentionableUsers(companyId, projectId, "CoordinationIssue");
             }
             catch (Exception ex)
             {
                 LogMediatorException(ex);
-                OnGetMentionableUsers(Array.Empty<VeldalinUser>(), false);
+                if (added)
+                    OnGetMentionableUsers(Array.Empty<VeldalinUser>(), false);
+                else
+                    PubSub.Instance.Publish(Notification.OnGetMentionableUsers, Array.Empty<VeldalinUser>(), false);
             }
         }
 
