@@ -29,8 +29,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             try
             {
-                // A second GetCompanies while one is pending throws on Add; the catch then closes
-                // and removes the pending pipe.
+                // A second GetCompanies while one is pending is not sent again; the pending reply
+                // is published to all subscribers.
+                if (_clients.ContainsKey(Method.OnGetCompanies))
+                    return;
                 _clients.Add(Method.OnGetCompanies, PipeFactory.CreateCompaniesPipe(this));
                 _clients[Method.OnGetCompanies].GetCompanies();
             }
@@ -49,9 +51,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="success"></param>
         public void OnGetCompanies(VeldalinCompany[] companies, bool success)
         {
-            // Indexing throws if no pipe is registered for this kind, for example a callback
-            // arriving twice.
-            PipeFactory.EnsureClose(_clients[Method.OnGetCompanies]);
+            if (_clients.ContainsKey(Method.OnGetCompanies))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetCompanies]);
+            }
             _clients.Remove(Method.OnGetCompanies);
             PubSub.Instance.Publish(Notification.OnGetCompanies, companies, success);
         }
@@ -77,7 +80,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="success"></param>
         public void OnGetCompany(VeldalinCompany company, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetCompany]);
+            if (_clients.ContainsKey(Method.OnGetCompany))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetCompany]);
+            }
             _clients.Remove(Method.OnGetCompany);
             PubSub.Instance.Publish(Notification.OnGetCompany, company, success);
         }
@@ -105,7 +111,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="success"></param>
         public void OnGetTrades(VeldalinTrade[] trades, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetTrades]);
+            if (_clients.ContainsKey(Method.OnGetTrades))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetTrades]);
+            }
             _clients.Remove(Method.OnGetTrades);
             PubSub.Instance.Publish(Notification.OnGetTrades, trades, success);
         }
