@@ -18,8 +18,13 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             try
             {
-                // Add throws when an issue feed request is still open, which turns a second
-                // request into a published failure.
+                // A second request while an issue feed request is still open is turned into a
+                // published failure, and the open request keeps its pipe.
+                if (_clients.ContainsKey(Method.OnGetIssueFeed))
+                {
+                    PubSub.Instance.Publish(Notification.OnGetIssueFeed, Array.Empty<VeldalinActivity>(), false);
+                    return;
+                }
                 _clients.Add(Method.OnGetIssueFeed, PipeFactory.CreateCoordinationIssueActivitiesPipe(this));
                 _clients[Method.OnGetIssueFeed].GetIssueFeed(companyId, projectId, coordinationIssueId);
             }
@@ -32,7 +37,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetIssueFeed(VeldalinActivity[] activities, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetIssueFeed]);
+            if (_clients.ContainsKey(Method.OnGetIssueFeed))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetIssueFeed]);
+            }
             _clients.Remove(Method.OnGetIssueFeed);
             PubSub.Instance.Publish(Notification.OnGetIssueFeed, activities, success);
         }
@@ -41,6 +49,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             try
             {
+                if (_clients.ContainsKey(Method.OnGetProjectFeed))
+                {
+                    PubSub.Instance.Publish(Notification.OnGetProjectFeed, Array.Empty<VeldalinActivity>(), false);
+                    return;
+                }
                 _clients.Add(Method.OnGetProjectFeed, PipeFactory.CreateCoordinationIssueActivitiesPipe(this));
                 _clients[Method.OnGetProjectFeed].GetProjectFeed(companyId, projectId);
             }
@@ -55,7 +68,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetProjectFeed(VeldalinActivity[] activities, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetProjectFeed]);
+            if (_clients.ContainsKey(Method.OnGetProjectFeed))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetProjectFeed]);
+            }
             _clients.Remove(Method.OnGetProjectFeed);
             PubSub.Instance.Publish(Notification.OnGetProjectFeed, activities, success);
         }
@@ -68,6 +84,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             try
             {
+                if (_clients.ContainsKey(Method.OnSelectFeed))
+                {
+                    PubSub.Instance.Publish(Notification.OnSelectFeed, Array.Empty<VeldalinActivity>(), false);
+                    return;
+                }
                 _clients.Add(Method.OnSelectFeed, PipeFactory.CreateCoordinationIssueActivitiesPipe(this));
                 _clients[Method.OnSelectFeed].SelectFeed(companyId, projectId, activityIds, coordinationIssueId);
             }
@@ -81,7 +102,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnSelectFeed(VeldalinActivity[] activities, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnSelectFeed]);
+            if (_clients.ContainsKey(Method.OnSelectFeed))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnSelectFeed]);
+            }
             _clients.Remove(Method.OnSelectFeed);
             PubSub.Instance.Publish(Notification.OnSelectFeed, activities, success);
         }
