@@ -17,8 +17,13 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             try
             {
-                // Add throws while a drawings request is pending, which turns a second call into a
+                // A second call while a drawings request is pending is turned into a
                 // published failure.
+                if (_clients.ContainsKey(Method.OnGetDrawings))
+                {
+                    PubSub.Instance.Publish(Notification.OnGetDrawings, Array.Empty<VeldalinDrawing>(), false, false);
+                    return;
+                }
                 _clients.Add(Method.OnGetDrawings, PipeFactory.CreateDrawingsPipe(this));
                 _clients[Method.OnGetDrawings].GetDrawings(companyId, projectId, drawingAreaId);
             }
@@ -34,6 +39,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             try
             {
+                if (_clients.ContainsKey(Method.OnGetDrawingAreas))
+                {
+                    PubSub.Instance.Publish(Notification.OnGetDrawingAreas, Array.Empty<VeldalinDrawingArea>(), false);
+                    return;
+                }
                 _clients.Add(Method.OnGetDrawingAreas, PipeFactory.CreateDrawingsPipe(this));
                 _clients[Method.OnGetDrawingAreas].GetDrawingAreas(companyId, projectId);
             }
@@ -49,14 +59,20 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// </summary>
         public void OnGetDrawings(VeldalinDrawing[] drawings, bool success, bool areaEnable)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetDrawings]);
+            if (_clients.ContainsKey(Method.OnGetDrawings))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetDrawings]);
+            }
             _clients.Remove(Method.OnGetDrawings);
             PubSub.Instance.Publish(Notification.OnGetDrawings, drawings, success, areaEnable);
         }
 
         public void OnGetDrawingAreas(VeldalinDrawingArea[] areas, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetDrawingAreas]);
+            if (_clients.ContainsKey(Method.OnGetDrawingAreas))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetDrawingAreas]);
+            }
             _clients.Remove(Method.OnGetDrawingAreas);
             PubSub.Instance.Publish(Notification.OnGetDrawingAreas, areas, success);
         }
