@@ -72,7 +72,14 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             // doesn't open a second pipe or start a second poll loop.
             if (_isPolling)
             {
-                _eventsClient.Subscribe(lazyLoader.BimFile.CompanyId, _currentProject.ProjectId, BimEvents, CoordinationIssueEvents);
+                try
+                {
+                    _eventsClient.Subscribe(lazyLoader.BimFile.CompanyId, _currentProject.ProjectId, BimEvents, CoordinationIssueEvents);
+                }
+                catch (Exception)
+                {
+                    StopPolling();
+                }
 
                 return;
             }
