@@ -124,8 +124,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetIssues(CoordinationIssue[] issues,  bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetIssues]);
-            _clients.Remove(Method.OnGetIssues);
+            if (_clients.ContainsKey(Method.OnGetIssues))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetIssues]);
+                _clients.Remove(Method.OnGetIssues);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetIssues, issues, success);
         }
@@ -146,8 +149,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnSelectIssues(CoordinationIssue[] issues, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnSelectIssues]);
-            _clients.Remove(Method.OnSelectIssues);
+            if (_clients.ContainsKey(Method.OnSelectIssues))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnSelectIssues]);
+                _clients.Remove(Method.OnSelectIssues);
+            }
 
             PubSub.Instance.Publish(Notification.OnSelectIssues, issues, success);
         }
@@ -215,8 +221,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                 PubSub.Instance.Publish(Notification.MessageAdd, _updated);
             }
 
-            PipeFactory.EnsureClose(_clients[Method.OnPatchIssue]);
-            _clients.Remove(Method.OnPatchIssue);
+            if (_clients.ContainsKey(Method.OnPatchIssue))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPatchIssue]);
+                _clients.Remove(Method.OnPatchIssue);
+            }
         }
 
         public void DeleteIssue(long companyId, CoordinationIssue issue)
@@ -247,8 +256,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                 PubSub.Instance.Publish(Notification.MessageAdd, _deleted);
             }
 
-            PipeFactory.EnsureClose(_clients[Method.OnDeleteIssue]);
-            _clients.Remove(Method.OnDeleteIssue);
+            if (_clients.ContainsKey(Method.OnDeleteIssue))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnDeleteIssue]);
+                _clients.Remove(Method.OnDeleteIssue);
+            }
         }
 
         public void FilterIssueAssignee(long companyId, long projectId, long bimfileId)
@@ -401,8 +413,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetAssignees(CoordinationIssueUser[] users, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetAssignees]);
-            _clients.Remove(Method.OnGetAssignees);
+            if (_clients.ContainsKey(Method.OnGetAssignees))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetAssignees]);
+                _clients.Remove(Method.OnGetAssignees);
+            }
 
             var _users = new VeldalinUser[] { };
 
@@ -438,8 +453,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetAssigneeCompanies(CoordinationIssueCompany[] companies, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetAssigneeCompanies]);
-            _clients.Remove(Method.OnGetAssigneeCompanies);
+            if (_clients.ContainsKey(Method.OnGetAssigneeCompanies))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetAssigneeCompanies]);
+                _clients.Remove(Method.OnGetAssigneeCompanies);
+            }
 
             VeldalinCompany[] _companies = new VeldalinCompany[] { };
 
@@ -475,8 +493,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             PubSub.Instance.Publish(Notification.OnLinkItem, linkedItem, success);
 
-            PipeFactory.EnsureClose(_clients[Method.OnLinkItem]);
-            _clients.Remove(Method.OnLinkItem);
+            if (_clients.ContainsKey(Method.OnLinkItem))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnLinkItem]);
+                _clients.Remove(Method.OnLinkItem);
+            }
         }
 
         public void ExportPdf(long companyId, long projectId, long coordinationIssueFileId)
@@ -510,8 +531,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                 PubSub.Instance.Publish(Notification.MessageAdd, _exportFailed);
             }
 
-            PipeFactory.EnsureClose(_clients[Method.OnExportPdf]);
-            _clients.Remove(Method.OnExportPdf);
+            if (_clients.ContainsKey(Method.OnExportPdf))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnExportPdf]);
+                _clients.Remove(Method.OnExportPdf);
+            }
         }
 
         /// <summary>
@@ -540,32 +564,44 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostIssueAssignment(CoordinationIssueAssignment coordinationIssueAssignment, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostIssueAssignment]);
-            _clients.Remove(Method.OnPostIssueAssignment);
+            if (_clients.ContainsKey(Method.OnPostIssueAssignment))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostIssueAssignment]);
+                _clients.Remove(Method.OnPostIssueAssignment);
+            }
 
             PubSub.Instance.Publish(Notification.OnPostIssueAssignment, coordinationIssueAssignment, success);
         }
 
         public void OnGetFilterAssignees(CoordinationIssueFilterItem[] items, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnFilterIssueAssignee]);
-            _clients.Remove(Method.OnFilterIssueAssignee);
+            if (_clients.ContainsKey(Method.OnFilterIssueAssignee))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnFilterIssueAssignee]);
+                _clients.Remove(Method.OnFilterIssueAssignee);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetFilterAssignees, items, success);
         }
 
         public void OnGetFilterLocations(CoordinationIssueFilterItem[] items, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnFilterIssueLocation]);
-            _clients.Remove(Method.OnFilterIssueLocation);
+            if (_clients.ContainsKey(Method.OnFilterIssueLocation))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnFilterIssueLocation]);
+                _clients.Remove(Method.OnFilterIssueLocation);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetFilterLocations, items, success);
         }
 
         public void OnGetFilterSources(CoordinationIssueFilterItem[] items, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnFilterIssueSource]);
-            _clients.Remove(Method.OnFilterIssueSource);
+            if (_clients.ContainsKey(Method.OnFilterIssueSource))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnFilterIssueSource]);
+                _clients.Remove(Method.OnFilterIssueSource);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetFilterSources, items, success);
         }
