@@ -34,7 +34,9 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetLocations(VeldalinLocation[] locations, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetLocations]);
+            LocationsServiceClient client;
+            if (_clients.TryGetValue(Method.OnGetLocations, out client))
+                PipeFactory.EnsureClose(client);
             _clients.Remove(Method.OnGetLocations);
             PubSub.Instance.Publish(Notification.OnGetLocations,locations,success);
         }
