@@ -43,8 +43,12 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         public void OnCheckTokenFileExists(bool exists)
         {
             // shut down pipe
-            PipeFactory.EnsureClose(_clients[Method.OnCheckTokenFileExists]);
-            _clients.Remove(Method.OnCheckTokenFileExists);
+            OAuthServiceClient client;
+            if (_clients.TryGetValue(Method.OnCheckTokenFileExists, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnCheckTokenFileExists);
+            }
 
             // publish
             PubSub.Instance.Publish(Notification.OnCheckTokenFileExists, exists);
@@ -71,8 +75,12 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         public void OnRefresh(VeldalinOAuthToken token, bool success)
         {
             // shut down pipe
-            PipeFactory.EnsureClose(_clients[Method.OnRefresh]);
-            _clients.Remove(Method.OnRefresh);
+            OAuthServiceClient client;
+            if (_clients.TryGetValue(Method.OnRefresh, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnRefresh);
+            }
             // TrySetResult tolerates a second completion; callers get null on failure, since
             // success is not passed on.
             _taskCompletionSource.TrySetResult(token);
