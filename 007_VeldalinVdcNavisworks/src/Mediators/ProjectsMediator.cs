@@ -32,6 +32,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void GetProject(long companyId, long projectId)
         {
+            if (_clients.ContainsKey(Method.OnGetProject))
+            {
+                PubSub.Instance.Publish(Notification.OnGetProject, null, false);
+                return;
+            }
             try
             {
                 _clients.Add(Method.OnGetProject, PipeFactory.CreateProjectsPipe(this));
@@ -51,8 +56,12 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="success"></param>
         public void OnGetProject(VeldalinProject project, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetProject]);
-            _clients.Remove(Method.OnGetProject);
+            ProjectServiceClient client;
+            if (_clients.TryGetValue(Method.OnGetProject, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnGetProject);
+            }
             PubSub.Instance.Publish(Notification.OnGetProject, project, success);
         }
 
@@ -63,11 +72,16 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="company"> the company that the interface passed to us </param>
         public void GetProjects(VeldalinCompany company)
         {
+            if (_clients.ContainsKey(Method.OnGetProjects))
+            {
+                PubSub.Instance.Publish(Notification.OnGetProjects, _projects.ToArray(), false);
+                return;
+            }
             try
             {
                 // Set before the pipe is created, so callbacks stamp results with the latest
-                // company requested; overlapping companies cannot both be pending since Add
-                // rejects a second key.
+                // company requested; overlapping companies cannot both be pending since a
+                // second request is refused above.
                 _company = company;
                 _clients.Add(Method.OnGetProjects, PipeFactory.CreateProjectsPipe(this));
                 // A null company throws here and falls to the catch, which reports an empty
@@ -89,8 +103,12 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="success"></param>
         public void OnGetProjects(VeldalinProject[] projects, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetProjects]);
-            _clients.Remove(Method.OnGetProjects);
+            ProjectServiceClient client;
+            if (_clients.TryGetValue(Method.OnGetProjects, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnGetProjects);
+            }
 
             // ensure it's not null
             if (_company != null)
@@ -111,6 +129,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         }
         public void GetProjectConfiguration(long companyId, long projectId)
         {
+            if (_clients.ContainsKey(Method.OnGetProjectConfiguration))
+            {
+                PubSub.Instance.Publish(Notification.OnGetProjectConfiguration, null, false);
+                return;
+            }
             try
             {
                 _clients.Add(Method.OnGetProjectConfiguration, PipeFactory.CreateProjectsPipe(this));
@@ -125,8 +148,12 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetProjectConfiguration(VeldalinProjectConfiguration config, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetProjectConfiguration]);
-            _clients.Remove(Method.OnGetProjectConfiguration);
+            ProjectServiceClient client;
+            if (_clients.TryGetValue(Method.OnGetProjectConfiguration, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnGetProjectConfiguration);
+            }
             PubSub.Instance.Publish(Notification.OnGetProjectConfiguration, config, success);
         }
     }
