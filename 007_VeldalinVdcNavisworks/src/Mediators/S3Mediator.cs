@@ -23,6 +23,12 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void UploadPath(long companyId, long projectId, string path, string mimeType, string responseFilename)
         {
+            if (_clients.ContainsKey(Method.OnUploadPath))
+            {
+                PubSub.Instance.Publish(Notification.OnUploadPath, path, string.Empty, false);
+                return;
+            }
+
             try
             {
                 _clients.Add(Method.OnUploadPath, PipeFactory.CreateS3Pipe(this));
@@ -48,12 +54,14 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                     Action<string, string> onSuccess,
                     Action<string, string> onFailure)
         {
+            var registered = false;
             try
             {
                 // The callbacks are stored before the pipe opens so OnUploadPath can find them; a
                 // duplicate pending call throws here.
                 _actionsOnSuccess.Add(Method.OnUploadPath, onSuccess);
                 _actionsOnFailure.Add(Method.OnUploadPath, onFailure);
+                registered = true;
 
                 _clients.Add(Method.OnUploadPath, PipeFactory.CreateS3Pipe(this));
                 _clients[Method.OnUploadPath].UploadPath(companyId, projectId, path, mimeType, responseFilename);
@@ -61,16 +69,26 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             catch (Exception e)
             {
                 LogMediatorException(e);
-                // onFailure runs here and possibly again in OnUploadPath, if registration reached
-                // the failure dictionary.
-                onFailure(path, string.Empty);
-                OnUploadPath(path, string.Empty, false);
+                // onFailure runs here only if registration did not reach the failure dictionary,
+                // leaving a pending upload alone; otherwise OnUploadPath runs it.
+                if (!registered)
+                {
+                    onFailure(path, string.Empty);
+                }
+                else
+                {
+                    OnUploadPath(path, string.Empty, false);
+                }
             }
         }
 
         public void OnUploadPath(string path, string uuid, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnUploadPath]);
+            S3ServiceClient client;
+            if (_clients.TryGetValue(Method.OnUploadPath, out client))
+            {
+                PipeFactory.EnsureClose(client);
+            }
 
             var called = false;
             // If success is true but no success callback is stored, a stored failure callback
@@ -103,6 +121,20 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// </summary>
         public void UploadPaths(long companyId, long projectId, string[] paths, params Type[] callerTypes)
         {
+            if (_clients.ContainsKey(Method.OnUploadPaths))
+            {
+                var failed = paths.Distinct().ToDictionary(path => path, path => path);
+                if (callerTypes != null && callerTypes.Length > 0)
+                {
+                    PubSub.Instance.Publish(Notification.OnUploadPaths, callerTypes, failed, false);
+                }
+                else
+                {
+                    PubSub.Instance.Publish(Notification.OnUploadPaths, failed, false);
+                }
+                return;
+            }
+
             try
             {
                 if (callerTypes != null && callerTypes.Length > 0)
@@ -119,13 +151,17 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             {
                 LogMediatorException(e);
                 // On failure each path maps to itself, because no uuids were returned.
-                OnUploadPaths(paths.ToDictionary(path => path, path => path), false);
+                OnUploadPaths(paths.Distinct().ToDictionary(path => path, path => path), false);
             }
         }
 
         public void OnUploadPaths(Dictionary<string, string> uuids, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnUploadPaths]);
+            S3ServiceClient client;
+            if (_clients.TryGetValue(Method.OnUploadPaths, out client))
+            {
+                PipeFactory.EnsureClose(client);
+            }
 
             _clients.Remove(Method.OnUploadPaths);
 
