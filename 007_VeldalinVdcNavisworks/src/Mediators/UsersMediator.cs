@@ -21,6 +21,11 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             try
             {
+                if (_clients.ContainsKey(Method.OnGetUser))
+                {
+                    // A request is already pending; its callback publishes the result.
+                    return;
+                }
                 _clients.Add(Method.OnGetUser, PipeFactory.CreateUserPipe(this));
                 _clients[Method.OnGetUser].GetUser(companyId);
             }
@@ -34,8 +39,12 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetUser(VeldalinUser user, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetUser]);
-            _clients.Remove(Method.OnGetUser);
+            UserServiceClient client;
+            if (_clients.TryGetValue(Method.OnGetUser, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnGetUser);
+            }
             PubSub.Instance.Publish(Notification.OnGetUser, user, success);
         }
     }
