@@ -871,25 +871,24 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
       }
 
       // The assignee differs when the field is cleared but the issue still has a non-zero assignee
-      // id, or when the ids differ. If the cached issue has no assignee object, no assignee patch
-      // is made.
+      // id, or when the ids differ. If the cached issue has no assignee object, a set field counts
+      // as a change.
       var assigneeUpdateRequired = (Assignee.Value is null && lazyLoader.CurrentIssue.Assignee is object &&
                                     lazyLoader.CurrentIssue.Assignee.Id != 0) || (Assignee.Value is object &&
-        lazyLoader.CurrentIssue.Assignee is object &&
-        !(lazyLoader.CurrentIssue.Assignee.Id == Assignee.Value.Id));
+        (lazyLoader.CurrentIssue.Assignee is null ||
+        !(lazyLoader.CurrentIssue.Assignee.Id == Assignee.Value.Id)));
 
-      // Unlike the assignee check, this reads CurrentIssue.Location.Id without a null check, so a
-      // non-null Location is expected on the cached issue. Writing back at the end of this method
-      // always leaves a non-null object there.
-      var locationUpdateRequired = (Location.Value is null && lazyLoader.CurrentIssue.Location.Id != 0) ||
+      // A missing Location on the cached issue is treated as id 0. Writing back at the end of this
+      // method always leaves a non-null object there.
+      var locationUpdateRequired = (Location.Value is null && (lazyLoader.CurrentIssue.Location?.Id ?? 0) != 0) ||
                                    (Location.Value is object &&
-                                    lazyLoader.CurrentIssue.Location.Id != Location.Value.Id);
+                                    (lazyLoader.CurrentIssue.Location?.Id ?? 0) != Location.Value.Id);
 
       // Same rule as location: a cleared field counts as a change only if the cached trade id is
       // non-zero.
-      var tradeUpdateRequired = (Trade.Value is null && lazyLoader.CurrentIssue.Trade.Id != 0) ||
+      var tradeUpdateRequired = (Trade.Value is null && (lazyLoader.CurrentIssue.Trade?.Id ?? 0) != 0) ||
                                 (Trade.Value is object &&
-                                 lazyLoader.CurrentIssue.Trade.Id != Trade.Value.Id);
+                                 (lazyLoader.CurrentIssue.Trade?.Id ?? 0) != Trade.Value.Id);
 
       // Create coordination issue patch object
       var patch = new CoordinationIssuePatch
