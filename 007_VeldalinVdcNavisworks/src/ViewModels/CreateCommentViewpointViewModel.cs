@@ -103,8 +103,8 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                 ButtonText = Veldalin.Vdc.Utilities.Properties.Resources.Dismiss,
                 Action = OnDismissFailedCreateComment
             };
-            SubmitClick = new RelayCommand(_ => OnSubmitClick());
-            // Cancel is disabled while a submit is in progress. Submit has no such guard.
+            SubmitClick = new RelayCommand(_ => OnSubmitClick(), _ => !IsLoading);
+            // Cancel is disabled while a submit is in progress. Submit is disabled likewise.
             CancelClick = new RelayCommand(_ => OnCancelClick(), _ => !IsLoading);
             // Forwards changes in the shared user list, so the binding to MentionableUsers
             // refreshes when users load after construction.
@@ -128,6 +128,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
 
         private void OnSubmitClick()
         {
+            if (IsLoading) return;
             IsLoading = true;
 
             // create bim viewpoint
