@@ -309,6 +309,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
 
         private void OnCreateClick()
         {
+            if (_currentProject == null)
+            {
+                return;
+            }
             _logger.Debug("Creating issue: " + Title.Value);
             var issue = new CoordinationIssue
             {
