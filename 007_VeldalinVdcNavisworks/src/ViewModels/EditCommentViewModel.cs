@@ -377,6 +377,15 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
         /// <param name="success"></param>
         public void OnPatchComment(VeldalinComment comment, bool success)
         {
+            if (_currentView != PluginView.EditComment)
+                return;
+
+            if (!success || comment == null)
+            {
+                PubSub.Instance.Publish(Notification.MessageAdd, _failedActivityUpdate);
+                PubSub.Instance.Publish(Notification.ViewChange, PluginView.Details);
+                return;
+            }
             // The body comes from the server result, or from the local comment when the PATCH was
             // skipped.
             _currentComment.Details.Body = comment.Body;
@@ -577,6 +586,11 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                     CommentsMediator mediator = new CommentsMediator();
                     mediator.PatchComment(lazyLoader.BimFile.CompanyId, lazyLoader.BimFile.ProjectId, comment, lazyLoader.CurrentIssue.Id);
                 }
+            }
+            else
+            {
+                PubSub.Instance.Publish(Notification.MessageAdd, _failedActivityUpdate);
+                PubSub.Instance.Publish(Notification.ViewChange, PluginView.Details);
             }
         }
 
