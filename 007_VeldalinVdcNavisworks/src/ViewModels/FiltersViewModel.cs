@@ -536,8 +536,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
         private void OnApplyClick()
         {
             // When nothing in the listed fields is set, null is published instead of a Filter,
-            // meaning no filtering. Issue types, priorities and trades are not part of this test,
-            // so checking only those still yields a null filter and they are dropped.
+            // meaning no filtering.
             Filter filter = CreatedAtStart != null ||
                 CreatedAtEnd != null ||
                 DueDateStart != null ||
@@ -546,7 +545,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                 CountAssigneeCompaniesChecked != 0 ||
                 CountLocationsChecked != 0 ||
                 CountSourcesChecked != 0 ||
-                CountStatusesChecked != 0 ?
+                CountStatusesChecked != 0 ||
+                CountIssueTypesChecked != 0 ||
+                CountPrioritiesChecked != 0 ||
+                CountTradesChecked != 0 ?
                     new Filter(
                         CreatedAtStart, CreatedAtEnd,
                         IsDueDateVisible ? DueDateStart : null,
