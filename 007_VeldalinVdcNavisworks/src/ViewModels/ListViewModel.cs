@@ -129,6 +129,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
         public ListViewModel(ILazyLoader lazyLoader, IVeldalinLogger logger, IConfigurableFieldSetsManager configurableFieldSetsManager) : base(lazyLoader, logger)
         {
             _configurableFieldSetsManager = configurableFieldSetsManager;
+            _configurableFieldSetsManager.ConfigurableFieldSetsChanged += (sender, e) =>
+            {
+                QueryConfigurableFields();
+            };
             QueryConfigurableFields();
 
             ChangeClick = new RelayCommand(_ => OnChangeClick());
@@ -171,8 +175,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
 
         /// <summary>
         /// Shows or hides the assignee and due-date columns according to the configured field set.
-        /// Each successful call subscribes the handler again, so handlers pile up as the
-        /// configuration changes.
+        /// It runs again whenever the configured field sets change.
         /// </summary>
         void QueryConfigurableFields()
         {
@@ -182,11 +185,6 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
 
                 IsAssigneeVisible = issueFields.Assignee.Visible;
                 IsDueDateVisible = issueFields.DueDate.Visible;
-
-                _configurableFieldSetsManager.ConfigurableFieldSetsChanged += (sender, e) =>
-                {
-                    QueryConfigurableFields();
-                };
             }
             catch (KeyNotFoundException ex)
             {
@@ -641,6 +639,9 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                     {
                         if (user.Id == issue.AssigneeId)
                         {
+                            model.AssigneeId = user.Id;
+                            model.AssigneeName = user.Name;
+                            model.AssigneeCompany = user.Company;
                             model.GroupName = user.Company;
                             _coordinationIssues[issue.Guid].Assignee = new CoordinationIssueUser
                             {
@@ -800,9 +801,9 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                 var viewpointGuids = new Dictionary<long, Guid>();
                 var commentGuids = new Dictionary<long, Guid>();
 
-                // Snapshot of the filtered and sorted rows, so the archive contains exactly what
-                // the list shows and in the same order.
-                var visibleIssues = IssuesView.Cast<ListViewItemModel>().ToArray();
+                // Snapshot of the filtered and sorted rows that have a cached issue, so the archive
+                // follows what the list shows and in the same order.
+                var visibleIssues = IssuesView.Cast<ListViewItemModel>().Where(i => _coordinationIssues.ContainsKey(i.Guid)).ToArray();
 
                 foreach (ListViewItemModel issue in visibleIssues)
                 {
@@ -867,6 +868,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                     // Moves the camera to each issue, then overwrites its saved viewpoint from the
                     // current view so the viewpoint captures the issue's camera. After that it
                     // moves the viewpoint into its status folder.
+                    savedViewPoints = Application.ActiveDocument.SavedViewpoints.ToSavedItemCollection();
                     NavisworksViews.MoveToViewpoint(_coordinationIssues[issue.Guid]);
                     var index = savedViewPoints.IndexOfGuid(viewpointGuids[issue.Id]);
                     var savedViewpoint = (SavedViewpoint)savedViewPoints[index];
@@ -877,18 +879,20 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                     Application.ActiveDocument.SavedViewpoints.Move(savedViewpoint.Parent, index, statusGroup, statusGroup.Children.Count);
                 }
 
-                // The collection is re-read after each batch of moves, because indexes go stale
-                // once items change position.
+                // The collection is re-read before each move, because indexes go stale once items
+                // change position.
                 savedViewPoints = Application.ActiveDocument.SavedViewpoints.ToSavedItemCollection();
 
                 // this moves all the status groups to the corresponding company group
                 foreach (var item in viewpointStatus)
                 {
+                    savedViewPoints = Application.ActiveDocument.SavedViewpoints.ToSavedItemCollection();
                     var groupIndex = savedViewPoints.IndexOfDisplayName(item.Key);
                     var parentGroup = (FolderItem)savedViewPoints[groupIndex];
 
                     foreach (var folderItem in item.Value)
                     {
+                        savedViewPoints = Application.ActiveDocument.SavedViewpoints.ToSavedItemCollection();
                         var statusIndex = savedViewPoints.IndexOfGuid(folderItem.Guid);
                         var viewpointGroup = (FolderItem)savedViewPoints[statusIndex];
 
@@ -902,6 +906,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                 var parentFolder = (FolderItem)savedViewPoints[parentIndex];
                 foreach (var item in viewpointGroups)
                 {
+                    savedViewPoints = Application.ActiveDocument.SavedViewpoints.ToSavedItemCollection();
                     var groupIndex = savedViewPoints.IndexOfDisplayName(item.Key);
                     var viewPoint = (FolderItem)savedViewPoints[groupIndex];
                     Application.ActiveDocument.SavedViewpoints.Move(viewPoint.Parent, groupIndex, parentFolder, parentFolder.Children.Count);
@@ -1284,7 +1289,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                     issuesCommentCount[activity.CoordinationIssueId]++;
                 }
 
-                if(activity is ActivityAssignment assignment && assignment.Details.Comment.Body != null)
+                if(activity is ActivityAssignment assignment && assignment.Details.Comment?.Body != null)
                 {
                     issuesCommentCount[activity.CoordinationIssueId]++;
                 }
