@@ -345,6 +345,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
             Trade.ResetValue();
             Assignee.ResetValue();
             IsPrivate.ResetValue();
+            IsPrivate.Value = _isPrivateByDefault;
         }
 
         void SetupConfigurableFields()
