@@ -314,6 +314,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                 ResetUi();
                 TextLine1 = Utilities.Properties.Resources.Loading;
                 ShowSpinner = true;
+                _bimFile = null;
                 bimFileHelper.GetBimFile(guid, fileName);
             }
         }
