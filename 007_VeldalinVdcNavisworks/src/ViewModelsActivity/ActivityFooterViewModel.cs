@@ -48,9 +48,9 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsActivity
         /// <param name="model">The ViewModel that was clicked.</param>
         public void OnFooterButtonClick(FooterItemViewModel model)
         {
-            // Action must be set; items that carry no action, such as a loading notice, throw here
-            // if their button is clicked.
-            model.Action.Invoke();
+            // Items that carry no action, such as a loading notice, do nothing when their button
+            // is clicked.
+            model.Action?.Invoke();
         }
 
         /// <summary>
@@ -112,9 +112,12 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsActivity
         {
             // Default 4 seconds
             await Task.Delay(4000);
-            // A message removed by hand before the delay ends was already reset to zero, so this
-            // later removal does nothing.
-            MessageRemoveActivity(model);
+            // A message removed by hand before the delay ends is left alone, so the timer cannot
+            // reset the count of a newer item with the same text.
+            if (Notifications.Contains(model))
+            {
+                MessageRemoveActivity(model);
+            }
         }
     }
 }
