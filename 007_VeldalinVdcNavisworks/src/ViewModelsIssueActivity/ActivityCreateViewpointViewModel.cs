@@ -86,9 +86,9 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsIssueActivity
                 Action = OnDismissSnapshotError
             };
 
-            SubmitClick = new RelayCommand(_ => { OnSubmitClick(); });
+            SubmitClick = new RelayCommand(_ => { OnSubmitClick(); }, _ => !IsLoading);
             // Cancel is disabled while a submit is running so the chain is not left half finished.
-            // Submit has no such guard.
+            // Submit is disabled as well so a second chain cannot start.
             CancelClick = new RelayCommand(_ => { OnCancelClick(); }, _ => !IsLoading);
 
             // Forwards changes in the shared user list so bindings to MentionableUsers refresh
@@ -163,6 +163,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsIssueActivity
                 {
                     PubSub.Instance.Publish(Notification.MessageAdd, _snapshotError);
                     ShowSpinner = false;
+                    IsLoading = false;
                 }
             }
         }
@@ -193,6 +194,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsIssueActivity
             {
                 PubSub.Instance.Publish(Notification.MessageAdd, _snapshotError);
                 ShowSpinner = false;
+                IsLoading = false;
             }
         }
 
@@ -219,6 +221,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsIssueActivity
             {
                 PubSub.Instance.Publish(Notification.MessageAdd, _snapshotError);
                 ShowSpinner = false;
+                IsLoading = false;
             }
         }
 
@@ -273,8 +276,8 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsIssueActivity
                     },
                     Type = "comment"
                 };
-                // IsLoading is cleared only on full success; the failure branches leave it set and
-                // rely on the pane change to reset the view.
+                // IsLoading is cleared here on full success; the association failure branch leaves it
+                // set and relies on the pane change to reset the view.
                 IsLoading = false;
                 PubSub.Instance.Publish(Notification.AddActivity, commentActivity);
                 PubSub.Instance.Publish(Notification.ViewChangeActivityPane, ActivityPaneView.ActivityFeed);
