@@ -321,6 +321,11 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsIssueActivity
 
         public void OnPatchComment(VeldalinComment comment, bool success)
         {
+            if (_currentView != ActivityPaneView.EditComment)
+            {
+                return;
+            }
+
             // _bimViewpoint is set only when a new viewpoint was posted in this save. A kept
             // viewpoint leaves the comment's viewpoint list untouched.
             if (_bimViewpoint != null)
@@ -350,6 +355,14 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsIssueActivity
 
             UpdateButtonEnabled = true;
             ShowButtonSpinner = false;
+
+            if (!success)
+            {
+                _currentComment.IsAwaitingLoad = false;
+                PubSub.Instance.Publish(
+                    Notification.MessageAdd, _failedActivityUpdate);
+                return;
+            }
 
             // Publishes the locally updated comment. The patch callback's comment argument is not
             // used.
@@ -495,6 +508,14 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsIssueActivity
                         comment,
                         lazyLoader.CurrentIssue.Id);
                 }
+            }
+            else
+            {
+                PubSub.Instance.Publish(
+                    Notification.MessageAdd, _failedActivityUpdate);
+                PubSub.Instance.Publish(
+                    Notification.ViewChangeActivityPane,
+                    ActivityPaneView.ActivityFeed);
             }
         }
 
