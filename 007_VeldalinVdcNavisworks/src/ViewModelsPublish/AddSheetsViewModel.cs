@@ -363,9 +363,22 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
             // Creating a new level needs only a Location, and reusing a level needs a Level. The
             // other choice is ignored.
-            bool locationValid = UseExistingLevel ? Level != null : Location != null;
+            bool locationValid = UseExistingLevel ? Level != null : Location != null && !LocationHasLevel();
 
             NextButtonEnabled = Drawing != null && locationValid;
+        }
+
+        private bool LocationHasLevel()
+        {
+            foreach (var bimLevel in lazyLoader.BimLevels)
+            {
+                if (bimLevel.Location.Id == Location.Id)
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         private void OnCancelClick()
@@ -440,6 +453,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
         {
             if (!success)
             {
+                _isPostingLevel = false;
                 NextButtonLoading = false;
                 NextButtonEnabled = false;
                 PubSub.Instance.Publish(Notification.MessageAddPublish, _addLevelError);
@@ -520,6 +534,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
         public void OnPatchBimLevel(BimLevel bimLevel, bool success)
         {
+            if (!success) return;
             for (int i = 0; i < BimLevelItems.Count; i++)
             {
                 if (BimLevelItems[i].Id == bimLevel.Id)
