@@ -376,6 +376,8 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             {
                 _2dA = null;
                 _2dB = null;
+                PAVis = false;
+                PBVis = false;
 
                 // The image is downloaded only once per drawing. A later start reuses the cached
                 // file until a DrawingAndModel cancel clears the paths.
