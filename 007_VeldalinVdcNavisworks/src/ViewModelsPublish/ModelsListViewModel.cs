@@ -782,6 +782,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
                 new BimModelRevisionPlansMediator().PostBimModelRevisionPlans(lazyLoader.BimFile.CompanyId, lazyLoader.BimFile.ProjectId, bimModelRevisionPlans.ToArray(), new[] { GetType() });
             }
+            else if (_editViewNavigationParameter.IsViewpointsDataChanged)
+            {
+                DeleteViewpoints();
+            }
             else
             {
                 ShowSuccess();
@@ -789,8 +793,8 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
         }
 
         /// <summary>
-        /// Collects the distinct folder chains of the added viewpoints, each as comma-joined titles
-        /// from root to leaf, and creates them as nested folders. With no folders at all it goes
+        /// Collects the distinct folder chains of the added viewpoints, each as titles joined by a
+        /// unit separator from root to leaf, and creates them as nested folders. With no folders at all it goes
         /// straight on to the viewpoints.
         /// </summary>
         private void AddViewFolders()
@@ -807,12 +811,12 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 if (viewpointSubFolders.Count > 0)
                 {
                     // BuildSavedViewpointFolderHierarchy fills the list from the nearest folder
-                    // outward. Reversing it gives root first, e.g. [B, A] becomes "A,B".
+                    // outward. Reversing it gives root first, e.g. [B, A] becomes A then B.
                     viewpointSubFolders.Reverse();
 
                     var titles = viewpointSubFolders.Select(vp => vp.Title).ToArray();
                     
-                    var folderTitle = string.Join(",", titles);
+                    var folderTitle = string.Join("\u001F", titles);
 
                     if (!viewpointFolders.Contains(folderTitle))
                     {
@@ -828,8 +832,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
                 foreach (var viewFolder in viewpointFolders)
                 {
-                    // A folder title that contains a comma is split into extra levels here.
-                    viewFolders[index++] = viewFolder.Split(',');
+                    viewFolders[index++] = viewFolder.Split('\u001F');
                 }
 
                 new BimViewFoldersMediator().PostNestedBimViewFolders(
@@ -1195,11 +1198,12 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
         /// <summary>
         /// Applies one extraction's state to its row. A retry that has made no progress is shown as
-        /// "pending" with a retry message, not with its own status. When the status is "ready", the
-        /// footer link is aimed at this model and both lists are reloaded.
+        /// "pending" with a retry message, not with its own status. When the status turns "ready",
+        /// the footer link is aimed at this model and both lists are reloaded.
         /// </summary>
         private async Task UpdateExtraction(BimModelProcessItemViewModel bimModelProcessing, BimFileExtraction bimFileExtraction)
         {
+            var wasReady = "ready".Equals(bimModelProcessing.Status);
             bimModelProcessing.Progress = (int)bimFileExtraction.Progress;
             if (bimFileExtraction.RetryCount > 0 && bimModelProcessing.Progress == 0)
             {
@@ -1211,7 +1215,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 bimModelProcessing.Message = GetMessage(bimFileExtraction);
                 bimModelProcessing.Status = bimFileExtraction.Status;
             }
-            if (bimFileExtraction.Status.Equals("ready"))
+            if (bimFileExtraction.Status.Equals("ready") && !wasReady)
             {
                 _processedBimModelId = bimModelProcessing.BimModelId;
 
@@ -1430,6 +1434,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             BimModels.Clear();
             _bimViewpointsForExport.Clear();
             _bimViewpoints.Clear();
+            _folders.Clear();
 
             IsLoading = false;
             SearchTerm = string.Empty;
