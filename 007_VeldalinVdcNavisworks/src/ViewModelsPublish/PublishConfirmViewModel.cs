@@ -4,6 +4,7 @@ using Veldalin.Vdc.Utilities;
 using Veldalin.Vdc.Utilities.Logging;
 using Veldalin.Vdc.Utilities.VeldalinApiObjects;
 using System;
+using System.Linq;
 
 namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 {
@@ -153,9 +154,9 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
         private void MoveToHomeViewPoint()
         {
             BimModelRevision bimModelRevision = _bimModel.CurrentRevision;
-            // Viewpoints[0] is treated as the home viewpoint. An empty list throws here, so the
-            // null checks below only cover a null entry.
-            BimViewpoint homeViewpoint = bimModelRevision.Viewpoints[0];
+            // The first viewpoint is treated as the home viewpoint. An empty list gives null, which
+            // the null checks below cover.
+            BimViewpoint homeViewpoint = bimModelRevision.Viewpoints.FirstOrDefault();
             string cameraData = homeViewpoint != null ? homeViewpoint.CameraData : string.Empty;
             // The section data comes from the whole revision, not from the home viewpoint, so it
             // is passed even when that viewpoint is null.
