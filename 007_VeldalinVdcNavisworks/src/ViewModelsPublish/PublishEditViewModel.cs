@@ -1113,6 +1113,9 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
         private void OnUploadFail(string failedPath, string s)
         {
             PubSub.Instance.Publish(Notification.MessageAddPublish, _homeViewpointError, null, null);
+            HomeViewpointButtonText = Resources.Edit;
+            HomeViewpointButtonEnabled = true;
+            ShowSpinner = false;
         }
 
         /// <summary>
@@ -1327,7 +1330,15 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                     using (var client = new WebClient())
                     {
                         client.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + authToken);
-                        client.DownloadFile(HomeViewpointSnapshotPath, tempFileName);
+                        try
+                        {
+                            client.DownloadFile(HomeViewpointSnapshotPath, tempFileName);
+                        }
+                        catch (WebException)
+                        {
+                            OnUploadFail(HomeViewpointSnapshotPath, null);
+                            return;
+                        }
                     }
 
                     HomeViewpointSnapshotPath = tempFileName;
@@ -1335,8 +1346,8 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
                 var amazonS3Mediator = new S3Mediator();
                 // The object is uploaded as uuid.png. On success OnViewpointSnapshotUpload stores
-                // the same uuid and posts the viewpoint. On failure only the error footer is
-                // shown, and the button stays disabled with the spinner on.
+                // the same uuid and posts the viewpoint. On failure the error footer is shown,
+                // the button is re-enabled and the spinner is hidden.
                 amazonS3Mediator.UploadPathImproved(
                     lazyLoader.BimFile.CompanyId,
                     lazyLoader.BimFile.ProjectId,
