@@ -495,7 +495,18 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                     using (WebClient client = new WebClient())
                     {
                         client.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + token);
-                        client.DownloadFile(HomeViewpointSnapshotPath, tempFile);
+                        try
+                        {
+                            client.DownloadFile(HomeViewpointSnapshotPath, tempFile);
+                        }
+                        catch (WebException)
+                        {
+                            PubSub.Instance.Publish(Notification.MessageAddPublish, _homeViewpointError);
+                            HomeViewpointButtonText = Resources.Add;
+                            HomeViewpointButtonEnabled = true;
+                            ShowSpinner = false;
+                            return;
+                        }
                     }
 
                     HomeViewpointSnapshotPath = tempFile;
@@ -522,6 +533,9 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             }
 
             PubSub.Instance.Publish(Notification.MessageAddPublish, _homeViewpointError);
+            HomeViewpointButtonText = Resources.Add;
+            HomeViewpointButtonEnabled = true;
+            ShowSpinner = false;
         }
 
         /// <summary>
@@ -748,7 +762,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 PubSub.Instance.Publish(Notification.MessageAddPublish, _uploading);
             }
 
-            // Each distinct folder path is sent once, joined by commas from root to leaf.
+            // Each distinct folder path is sent once, joined by a unit separator from root to leaf.
             // Duplicate paths from viewpoints that share a folder collapse in the set.
             var viewFolderHierarchies = new HashSet<string>();
             var viewpointFolderHierarchy = new List<ViewpointItemModel>();
@@ -763,7 +777,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 {
                     viewpointFolderHierarchy.Reverse();
                     string[] hierarchy = viewpointFolderHierarchy.Select(vp => vp.Title).ToArray();
-                    string hierarchyString = string.Join(",", hierarchy);
+                    string hierarchyString = string.Join("\u001F", hierarchy);
 
                     if (!viewFolderHierarchies.Contains(hierarchyString))
                     {
@@ -779,7 +793,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
                 foreach (var foldersString in viewFolderHierarchies)
                 {
-                    viewFolderHierarchiesArray[counter++] = foldersString.Split(',');
+                    viewFolderHierarchiesArray[counter++] = foldersString.Split('\u001F');
                 }
 
                 var bimViewFoldersMediator = new BimViewFoldersMediator();
@@ -836,6 +850,11 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 _folders.Clear();
                 _folders.AddRange(bimViewFolders);
                 PublishViewpoints();
+            }
+            else
+            {
+                PubSub.Instance.Publish(Notification.MessageRemovePublish, _uploading);
+                PubSub.Instance.Publish(Notification.PublishError, 81);
             }
         }
 
