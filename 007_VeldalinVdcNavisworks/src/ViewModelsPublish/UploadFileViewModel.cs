@@ -26,6 +26,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
         private BimFileUpload _bimFileUpload;
         private BimModelRevision _currentRevision;
         private readonly IAnalyticsHelper _analyticsHelper;
+        private string _activeUploadPath;
 
         /// <summary>
         /// One retry after the first failure, so at most two upload attempts for each time the pane
@@ -364,16 +365,31 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             PubSub.Instance.Publish(Notification.MessageRemovePublish, _uploadRetry);
         }
 
+        private bool IsUploadCanceled(string path)
+        {
+            return _isUploadCanceled || path != _activeUploadPath;
+        }
+
         private async void OnUploadFailure(string failedPath, string message)
         {
             // Retry up to MaxRetries
-            if (_numRetries++ < MaxRetries)
+            if (!IsUploadCanceled(failedPath) && _numRetries++ < MaxRetries)
             {
                 PubSub.Instance.Publish(Notification.MessageAddPublish, _uploadRetry);
 
                 // Waits 15 seconds before re-uploading the same temporary file. The file is kept
                 // until the last attempt fails.
                 await Task.Delay(15000);
+
+                if (IsUploadCanceled(failedPath))
+                {
+                    PubSub.Instance.Publish(Notification.MessageRemovePublish, _uploadRetry);
+                    if (File.Exists(failedPath))
+                    {
+                        File.Delete(failedPath);
+                    }
+                    return;
+                }
 
                 UploadToS3(failedPath);
             }
@@ -390,7 +406,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
                 // After a cancel the pane has already gone back, so no error is shown and no
                 // navigation happens a second time.
-                if(!_isUploadCanceled)
+                if(!IsUploadCanceled(failedPath))
                 {
                     ShowErrorAndNavigateToPublish($"{failedPath} upload failed {message}");
                 }
@@ -403,7 +419,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             PubSub.Instance.Publish(Notification.MessageRemovePublish, _uploadRetry);
             // Once canceled, the upload is not registered and no revision is created. The
             // temporary file is still deleted below.
-            if (!_isUploadCanceled)
+            if (!IsUploadCanceled(completedPath))
             {
                 var bimFileUploadMediator = new BimFileUploadsMediator();
                 var result = await bimFileUploadMediator.PostBimFileUploadAsync(lazyLoader.BimFile.CompanyId, lazyLoader.BimFile.ProjectId, lazyLoader.BimFile.Id, completedGuid);
@@ -495,6 +511,15 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 // Megabytes are converted to gigabytes for display. For example, 6144 MB shows as
                 // 6.
                 LargeFileMessage = string.Format(Resources.UploadSizeLimit, (_fileSize / 1024.0f));
+
+                try
+                {
+                    File.Delete(filePath);
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error($"Failed to delete temporary file {filePath}:", ex);
+                }
             }
         }
 
@@ -507,6 +532,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 _logger.Information($"File {filePath} upload, Attempt {_numRetries}, Size {_fileSize:0.##}MB");
                 // The cancel flag is cleared before each attempt, so an earlier cancel does not
                 // carry over.
+                _activeUploadPath = filePath;
                 _isUploadCanceled = false;
                 S3Mediator uploadAPIMediator = new S3Mediator();
                 uploadAPIMediator.UploadPathImproved(lazyLoader.BimFile.CompanyId, lazyLoader.BimFile.ProjectId, filePath, "application/vnd.nwd", Path.GetFileName(filePath), OnUploadSuccess, OnUploadFailure);
