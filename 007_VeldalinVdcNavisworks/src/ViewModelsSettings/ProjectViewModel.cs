@@ -126,7 +126,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsSettings
             CompanyChange = new RelayCommand(_ => OnCompanyChange());
             ProjectChange = new RelayCommand(_ => OnProjectChange());
             // The handler fires for every permissions request made through the manager, so
-            // UpdatePermissions filters out calls that arrive while nothing is selected.
+            // UpdatePermissions filters out calls that arrive while no project is selected.
             PermissionsManager.Instance.PermissionsRetrieved += UpdatePermissions;
 
             // Each footer notice is built once and reused, because the footer dedupes and removes
@@ -205,15 +205,15 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsSettings
 
         private void UpdatePermissions(object permissionsHelper, RequestEventArgs e)
         {
-            // Ignores results that land after both selections were cleared, for example after the
-            // pane was reset.
-            if (Company == null && Project == null)
+            // The checking notice is removed on every outcome so it never outlives the request.
+            PubSub.Instance.Publish(Notification.MessageRemoveSettings, _permissionsCheck);
+
+            // Ignores results that land after the project was cleared, for example after the
+            // pane was reset or the company changed.
+            if (Project == null)
             {
                 return;
             }
-
-            // The checking notice is removed on every outcome so it never outlives the request.
-            PubSub.Instance.Publish(Notification.MessageRemoveSettings, _permissionsCheck);
 
             if (!e.Success)
             {
