@@ -65,7 +65,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsSettings
             if (model.Timeout)
             {
                 // Timed notices are removed after 4000 ms through the normal remove path. If it
-                // was already removed, that path only clamps the count to zero.
+                // was already removed, the timer leaves the list and the count alone.
                 await RemoveAfterTimeout(model);
             }
         }
@@ -97,7 +97,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsSettings
         {
             const int timeoutMs = 4000;
             await Task.Delay(timeoutMs);
-            MessageRemoveSettings(model);
+            if (Notifications.Contains(model))
+            {
+                MessageRemoveSettings(model);
+            }
         }
     }
 }
