@@ -120,8 +120,8 @@ internal static class PaginationHelper
       {
         // Try and retrieve all items again from scratch.
         LogHelper.Log.Information("Restarting retrieval of items");
-        // Blocks on a fresh full retrieval. Results gathered so far are discarded.
-        return GetAllItems<T>(createRequest).Result;
+        // Awaits a fresh full retrieval. Results gathered so far are discarded.
+        return await GetAllItems<T>(createRequest);
       }
 
       allItems.AddRange(taskResult.Item2);
