@@ -434,10 +434,10 @@ namespace Veldalin.Vdc.Pipes.Services
                         // Exactly one viewpoint is always sent. Its snapshot is the first upload
                         // uuid, and its camera, redline and section data come from the first
                         // client viewpoint when there is one.
-                        SnapshotUploadUuid = issue.UploadUuids?[0],
-                        CameraData = issue.Viewpoints?[0]?.CameraData,
-                        RedlinesData = issue.Viewpoints?[0]?.RedlinesData,
-                        SectionsData = issue.Viewpoints?[0]?.SectionsData
+                        SnapshotUploadUuid = issue.UploadUuids?.FirstOrDefault(),
+                        CameraData = issue.Viewpoints?.FirstOrDefault()?.CameraData,
+                        RedlinesData = issue.Viewpoints?.FirstOrDefault()?.RedlinesData,
+                        SectionsData = issue.Viewpoints?.FirstOrDefault()?.SectionsData
                     }
                 }
             };
