@@ -43,8 +43,12 @@ namespace Veldalin.Vdc.Pipes.Services
         {
             // The list is copied and then cleared, so each buffered event is delivered to only one
             // GetEvents call.
-            var events = new List<VeldalinEvent>(_events);
-            _events.Clear();
+            List<VeldalinEvent> events;
+            lock (_events)
+            {
+                events = new List<VeldalinEvent>(_events);
+                _events.Clear();
+            }
 
             // This event is added on every poll for as long as the flag file exists; it is never
             // buffered.
@@ -316,7 +320,10 @@ namespace Veldalin.Vdc.Pipes.Services
                 // Almost all the time only following fields need to be known...
                 veldalinEvent.ResourceId = eventData.Id;
                 veldalinEvent.ResourceName = eventName;
-                _events.Add(veldalinEvent);
+                lock (_events)
+                {
+                    _events.Add(veldalinEvent);
+                }
                 LogHelper.Log.Information(logMessage);
             }
             catch (Exception e)
