@@ -12,6 +12,7 @@ namespace Veldalin.Vdc.Pipes.Services
     {
         private readonly ILdClient _launchDarklyClient;
         private const string _ldSdkKey = "YOUR_LAUNCHDARKLY_MOBILE_KEY";
+        private static readonly object _identifyLock = new object();
 
         public LaunchDarklyService()
         {
@@ -34,10 +35,13 @@ namespace Veldalin.Vdc.Pipes.Services
                 .Set("host_application", hostApp)
                 .Build();
 
-            // Switches the shared client to this user before evaluating, waiting up to 5 seconds.
-            // The flag is then read for whichever context is current.
-            _launchDarklyClient.Identify(user, TimeSpan.FromSeconds(5));
-            return _launchDarklyClient.BoolVariation(flag);
+            // Switches the shared client to this user and reads the flag under one lock, so a
+            // concurrent call cannot switch the context in between; Identify waits up to 5 seconds.
+            lock (_identifyLock)
+            {
+                _launchDarklyClient.Identify(user, TimeSpan.FromSeconds(5));
+                return _launchDarklyClient.BoolVariation(flag);
+            }
         }
     }
 }
