@@ -98,7 +98,7 @@ namespace Veldalin.Vdc.Pipes.Services
 			{
 				LogHelper.Log.Error(e, $"S3Service.UploadPaths() error: company {companyId}, project {projectId}, paths {LogHelper.SanitizeForLog(paths)}");
 				// On error each path maps to itself instead of to a uuid.
-				context.GetCallbackChannel<IS3Callback>().OnUploadPaths(paths.ToDictionary(path => path), false);
+				context.GetCallbackChannel<IS3Callback>().OnUploadPaths(paths.Distinct().ToDictionary(path => path), false);
 			});
 		}
 
