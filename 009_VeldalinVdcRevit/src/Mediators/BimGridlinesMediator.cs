@@ -28,17 +28,22 @@ namespace Veldalin.Vdc.Revit.Mediators
 
     public void PostBimGridline(long companyId, long projectId, BimGridline bimGridline)
     {
+      var added = false;
       try
       {
         _clients.Add(Method.OnPostBimGridline, PipeFactory.CreateBimGridlinesPipe(this));
+        added = true;
         _clients[Method.OnPostBimGridline].PostBimGridline(companyId, projectId, bimGridline);
       }
       catch (Exception ex)
       {
         HandleException(ex);
-        // A failed call reports through the same callback, so subscribers always get a result and
-        // the client entry is removed.
-        OnPostBimGridline(bimGridline, false);
+        // A failed call always reports a result to subscribers; the client entry is closed and
+        // removed through the same callback only when this call added it.
+        if (added)
+          OnPostBimGridline(bimGridline, false);
+        else
+          PubSub.Instance.Publish(Notification.OnPostBimGridline, bimGridline, false);
       }
     }
 
