@@ -30,9 +30,11 @@ namespace Veldalin.Vdc.Revit.Mediators
 
     public void GetBimModelRevisionGridlines(long companyId, long projectId, long[] bimModelRevisionIds)
     {
+      BimModelRevisionGridlinesServiceClient client = null;
       try
       {
-        _clients.Add(Method.OnGetBimModelRevisionGridlines, PipeFactory.CreateBimModelRevisionGridlinesPipe(this));
+        client = PipeFactory.CreateBimModelRevisionGridlinesPipe(this);
+        _clients.Add(Method.OnGetBimModelRevisionGridlines, client);
         _clients[Method.OnGetBimModelRevisionGridlines].GetBimModelRevisionGridlines(companyId,
                                                                                      projectId,
                                                                                      bimModelRevisionIds);
@@ -41,7 +43,17 @@ namespace Veldalin.Vdc.Revit.Mediators
       {
         HandleException(ex);
         // Subscribers receive a null array when the request could not be sent.
-        OnGetBimModelRevisionGridlines(null, false);
+        if (client != null && !_clients.ContainsValue(client))
+        {
+          PipeFactory.EnsureClose(client);
+          PubSub.Instance.Publish(Notification.OnGetBimModelRevisionGridlines,
+                                  (BimModelRevisionGridline[])null,
+                                  false);
+        }
+        else
+        {
+          OnGetBimModelRevisionGridlines(null, false);
+        }
       }
     }
 
@@ -49,7 +61,9 @@ namespace Veldalin.Vdc.Revit.Mediators
       BimModelRevisionGridline[] bimModelRevisionGridlines,
       bool success)
     {
-      PipeFactory.EnsureClose(_clients[Method.OnGetBimModelRevisionGridlines]);
+      BimModelRevisionGridlinesServiceClient client;
+      if (_clients.TryGetValue(Method.OnGetBimModelRevisionGridlines, out client))
+        PipeFactory.EnsureClose(client);
       _clients.Remove(Method.OnGetBimModelRevisionGridlines);
       PubSub.Instance.Publish(Notification.OnGetBimModelRevisionGridlines,
                               bimModelRevisionGridlines,
@@ -61,10 +75,11 @@ namespace Veldalin.Vdc.Revit.Mediators
       long projectId,
       BimModelRevisionGridlineAssociation bimModelRevisionGridlineAssociation)
     {
+      BimModelRevisionGridlinesServiceClient client = null;
       try
       {
-        _clients.Add(Method.OnPostBimModelRevisionGridline,
-                     PipeFactory.CreateBimModelRevisionGridlinesPipe(this));
+        client = PipeFactory.CreateBimModelRevisionGridlinesPipe(this);
+        _clients.Add(Method.OnPostBimModelRevisionGridline, client);
 
         _clients[Method.OnPostBimModelRevisionGridline]
           .PostBimModelRevisionGridline(companyId, projectId, bimModelRevisionGridlineAssociation);
@@ -74,7 +89,17 @@ namespace Veldalin.Vdc.Revit.Mediators
         HandleException(ex);
         // An empty gridline object is published with false because the association passed in is a
         // different type.
-        OnPostBimModelRevisionGridline(new BimModelRevisionGridline(), false);
+        if (client != null && !_clients.ContainsValue(client))
+        {
+          PipeFactory.EnsureClose(client);
+          PubSub.Instance.Publish(Notification.OnPostBimModelRevisionGridline,
+                                  new BimModelRevisionGridline(),
+                                  false);
+        }
+        else
+        {
+          OnPostBimModelRevisionGridline(new BimModelRevisionGridline(), false);
+        }
       }
     }
 
@@ -82,7 +107,9 @@ namespace Veldalin.Vdc.Revit.Mediators
       BimModelRevisionGridline bimModelRevisionGridline,
       bool success)
     {
-      PipeFactory.EnsureClose(_clients[Method.OnPostBimModelRevisionGridline]);
+      BimModelRevisionGridlinesServiceClient client;
+      if (_clients.TryGetValue(Method.OnPostBimModelRevisionGridline, out client))
+        PipeFactory.EnsureClose(client);
       _clients.Remove(Method.OnPostBimModelRevisionGridline);
       PubSub.Instance.Publish(Notification.OnPostBimModelRevisionGridline,
                               bimModelRevisionGridline,
@@ -101,10 +128,11 @@ namespace Veldalin.Vdc.Revit.Mediators
 
     public void DeleteBimModelRevisionGridline(long companyId, long projectId, long bimModelRevisionGridlineId)
     {
+      BimModelRevisionGridlinesServiceClient client = null;
       try
       {
-        _clients.Add(Method.OnDeleteBimModelRevisionGridline,
-                     PipeFactory.CreateBimModelRevisionGridlinesPipe(this));
+        client = PipeFactory.CreateBimModelRevisionGridlinesPipe(this);
+        _clients.Add(Method.OnDeleteBimModelRevisionGridline, client);
 
         _clients[Method.OnDeleteBimModelRevisionGridline]
           .DeleteBimModelRevisionGridline(companyId, projectId, bimModelRevisionGridlineId);
@@ -114,7 +142,17 @@ namespace Veldalin.Vdc.Revit.Mediators
         HandleException(ex);
         // The id of the failed delete is passed back so subscribers can match the result to their
         // request.
-        OnDeleteBimModelRevisionGridline(bimModelRevisionGridlineId, false);
+        if (client != null && !_clients.ContainsValue(client))
+        {
+          PipeFactory.EnsureClose(client);
+          PubSub.Instance.Publish(Notification.OnDeleteBimModelRevisionGridLine,
+                                  bimModelRevisionGridlineId,
+                                  false);
+        }
+        else
+        {
+          OnDeleteBimModelRevisionGridline(bimModelRevisionGridlineId, false);
+        }
       }
     }
 
@@ -122,7 +160,9 @@ namespace Veldalin.Vdc.Revit.Mediators
     {
       // Closes the pipe opened by DeleteBimModelRevisionGridline and frees the slot for another
       // delete.
-      PipeFactory.EnsureClose(_clients[Method.OnDeleteBimModelRevisionGridline]);
+      BimModelRevisionGridlinesServiceClient client;
+      if (_clients.TryGetValue(Method.OnDeleteBimModelRevisionGridline, out client))
+        PipeFactory.EnsureClose(client);
       _clients.Remove(Method.OnDeleteBimModelRevisionGridline);
 
       PubSub.Instance.Publish(Notification.OnDeleteBimModelRevisionGridLine,
