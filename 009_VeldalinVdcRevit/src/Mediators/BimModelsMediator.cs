@@ -44,9 +44,9 @@ namespace Veldalin.Vdc.Revit.Mediators
             catch (Exception e)
             {
                 HandleException(e);
-                // The failure path completes through OnGetBimModels, not OnDeleteBimModel, so the
-                // delete client stays registered and subscribers get a model-list notification.
-                OnGetBimModels(Array.Empty<BimModel>(), false);
+                // The failure path completes through OnDeleteBimModel, which closes the delete
+                // client and publishes the delete result.
+                OnDeleteBimModel(false);
             }
         }
         public void OnDeleteBimModel(bool success)
@@ -81,10 +81,13 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetBimModels(BimModel[] bimModels, bool success)
         {
-            // Unguarded lookup: if no client is stored under this key, this throws
-            // KeyNotFoundException and nothing is published.
-            PipeFactory.EnsureClose(_clients[Method.OnGetBimModels]);
-            _clients.Remove(Method.OnGetBimModels);
+            // Guarded because no client may be stored under this key, for example when
+            // creating the pipe threw before Add ran.
+            if (_clients.ContainsKey(Method.OnGetBimModels))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetBimModels]);
+                _clients.Remove(Method.OnGetBimModels);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetBimModels, bimModels, success);
         }
@@ -108,8 +111,11 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetProjectBimModels(BimModel[] bimModels, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetProjectBimModels]);
-            _clients.Remove(Method.OnGetProjectBimModels);
+            if (_clients.ContainsKey(Method.OnGetProjectBimModels))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetProjectBimModels]);
+                _clients.Remove(Method.OnGetProjectBimModels);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetProjectBimModels, bimModels, success);
         }
@@ -127,15 +133,17 @@ namespace Veldalin.Vdc.Revit.Mediators
             catch (Exception e)
             {
                 HandleException(e);
-                // Failure is reported as an empty model list under OnGetBimModels, which needs a
-                // pending GetBimModels client; otherwise the lookup throws.
-                OnGetBimModels(Array.Empty<BimModel>(), false);
+                // Failure is reported as an empty model with success set to false.
+                OnPostBimModel(new BimModel(), false);
             }
         }
         public void OnPostBimModel(BimModel bimModel, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimModel]);
-            _clients.Remove(Method.OnPostBimModel);
+            if (_clients.ContainsKey(Method.OnPostBimModel))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostBimModel]);
+                _clients.Remove(Method.OnPostBimModel);
+            }
 
             PubSub.Instance.Publish(Notification.OnPostBimModel, bimModel, success);
         }
@@ -181,9 +189,8 @@ namespace Veldalin.Vdc.Revit.Mediators
             catch (Exception e)
             {
                 HandleException(e);
-                // Completes through the Post revision callback, so the Patch client is not closed
-                // and the Patch key stays occupied.
-                OnPostBimModelRevision(new BimModelRevision(), false);
+                // Completes through the Patch revision callback, which closes the Patch client.
+                OnPatchBimModelRevision(new BimModelRevision(), false);
             }
         }
         public void OnPatchBimModelRevision(BimModelRevision bimModel, bool success)
