@@ -31,6 +31,10 @@ namespace Veldalin.Vdc.Revit.Mediators
         {
             try
             {
+                if (_clients.ContainsKey(Method.OnGetCompanies))
+                {
+                    return;
+                }
                 _clients.Add(Method.OnGetCompanies, PipeFactory.CreateCompaniesPipe(this));
                 _clients[Method.OnGetCompanies].GetCompanies();
             }
@@ -47,8 +51,12 @@ namespace Veldalin.Vdc.Revit.Mediators
         {
             // Close and remove the client before publishing, so a subscriber that issues a new
             // GetCompanies can register its own client.
-            PipeFactory.EnsureClose(_clients[Method.OnGetCompanies]);
-            _clients.Remove(Method.OnGetCompanies);
+            CompanyServiceClient client;
+            if (_clients.TryGetValue(Method.OnGetCompanies, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnGetCompanies);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetCompanies, companies, success);
         }
@@ -72,8 +80,12 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetCompany(VeldalinCompany company, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetCompany]);
-            _clients.Remove(Method.OnGetCompany);
+            CompanyServiceClient client;
+            if (_clients.TryGetValue(Method.OnGetCompany, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnGetCompany);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetCompany, company, success);
         }
@@ -98,8 +110,12 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetTrades(VeldalinTrade[] trades, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetTrades]);
-            _clients.Remove(Method.OnGetTrades);
+            CompanyServiceClient client;
+            if (_clients.TryGetValue(Method.OnGetTrades, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnGetTrades);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetTrades, trades, success);
         }
