@@ -36,11 +36,17 @@ namespace Veldalin.Vdc.Revit.Mediators
             Action<string, string> onSuccess,
             Action<string, string> onFailure)
         {
+            // A second upload while one is pending fails on its own; the pending one goes on.
+            if (_actionsOnFailure.ContainsKey(Method.OnUploadPath))
+            {
+                onFailure(path, string.Empty);
+                return;
+            }
+
             try
             {
                 // Callbacks are stored before the pipe is created so the completion path can find
-                // them. If a single upload is already pending, this Add throws and the catch
-                // completes that earlier upload instead.
+                // them.
                 _actionsOnSuccess.Add(Method.OnUploadPath, onSuccess);
                 _actionsOnFailure.Add(Method.OnUploadPath, onFailure);
                 _clients.Add(Method.OnUploadPath, PipeFactory.CreateS3Pipe(this));
@@ -57,7 +63,11 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnUploadPath(string path, string uuid, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnUploadPath]);
+            S3ServiceClient client;
+            if (_clients.TryGetValue(Method.OnUploadPath, out client))
+            {
+                PipeFactory.EnsureClose(client);
+            }
 
             // Despite its name, this is true when a callback handled the result. PubSub is used
             // only when no callback was registered.
@@ -93,6 +103,12 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void UploadPaths(long companyId, long projectId, string[] paths)
         {
+            if (_clients.ContainsKey(Method.OnUploadPaths))
+            {
+                PubSub.Instance.Publish(Notification.OnUploadPaths, paths.Distinct().ToDictionary(path => path, path => path), false);
+                return;
+            }
+
             try
             {
                 _clients.Add(Method.OnUploadPaths, PipeFactory.CreateS3Pipe(this));
@@ -101,15 +117,19 @@ namespace Veldalin.Vdc.Revit.Mediators
             catch (Exception e)
             {
                 HandleException(e);
-                // On failure, each path maps to itself in place of a uuid. Duplicate paths make
-                // ToDictionary throw, and a null paths array throws here as well.
-                OnUploadPaths(paths.ToDictionary(path => path, path => path), false);
+                // On failure, each path maps to itself in place of a uuid. Duplicate paths are
+                // listed once; a null paths array still throws here.
+                OnUploadPaths(paths.Distinct().ToDictionary(path => path, path => path), false);
             }
         }
 
         public void OnUploadPaths(Dictionary<string, string> uuids, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnUploadPaths]);
+            S3ServiceClient client;
+            if (_clients.TryGetValue(Method.OnUploadPaths, out client))
+            {
+                PipeFactory.EnsureClose(client);
+            }
             _clients.Remove(Method.OnUploadPaths);
 
             PubSub.Instance.Publish(Notification.OnUploadPaths, uuids, success);
