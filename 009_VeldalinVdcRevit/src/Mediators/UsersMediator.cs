@@ -25,6 +25,11 @@ namespace Veldalin.Vdc.Revit.Mediators
         {
             try
             {
+                if (_clients.ContainsKey(Method.OnGetUser))
+                {
+                    // A request is already pending; its callback publishes the result.
+                    return;
+                }
                 _clients.Add(Method.OnGetUser, PipeFactory.CreateUserPipe(this));
                 // Passes null to the service, which returns the current user.
                 _clients[Method.OnGetUser].GetUser(null);
@@ -39,9 +44,13 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetUser(VeldalinUser user, bool success)
         {
-            // Throws KeyNotFoundException if CreateUserPipe failed before the client was stored.
-            PipeFactory.EnsureClose(_clients[Method.OnGetUser]);
-            _clients.Remove(Method.OnGetUser);
+            // The client is absent if CreateUserPipe failed before it was stored.
+            UserServiceClient client;
+            if (_clients.TryGetValue(Method.OnGetUser, out client))
+            {
+                PipeFactory.EnsureClose(client);
+                _clients.Remove(Method.OnGetUser);
+            }
 
             PubSub.Instance.Publish(Notification.OnGetUser, user, success);
         }
