@@ -219,6 +219,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
 
             // The chosen ids are published only after both checks pass, so other subscribers never
             // receive a pair the user cannot use.
+            if (Company == null || Project == null) return;
             ClearErrorMessages();
             PubSub.Instance.Publish(Notification.SelectCompany, Company.Id);
             PubSub.Instance.Publish(Notification.SelectProject, Project.ProjectId);
