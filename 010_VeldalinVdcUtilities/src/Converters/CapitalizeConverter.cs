@@ -7,9 +7,6 @@ namespace Veldalin.Vdc.Utilities.Converters
 {
 	internal class CapitalizeConverter : IValueConverter
 	{
-		private string _originalValue;
-		private string[] _originalValues;
-
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// A fixed en-US culture keeps title casing the same whatever UI culture the binding
@@ -18,14 +15,9 @@ namespace Veldalin.Vdc.Utilities.Converters
 
 			if (value is string[] valueStrings)
 			{
-				_originalValues = valueStrings;
-
 				return valueStrings.Select(x => textInfo.ToTitleCase(x));
 			}
 
-			// The last input is kept so that ConvertBack hands back the text as it was before
-			// casing, not the title-cased text.
-			_originalValue = (string)value;
 			var myValue = value == null ? string.Empty : (string)value;
 
 			return textInfo.ToTitleCase(myValue);
@@ -33,12 +25,8 @@ namespace Veldalin.Vdc.Utilities.Converters
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			if (value is string[])
-			{
-				return _originalValues ?? value;
-			}
-
-			return _originalValue ?? value;
+			// The edited text goes back as typed; title casing is for display only.
+			return value;
 		}
 	}
 }
