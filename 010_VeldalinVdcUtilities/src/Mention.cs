@@ -22,9 +22,8 @@ namespace Veldalin.Vdc.Utilities
 
         public string ConvertToAPIRequestFormat()
         {
-            // Text and Id are put into the markup unescaped, so a name with quotes or markup
-            // characters goes through as it is.
-            return string.Format("<span class='mention' data-user_id='{0}'>{1}</span>", this.User?.Id, this.Text);
+            // Text is HTML-encoded before it is put into the markup; Id is put in as it is.
+            return string.Format("<span class='mention' data-user_id='{0}'>{1}</span>", this.User?.Id, System.Net.WebUtility.HtmlEncode(this.Text));
         }
 
         #endregion Public methods

@@ -49,10 +49,10 @@ namespace Veldalin.Vdc.Utilities
                     if(Int64.TryParse(node.Attributes["data-user_id"].Value, out long id))
                     {
                         needToBeSkipped = node.InnerText;
-                        var cleanName = needToBeSkipped;
-                        if (needToBeSkipped.StartsWith("@"))
+                        var cleanName = HtmlEntity.DeEntitize(needToBeSkipped);
+                        if (cleanName.StartsWith("@"))
                         {
-                            cleanName = needToBeSkipped.Substring(1);
+                            cleanName = cleanName.Substring(1);
                         }
 
                         // Get or create user for mention
