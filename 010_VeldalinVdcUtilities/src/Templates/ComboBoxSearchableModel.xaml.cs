@@ -189,8 +189,8 @@ namespace Veldalin.Vdc.Utilities.Templates
             }
             else if (property != null)
             {
-                // A null property value throws on ToString.
-                value = property.GetMethod.Invoke(item, null).ToString();
+                // A null property value is read as an empty string.
+                value = property.GetMethod.Invoke(item, null)?.ToString() ?? string.Empty;
             }
             else
             {
