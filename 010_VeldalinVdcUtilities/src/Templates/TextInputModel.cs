@@ -464,6 +464,11 @@ namespace Veldalin.Vdc.Utilities.Templates
                         // This is the first part of the comment
                         MentionableComment.FullCommentPartList.Add(new CommentText(newText));
                     }
+                    else if (comment is Mention && (additionStartingPos == 0 || additionStartingPos == comment.Text.Length))
+                    {
+                        // An @ typed before or right after a mention keeps the mention whole.
+                        MentionableComment.FullCommentPartList.Insert(additionStartingPos == 0 ? commentIndex.Value : commentIndex.Value + 1, new CommentText(diff.Item1));
+                    }
                     else
                     {
                         // For example, typing @ at offset 3 in the part "abcdef" splits it into
@@ -505,7 +510,7 @@ namespace Veldalin.Vdc.Utilities.Templates
                         }
                         else if (comment is Mention)
                         {
-                            MentionableComment.FullCommentPartList.Insert((int)commentIndex + 1, new CommentText(diff.Item1));
+                            MentionableComment.FullCommentPartList.Insert(additionStartingPos == 0 ? (int)commentIndex : (int)commentIndex + 1, new CommentText(diff.Item1));
                         }
                         else if (comment is CommentText commentText)
                         {
