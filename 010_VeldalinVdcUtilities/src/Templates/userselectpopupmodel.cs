@@ -25,7 +25,11 @@ namespace Veldalin.Vdc.Utilities.Templates
             set { SetValue(OnSelectProperty, value); }
         }
 
-        public ObservableCollection<VeldalinUser> Items { get; set; }
+        public ObservableCollection<VeldalinUser> Items
+        {
+            get { return (ObservableCollection<VeldalinUser>)GetValue(ItemsProperty); }
+            set { SetValue(ItemsProperty, value); }
+        }
 
         private static void ItemsPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs d)
         {
