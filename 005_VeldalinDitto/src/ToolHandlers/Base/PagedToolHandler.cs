@@ -128,8 +128,7 @@ namespace Veldalin.Ditto.ToolHandlers.Base
             ResultPage<TModel> listPage,
             CancellationToken cancellationToken)
         {
-            // A null or empty page queues nothing. The caller still reads Data.Count afterwards,
-            // so a null Data would fail there.
+            // A null or empty page queues nothing; the caller counts it as zero.
             if (listPage?.Data == null || listPage.Data.Count == 0)
             {
                 return;
@@ -224,7 +223,7 @@ namespace Veldalin.Ditto.ToolHandlers.Base
 
                 var numExtracted = _ReportProgress(progress, timeEstimate, pageNumber, result.TotalRecords);
 
-                totalRecordCount += result.Data.Count;
+                totalRecordCount += result.Data?.Count ?? 0;
                 // Progress is based on pages times PageSize, not on the items received. With a
                 // total of 600 and a size of 250, page 3 gives 750, so the loop ends. A total of
                 // zero ends after one page.
