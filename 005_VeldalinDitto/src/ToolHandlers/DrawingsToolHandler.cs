@@ -82,7 +82,7 @@ namespace Veldalin.Ditto.ToolHandlers
                                     // Set folders are used only when all revisions are included,
                                     // so that revisions of one drawing from different sets do not
                                     // collide. SingleOrDefault throws if two sets share an id, and
-                                    // that failure ends the tool in the catch below.
+                                    // that failure ends this area in the catch below.
                                     var setName = toolVm.IncludeAllRevisionsOptionsVm.IsSelected
                                         ? drawingArea.DrawingSets.SingleOrDefault(s => s.Id == drawing.DrawingSet.Id)?.Name
                                         : null;
@@ -106,7 +106,7 @@ namespace Veldalin.Ditto.ToolHandlers
                             await ErrorLogger.LogError(userVisibleError, toolVm.Name);
                             BugsnagHelper.Error(apiException, ("Message", apiException.Message), ("Inner Exception", apiException.InnerException?.Message ?? string.Empty),
                                 ("Tool", toolVm.Name), ("User visible error", userVisibleError));
-                            return;
+                            continue;
                         }
                     }
 
