@@ -167,6 +167,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
             }
 
             // The locations view gets the ids here, before publishing becomes possible.
+            if (Company == null || Project == null) return;
             PubSub.Instance.Publish(Notification.SelectCompany, Company.Id);
             PubSub.Instance.Publish(Notification.SelectProject, Project.ProjectId);
             PublishButtonEnabled = true;
@@ -253,6 +254,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
             }
 
             // Second step of the check; the answer comes back in OnGetProjectConfiguration.
+            if (Company == null || Project == null) return;
             new ProjectsMediator().GetProjectConfiguration(Company.Id, Project.ProjectId);
         }
 
