@@ -80,7 +80,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 		{
 			// Timed notifications stay visible for 4 seconds.
 			await Task.Delay(4000);
-			MessageRemovePublish(model);
+			if (Notifications.Contains(model))
+			{
+				MessageRemovePublish(model);
+			}
 		}
 	}
 }
