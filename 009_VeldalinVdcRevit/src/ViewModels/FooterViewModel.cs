@@ -88,7 +88,10 @@ namespace Veldalin.Vdc.Revit.ViewModels
             // 7000 ms is how long a timed notification stays before it is removed.
             await Task.Delay(7000);
 
-            MessageRemove(model);
+            if (Notifications.Contains(model))
+            {
+                MessageRemove(model);
+            }
         }
     }
 }
