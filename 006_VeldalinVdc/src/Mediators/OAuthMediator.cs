@@ -31,8 +31,6 @@ namespace Veldalin.Vdc.Mediators
         {
             try
             {
-                // If CreateOAuthPipe throws, no entry is added, and the indexer in
-                // OnCheckTokenFileExists throws KeyNotFoundException from inside the catch.
                 _clients.Add(Method.OnCheckTokenFileExists, PipeFactory.CreateOAuthPipe(this));
 
                 _clients[Method.OnCheckTokenFileExists].CheckTokenFileExists();
@@ -50,7 +48,10 @@ namespace Veldalin.Vdc.Mediators
         /// </summary>
         public void OnCheckTokenFileExists(bool exists)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnCheckTokenFileExists]);
+            if (_clients.ContainsKey(Method.OnCheckTokenFileExists))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnCheckTokenFileExists]);
+            }
             _clients.Remove(Method.OnCheckTokenFileExists);
 
             Pubsub.Publish(Notification.OnCheckTokenFileExists, exists);
@@ -73,7 +74,10 @@ namespace Veldalin.Vdc.Mediators
 
         public void OnAccess(VeldalinOAuthToken token, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnAccess]);
+            if (_clients.ContainsKey(Method.OnAccess))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnAccess]);
+            }
             _clients.Remove(Method.OnAccess);
 
             // Subscribers cast a to VeldalinOAuthToken and b to bool, so both must be passed in
@@ -98,7 +102,10 @@ namespace Veldalin.Vdc.Mediators
 
         public void OnRefresh(VeldalinOAuthToken token, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnRefresh]);
+            if (_clients.ContainsKey(Method.OnRefresh))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnRefresh]);
+            }
             _clients.Remove(Method.OnRefresh);
 
             Pubsub.Publish(Notification.OnOAuthRefresh, token, success);
@@ -120,7 +127,10 @@ namespace Veldalin.Vdc.Mediators
         }
         public void OnLogout(VeldalinOAuthToken token, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnLogout]);
+            if (_clients.ContainsKey(Method.OnLogout))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnLogout]);
+            }
             _clients.Remove(Method.OnLogout);
 
             Pubsub.Publish(Notification.OnLogout, token, success);
