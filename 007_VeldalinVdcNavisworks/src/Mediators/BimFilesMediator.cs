@@ -75,7 +75,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         public void OnGetBimFile(BimFile association, bool success)
         {
             // shut down pipe
-            PipeFactory.EnsureClose(_clients[Method.OnGetBimFile]);
+            if (_clients.ContainsKey(Method.OnGetBimFile))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetBimFile]);
+            }
             _clients.Remove(Method.OnGetBimFile);
 
             // publish
@@ -106,7 +109,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             }
 
             // shut down pipe
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimFile]);
+            if (_clients.ContainsKey(Method.OnPostBimFile))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostBimFile]);
+            }
             _clients.Remove(Method.OnPostBimFile);
 
             // publish the event using the notification queue
@@ -160,7 +166,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         public void OnDeleteBimFile(bool success)
         {
             // shut down pipe
-            PipeFactory.EnsureClose(_clients[Method.OnDeleteBimFile]);
+            if (_clients.ContainsKey(Method.OnDeleteBimFile))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnDeleteBimFile]);
+            }
             _clients.Remove(Method.OnDeleteBimFile);
 
             // publish
