@@ -44,9 +44,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         }
         public void OnGetBimLevels(BimLevel[] bimLevel, bool success)
         {
-            // No ContainsKey guard: if pipe creation failed, nothing was added and this indexer
-            // throws KeyNotFoundException.
-            PipeFactory.EnsureClose(_clients[Method.OnGetBimLevels]);
+            if (_clients.ContainsKey(Method.OnGetBimLevels))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetBimLevels]);
+            }
             _clients.Remove(Method.OnGetBimLevels);
 
             PubSub.Instance.Publish(Notification.OnGetBimLevels, bimLevel, success);
@@ -72,7 +73,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnDeleteLevel(long levelId, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnDeleteBimLevel]);
+            if (_clients.ContainsKey(Method.OnDeleteBimLevel))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnDeleteBimLevel]);
+            }
             _clients.Remove(Method.OnDeleteBimLevel);
 
             PubSub.Instance.Publish(Notification.OnDeleteBimLevel, levelId, success);
@@ -97,7 +101,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimLevel(BimLevel bimLevel, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimLevel]);
+            if (_clients.ContainsKey(Method.OnPostBimLevel))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostBimLevel]);
+            }
             _clients.Remove(Method.OnPostBimLevel);
 
             PubSub.Instance.Publish(Notification.OnPostBimLevel, bimLevel, success);
@@ -121,7 +128,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPatchBimLevel(BimLevel bimLevel, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPatchBimLevel]);
+            if (_clients.ContainsKey(Method.OnPatchBimLevel))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPatchBimLevel]);
+            }
             _clients.Remove(Method.OnPatchBimLevel);
 
             PubSub.Instance.Publish(Notification.OnPatchBimLevel, bimLevel, success);
@@ -147,7 +157,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimLevels(BimLevel[] levels, BimLevel[] errors, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimLevels]);
+            if (_clients.ContainsKey(Method.OnPostBimLevels))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostBimLevels]);
+            }
             _clients.Remove(Method.OnPostBimLevels);
 
             // The service answer carries the saved levels and the rejected ones separately.
