@@ -41,9 +41,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             try
             {
-                // Adding before calling lets the callback find this pipe; if creation throws,
-                // nothing is added and the catch path's indexer lookup throws
-                // KeyNotFoundException.
+                // Adding before calling lets the callback find this pipe.
                 _clients.Add(Method.OnDeleteModelRevisionPlan, PipeFactory.CreateBimModelRevisionPlansPipe(this));
                 _clients[Method.OnDeleteModelRevisionPlan]
                     .DeleteBimModelRevisionPlan(companyId, projectId, bimModelRevisionPlanId);
@@ -61,7 +59,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             // Close and remove before publishing, so a subscriber that starts another delete of
             // the same kind finds the slot free.
-            PipeFactory.EnsureClose(_clients[Method.OnDeleteModelRevisionPlan]);
+            if (_clients.ContainsKey(Method.OnDeleteModelRevisionPlan))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnDeleteModelRevisionPlan]);
+            }
             _clients.Remove(Method.OnDeleteModelRevisionPlan);
 
             PubSub.Instance.Publish(Notification.OnDeleteBimModelRevisionPlan, bimModelRevisionPlanId, success);
@@ -90,7 +91,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetBimModelRevisionPlans(BimModelRevisionPlan[] bimModelRevisionPlans, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetBimModelRevisionPlans]);
+            if (_clients.ContainsKey(Method.OnGetBimModelRevisionPlans))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetBimModelRevisionPlans]);
+            }
             _clients.Remove(Method.OnGetBimModelRevisionPlans);
 
             PubSub.Instance.Publish(Notification.OnGetBimModelRevisionPlans, bimModelRevisionPlans, success);
@@ -121,7 +125,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         public void OnGetBimModelRevisionPlansByLevelId(BimModelRevisionPlan[] bimModelRevisionPlans,
             long[] ids, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetBimModelRevisionPlansById]);
+            if (_clients.ContainsKey(Method.OnGetBimModelRevisionPlansById))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetBimModelRevisionPlansById]);
+            }
             _clients.Remove(Method.OnGetBimModelRevisionPlansById);
 
             PubSub.Instance.Publish(Notification.OnGetBimModelRevisionPlansByLevelId, bimModelRevisionPlans, ids,
@@ -159,7 +166,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimModelRevisionPlans(BimModelRevisionPlan[] plans, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnPostBimModelRevisionPlans]);
+            if (_clients.ContainsKey(Method.OnPostBimModelRevisionPlans))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostBimModelRevisionPlans]);
+            }
             _clients.Remove(Method.OnPostBimModelRevisionPlans);
 
             // Two notification shapes share one name: with caller types it carries callers, plans
