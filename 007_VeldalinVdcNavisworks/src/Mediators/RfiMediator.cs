@@ -43,7 +43,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetRfiManagers(VeldalinRfiUser[] users, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetRfiManagers]);
+            if (_clients.ContainsKey(Method.OnGetRfiManagers))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetRfiManagers]);
+            }
             _clients.Remove(Method.OnGetRfiManagers);
             PubSub.Instance.Publish(Notification.OnGetRfiManagers, users, success);
         }
@@ -81,9 +84,10 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                 PubSub.Instance.Publish(Notification.MessageAdd, _created);
             }
 
-            // Indexing throws KeyNotFoundException if the pipe was never added, such as when Add
-            // failed because of a duplicate request.
-            PipeFactory.EnsureClose(_clients[Method.OnCreateRfi]);
+            if (_clients.ContainsKey(Method.OnCreateRfi))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnCreateRfi]);
+            }
             _clients.Remove(Method.OnCreateRfi);
             PubSub.Instance.Publish(Notification.OnPostRfi, rfi, success);
         }
@@ -104,14 +108,20 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetRfi(VeldalinRfi rfi, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetRfi]);
+            if (_clients.ContainsKey(Method.OnGetRfi))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetRfi]);
+            }
             _clients.Remove(Method.OnGetRfi);
             PubSub.Instance.Publish(Notification.OnGetRfi, rfi, success);
         }
 
         public void OnGetRfis(VeldalinRfi[] rfis, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetRfis]);
+            if (_clients.ContainsKey(Method.OnGetRfis))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetRfis]);
+            }
             _clients.Remove(Method.OnGetRfis);
             PubSub.Instance.Publish(Notification.OnGetRfis, rfis, success);
         }
