@@ -40,7 +40,10 @@ namespace Veldalin.Vdc.Revit.Mediators
         {
             // Unguarded lookup. This assumes PostLocation stored a client before the service
             // replied.
-            PipeFactory.EnsureClose(_clients[Method.OnPostLocation]);
+            if (_clients.ContainsKey(Method.OnPostLocation))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnPostLocation]);
+            }
             _clients.Remove(Method.OnPostLocation);
 
             PubSub.Instance.Publish(Notification.OnPostLocation, location, success);
@@ -62,7 +65,10 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetLocations(VeldalinLocation[] locations, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetLocations]);
+            if (_clients.ContainsKey(Method.OnGetLocations))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetLocations]);
+            }
             _clients.Remove(Method.OnGetLocations);
 
             // A null locations array with success set to false signals the failure path.
