@@ -39,9 +39,10 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnCheckTokenFileExists(bool exists)
         {
-            // Throws KeyNotFoundException if no client was stored, for example when
-            // CreateOAuthPipe threw.
-            PipeFactory.EnsureClose(_clients[Method.OnCheckTokenFileExists]);
+            if (_clients.ContainsKey(Method.OnCheckTokenFileExists))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnCheckTokenFileExists]);
+            }
             _clients.Remove(Method.OnCheckTokenFileExists);
 
             PubSub.Instance.Publish(Notification.OnCheckTokenFileExists, exists);
