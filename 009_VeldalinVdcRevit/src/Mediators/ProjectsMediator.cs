@@ -44,7 +44,10 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetProject(VeldalinProject project, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetProject]);
+            if (_clients.ContainsKey(Method.OnGetProject))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetProject]);
+            }
             _clients.Remove(Method.OnGetProject);
 
             PubSub.Instance.Publish(Notification.OnGetProject, project, success);
@@ -73,7 +76,10 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetProjects(VeldalinProject[] projects, bool success)
         {
-            PipeFactory.EnsureClose(_clients[Method.OnGetProjects]);
+            if (_clients.ContainsKey(Method.OnGetProjects))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetProjects]);
+            }
             _clients.Remove(Method.OnGetProjects);
 
             PubSub.Instance.Publish(Notification.OnGetProjects, projects, success);
@@ -84,9 +90,11 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetProjectConfiguration(VeldalinProjectConfiguration config, bool success)
         {
-            // The callback is declared before its request method. It still requires a stored
-            // client, or the lookup throws.
-            PipeFactory.EnsureClose(_clients[Method.OnGetProjectConfiguration]);
+            // The callback is declared before its request method.
+            if (_clients.ContainsKey(Method.OnGetProjectConfiguration))
+            {
+                PipeFactory.EnsureClose(_clients[Method.OnGetProjectConfiguration]);
+            }
             _clients.Remove(Method.OnGetProjectConfiguration);
 
             PubSub.Instance.Publish(Notification.OnGetProjectConfiguration, config, success);
