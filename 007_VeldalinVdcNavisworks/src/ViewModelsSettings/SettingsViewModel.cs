@@ -260,6 +260,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsSettings
 		public void OnPatchBimLevel(BimLevel bimLevel, bool success)
 		{
 			PubSub.Instance.Publish(Notification.MessageRemoveSettings, _footerLoading);
+			if (!success) return;
 			var elevFactor = UnitConversion.ScaleFactor(Units.Feet, UnitWatcher.LinearDisplayUnits);
 
 			for (var i = 0; i < BimLevelItems.Count; i++)
