@@ -126,6 +126,28 @@ namespace Veldalin.Ditto.Tests
         }
 
         [Fact]
+        public async Task Extract_EmptyPagesAndOneFailingAlbum_TheRestIsExtracted_AndCompletes()
+        {
+            using (var platform = new FakePlatform())
+            {
+                Serve(platform);
+                platform.On("GET " + Projects + "/extracts/rfis", (r, b) => (200, "{\"xml_extracts\":null}", new { Total = 0 }));
+                platform.On("GET " + Projects + "/forms", (r, b) => (200, "null", new { Total = 0 }));
+                platform.Json("GET " + Projects + "/albums", new[] { new { Id = 3, Name = "Site " }, new { Id = 4, Name = "Yard" } });
+                platform.On("GET " + Projects + "/albums/3/photos", (r, b) => (404, "", null));
+                platform.Json("GET " + Projects + "/albums/4/photos", new[] { new { Id = 41, Name = "q.jpg", FullUrl = platform.Url + "/files/p.jpg" } }, total: 1);
+                var logger = new TestErrorLogger();
+                var container = TestHost.PipelineContainer(platform, logger);
+
+                var coordinator = await TestHost.RunExtractAsync(container, TestHost.NewDir("out"), typeof(RfisVm), typeof(FormsVm), typeof(PhotosVm));
+
+                Assert.Equal("Photos", Assert.Single(logger.ErrorLog).ToolName);
+                Assert.Equal(new[] { "Photos/Yard/41_q.jpg" }, Files(coordinator.ProjectOutputDirectory).Where(f => !f.EndsWith(".csv")));
+                Assert.Equal(ExecutionStatus.Completed, StatusOf(coordinator));
+            }
+        }
+
+        [Fact]
         public async Task Extract_CancelledWhileListing_EndsCancelled()
         {
             using (var platform = new FakePlatform())

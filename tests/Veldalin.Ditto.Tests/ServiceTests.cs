@@ -85,6 +85,24 @@ namespace Veldalin.Ditto.Tests
         }
 
         [Fact]
+        public void FileMapping_SavedAfterEachRun_KeepsEachHeaderOnItsOwnLine_AndEachRowOnce()
+        {
+            var output = TestHost.NewDir("map");
+            var logger = new ErrorLogger();
+            logger.LogFileMapping(output, "a.txt,a_1.txt");
+            logger.LogFileMapping(Path.Combine(output, "Docs"), "b.txt,b_1.txt");
+            logger.SaveFileMapping(output);
+            logger.LogFileMapping(Path.Combine(output, "Docs"), "c.txt,c_1.txt");
+            logger.SaveFileMapping(output);
+
+            const string header = "Original File Name,Modified File Name";
+            Assert.Equal(new[] { header, "a.txt,a_1.txt", "b.txt,b_1.txt", header, "c.txt,c_1.txt" },
+                File.ReadAllLines(Path.Combine(output, "File Rename Information.csv")));
+            Assert.Equal(new[] { header, "b.txt,b_1.txt", header, "c.txt,c_1.txt" },
+                File.ReadAllLines(Path.Combine(output, "Docs", "File Rename Information.csv")));
+        }
+
+        [Fact]
         public void Settings_DeveloperOptionsAndExtractInfo_RoundTripThroughUserConfig()
         {
             var settings = TestHost.NewSettingsService();
