@@ -165,6 +165,10 @@ namespace Veldalin.Vdc.Pipes.Tests
             host.Client.PatchIssue(5, 11, new CoordinationIssuePatch { Id = 900, Description = "moved", PatchDescription = true });
             Assert.True((bool)_calls.Wait(nameof(Calls.OnPatchIssue))[1]);
             Assert.Equal("moved", (string)JObject.Parse(_api.Sent("PATCH /rest/v1.0/coordination_issues/900").Single().Body)["coordination_issue"]["description"]);
+
+            // Empty viewpoint and upload lists are posted like missing ones.
+            host.Client.PostIssue(5, 11, new CoordinationIssue { Title = "Clash", UploadUuids = new string[0], Viewpoints = new CoordinationIssueViewpoint[0] });
+            Assert.True((bool)_calls.WaitAll(nameof(Calls.OnPostIssue), 2)[1][1]);
         }
 
         /// <summary>One page of issues numbered from 1, with the Total header given.</summary>

@@ -67,16 +67,22 @@ namespace Veldalin.Vdc.Pipes.Tests
             _api.On("GET /rest/v1.1/projects/11/drawing_areas", r => new ApiStandIn.Reply { Status = 403 });
             using var issues = new Hosted<ICoordinationIssuesService>(typeof(CoordinationIssuesService), _calls);
             using var drawings = new Hosted<IDrawingsService>(typeof(DrawingsService), _calls);
+            using var s3 = new Hosted<IS3Service>(typeof(S3Service), _calls);
 
             issues.Client.GetIssues(5, 11, new List<CoordinationIssueFilterItem>());
             issues.Client.PostIssue(5, 11, new CoordinationIssue { Title = "" });
             drawings.Client.GetDrawingAreas(5, 11);
+            s3.Client.UploadPaths(5, 11, new[] { "plan.png", "plan.png" });
 
             Assert.False((bool)_calls.Wait(nameof(Calls.OnGetIssues))[1]);
             Assert.False((bool)_calls.Wait(nameof(Calls.OnPostIssue))[1]);
             Assert.False((bool)_calls.Wait(nameof(Calls.OnGetDrawingAreas))[1]);
+            // A batch naming one path twice fails as a whole, listing the path once.
+            var uploads = _calls.Wait(nameof(Calls.OnUploadPaths));
+            Assert.False((bool)uploads[1]);
+            Assert.Equal(new[] { "plan.png" }, ((Dictionary<string, string>)uploads[0]).Keys);
             Thread.Sleep(1000);
-            Assert.Equal(new[] { 1, 1, 1 }, new[] { nameof(Calls.OnGetIssues), nameof(Calls.OnPostIssue), nameof(Calls.OnGetDrawingAreas) }.Select(_calls.Count));
+            Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { nameof(Calls.OnGetIssues), nameof(Calls.OnPostIssue), nameof(Calls.OnGetDrawingAreas), nameof(Calls.OnUploadPaths) }.Select(_calls.Count));
         }
 
         [Fact]
