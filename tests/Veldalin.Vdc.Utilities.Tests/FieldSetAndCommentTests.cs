@@ -96,5 +96,17 @@ namespace Veldalin.Vdc.Utilities.Tests
             Assert.NotSame(comment.FullCommentPartList[0], copy.FullCommentPartList[0]);
             Assert.Equal(comment.ConvertToCommentBody(), copy.ConvertToCommentBody());
         }
+
+        [Fact]
+        public void MentionNamesAreEncodedOnceInTheBody()
+        {
+            var mention = new Mention(new VeldalinUser { Id = 7, Name = "Bo <Co>", Company = "" });
+            Assert.Equal("<span class='mention' data-user_id='7'>@Bo &lt;Co&gt;</span> hi",
+                new MentionableComment(mention, new CommentText(" hi")).ConvertToCommentBody());
+
+            var parsed = new MentionableComment("<span class='mention' data-user_id='8'>@Cy &amp; Di</span>", null);
+            Assert.Equal("@Cy & Di", parsed.Text);
+            Assert.Equal("<span class='mention' data-user_id='8'>@Cy &amp; Di</span>", parsed.ConvertToCommentBody());
+        }
     }
 }
