@@ -1372,13 +1372,12 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
       var isElevated = lazyLoader.CurrentIssue.Status == "blocked" ||
                        lazyLoader.CurrentIssue.Status == "unblocked";
 
-      // Despite its name, this flag is also true for admins and for the current assignee.
-      var createdByCurrentUser = PermissionsManager.Instance.IsCoordinationIssuesAdmin ||
+      var isCreatorAssigneeOrAdmin = PermissionsManager.Instance.IsCoordinationIssuesAdmin ||
                                  lazyLoader.CurrentIssue.CreatedBy.Id.Equals(_currentUser.Id) ||
                                  (lazyLoader.CurrentIssue.Assignee != null &&
                                   lazyLoader.CurrentIssue.Assignee.Id.Equals(_currentUser.Id));
 
-      EnableElevateToRFI = !isLinked && !isElevated && createdByCurrentUser &&
+      EnableElevateToRFI = !isLinked && !isElevated && isCreatorAssigneeOrAdmin &&
                            PermissionsManager.Instance.IsElevateToRFIPermitted;
 
       // Tooltip order: already elevated, then linked, then other creator, then the remaining
@@ -1391,7 +1390,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
       {
         TooltipElevateToRFI = Resources.IssueCannotElevateBecauseLinked;
       }
-      else if (!createdByCurrentUser)
+      else if (!isCreatorAssigneeOrAdmin)
       {
         TooltipElevateToRFI = Resources.IssueCannotElevateBecauseCreatedByDifferentUser;
       }

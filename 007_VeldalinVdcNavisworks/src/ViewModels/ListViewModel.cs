@@ -799,7 +799,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                 var viewpointGroups = new Dictionary<string, FolderItem>();
                 var viewpointStatus = new Dictionary<string, List<FolderItem>>();
                 var viewpointGuids = new Dictionary<long, Guid>();
-                var commentGuids = new Dictionary<long, Guid>();
+                var statusFolderGuids = new Dictionary<long, Guid>();
 
                 // Snapshot of the filtered and sorted rows that have a cached issue, so the archive
                 // follows what the list shows and in the same order.
@@ -852,9 +852,8 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                     // Add throws on a duplicate issue Id, so two visible rows with the same Id
                     // abort the archive.
                     viewpointGuids.Add(issue.Id, Guid.NewGuid());
-                    // Despite its name, this map holds the status folder Guid for each issue,
-                    // which is used to place the viewpoint in the loop below.
-                    commentGuids[issue.Id] = statusGroup.Guid;
+                    // The status folder Guid of each issue places its viewpoint in the loop below.
+                    statusFolderGuids[issue.Id] = statusGroup.Guid;
 
                     var viewpoint = CreateViewpointWithComments(issue, viewpointGuids[issue.Id]);
                     Application.ActiveDocument.SavedViewpoints.AddCopy(viewpoint);
@@ -874,7 +873,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                     var savedViewpoint = (SavedViewpoint)savedViewPoints[index];
                     Application.ActiveDocument.SavedViewpoints.ReplaceFromCurrentView(savedViewpoint);
 
-                    var statusGroupIndex = savedViewPoints.IndexOfGuid(commentGuids[issue.Id]);
+                    var statusGroupIndex = savedViewPoints.IndexOfGuid(statusFolderGuids[issue.Id]);
                     var statusGroup = (FolderItem)savedViewPoints[statusGroupIndex];
                     Application.ActiveDocument.SavedViewpoints.Move(savedViewpoint.Parent, index, statusGroup, statusGroup.Children.Count);
                 }

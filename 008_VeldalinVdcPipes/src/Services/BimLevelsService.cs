@@ -79,7 +79,7 @@ namespace Veldalin.Vdc.Pipes.Services
         {
             try
             {
-                var wrapper = new InternalPathBimLevelWrapper()
+                var wrapper = new InternalPatchBimLevelWrapper()
                 {
                     ProjectId = projectId,
                     BimLevel =

@@ -68,7 +68,7 @@ public partial class BimLevelsService
         public long LocationId;
     }
     
-    internal class InternalPathBimLevelWrapper
+    internal class InternalPatchBimLevelWrapper
     {
         [JsonProperty("project_id")]
         public long ProjectId;

@@ -69,9 +69,8 @@ namespace Veldalin.Vdc.Revit.Mediators
                 PipeFactory.EnsureClose(client);
             }
 
-            // Despite its name, this is true when a callback handled the result. PubSub is used
-            // only when no callback was registered.
-            bool hasNoAction = false;
+            // PubSub is used only when no callback was registered.
+            bool handledByCallback = false;
 
             if (success
              && _actionsOnSuccess.ContainsKey(Method.OnUploadPath))
@@ -79,12 +78,12 @@ namespace Veldalin.Vdc.Revit.Mediators
                 // A successful result with no success callback falls through to the failure
                 // callback when one exists.
                 _actionsOnSuccess[Method.OnUploadPath](path, uuid);
-                hasNoAction = true;
+                handledByCallback = true;
             }
             else if (_actionsOnFailure.ContainsKey(Method.OnUploadPath))
             {
                 _actionsOnFailure[Method.OnUploadPath](path, uuid);
-                hasNoAction = true;
+                handledByCallback = true;
             }
 
             // All three entries are removed only after a callback has run. If the callback throws,
@@ -93,7 +92,7 @@ namespace Veldalin.Vdc.Revit.Mediators
             _actionsOnSuccess.Remove(Method.OnUploadPath);
             _actionsOnFailure.Remove(Method.OnUploadPath);
 
-            if (!hasNoAction)
+            if (!handledByCallback)
             {
                 PubSub.Instance.Publish(Notification.OnUploadPath, path, uuid, success);
             }

@@ -17,8 +17,8 @@ namespace Quarivel.Updater.Operations
         public override string GetMessage(PerformUpdateAppState state)
         {
             const string descriptor = "Deleting the following files:";
-            IEnumerable<string> prunableDirs = PruningHelper.GetPruneableNupkgFiles(state.PackagesDirectoryPath);
-            return StringsHelper.GetList(descriptor, prunableDirs);
+            IEnumerable<string> prunableNupkgFiles = PruningHelper.GetPruneableNupkgFiles(state.PackagesDirectoryPath);
+            return StringsHelper.GetList(descriptor, prunableNupkgFiles);
         }
     }
 }
