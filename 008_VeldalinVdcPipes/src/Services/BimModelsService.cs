@@ -196,7 +196,7 @@ namespace Veldalin.Vdc.Pipes.Services
                     ProjectId = projectId,
                     BimGeometryFileBundle = new InternalPostBimGeometryFileBundle
                     {
-                        Id = bimGeometryFileBundle.Id,
+                        BimModelRevisionId = bimGeometryFileBundle.Id,
                         CellUploadUuid = bimGeometryFileBundle.CellUploadUuid,
                         NodeUploadUuid = bimGeometryFileBundle.NodeUploadUuid,
                         MeshNodeUploadUuid = bimGeometryFileBundle.MeshNodeUploadUuid,
@@ -310,11 +310,8 @@ namespace Veldalin.Vdc.Pipes.Services
 
         internal class InternalPostBimGeometryFileBundle
         {
-            /// <summary>
-            /// The field is named Id, but it serializes as bim_model_revision_id.
-            /// </summary>
             [JsonProperty("bim_model_revision_id")]
-            public long Id;
+            public long BimModelRevisionId;
             [JsonProperty("cell_upload_uuid")]
             public string CellUploadUuid;
             [JsonProperty("node_upload_uuid")]
