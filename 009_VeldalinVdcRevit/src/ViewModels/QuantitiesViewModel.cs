@@ -52,26 +52,26 @@ namespace Veldalin.Vdc.Revit.ViewModels
             // With no entries there is no last one and the list stays empty. The comma between
             // objects is skipped by value, so a later entry with the same text as the last one also
             // loses its comma.
-            string ult = _quants.LastOrDefault();
+            string lastQuant = _quants.LastOrDefault();
 
             // Each entry is a " | " separated list of key:value pairs built by CollectQuantities;
             // each pair becomes one member of a JSON object.
-            foreach (string horse in _quants)
+            foreach (string quant in _quants)
             {
                 quantJSON.Append("{");
                 // Values are appended as collected, so a value that contains " | " is split into
                 // extra pieces here.
-                var str = horse.Split(new[] { " | " }, System.StringSplitOptions.None);
+                var pairs = quant.Split(new[] { " | " }, System.StringSplitOptions.None);
 
-                foreach (var word in str)
+                foreach (var pair in pairs)
                 {
                     // The separator comma is skipped by comparing text, not position. With pieces
                     // Name:"A" | ID:"1" | Name:"A", neither Name:"A" piece gets a comma.
-                    var words = str[str.Count() - 1];
+                    var lastPair = pairs[pairs.Count() - 1];
 
-                    quantJSON.Append(word);
+                    quantJSON.Append(pair);
 
-                    if (!word.Equals(words))
+                    if (!pair.Equals(lastPair))
                     {
                         quantJSON.Append(",");
                     }
@@ -79,7 +79,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
 
                 quantJSON.Append("}");
 
-                if (!horse.Equals(ult))
+                if (!quant.Equals(lastQuant))
                 {
                     quantJSON.Append(",");
                 }
