@@ -218,11 +218,11 @@ namespace Veldalin.Ditto.ViewModels
 
         private void _LoadTools(object sender, EventArgs e)
         {
-            var gcvm = sender as HeaderControlVm;
-            if (gcvm != null)
+            var headerVm = sender as HeaderControlVm;
+            if (headerVm != null)
             {
-                SelectedCompany = gcvm.SelectedCompany;
-                SelectedProject = gcvm.SelectedProject;
+                SelectedCompany = headerVm.SelectedCompany;
+                SelectedProject = headerVm.SelectedProject;
                 LoadingTask = Nito.Mvvm.NotifyTask.Create(
                                             _LoadToolsAsync);
             }

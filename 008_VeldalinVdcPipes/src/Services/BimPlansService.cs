@@ -94,11 +94,11 @@ namespace Veldalin.Vdc.Pipes.Services
                     mediaType: "application/json");
 
                 // The batch response splits the plans that were created from those that were
-                // rejected. When success is false, plans2 may be null, and then reading its fields
+                // rejected. When success is false, batchResult may be null, and then reading its fields
                 // throws and the catch reports an all-empty failure.
-                var (plans2, success) = RequestHelper.Send<InternalPostBimPlanBatchRes>(request);
+                var (batchResult, success) = RequestHelper.Send<InternalPostBimPlanBatchRes>(request);
                 OperationContext.Current.GetCallbackChannel<IBimPlansCallback>()
-                    .OnPostBimPlans(plans2.bimPlans, plans2.errors, success);
+                    .OnPostBimPlans(batchResult.bimPlans, batchResult.errors, success);
             }
             catch (Exception e)
             {
