@@ -415,12 +415,12 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             NextButtonEnabled = false;
             NextButtonLoading = true;
 
-            FlowStep1();
+            PostLevelIfNew();
         }
 
-        private void FlowStep1()
+        private void PostLevelIfNew()
         {
-            _logger.Verbose("Starting AddSheets FlowStep1");
+            _logger.Verbose("Starting AddSheets PostLevelIfNew");
 
             if (!UseExistingLevel)
             {
@@ -436,7 +436,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                     LocationId = _location.Id
                 };
                 
-                // This flag lets OnPostBimLevel move on to FlowStep2 only for a post started here,
+                // This flag lets OnPostBimLevel move on to AddSheetsAndCalibrate only for a post started here,
                 // so a posted-level callback from elsewhere adds the item without advancing the
                 // flow.
                 _isPostingLevel = true;
@@ -445,7 +445,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             }
             else
             {
-                FlowStep2();
+                AddSheetsAndCalibrate();
             }
         }
 
@@ -472,13 +472,13 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             if (_isPostingLevel)
             {
                 _isPostingLevel = false;
-                FlowStep2();
+                AddSheetsAndCalibrate();
             }
         }
 
-        private void FlowStep2()
+        private void AddSheetsAndCalibrate()
         {
-            _logger.Verbose("Starting AddSheets FlowStep2");
+            _logger.Verbose("Starting AddSheets AddSheetsAndCalibrate");
 
             BimLevel level = GetBimLevelFromBimLevelItems();
             // If the selected level is not in the loaded BimLevels, only its Id is sent onward.
