@@ -428,7 +428,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
                     _n.Add(Normals[idxInVertex + 2]);
                     // The new local index is the vertex count minus one, taken right after its
                     // three floats are appended.
-                    _vertexNewIndexes.Add(idxInVertex, (int)(_v.Count / 3) - 1);
+                    _vertexNewIndexes.Add(idxInVertex, _v.Count / 3 - 1);
                     _f.Add((ushort)((_v.Count / 3) - 1));
                 }
             }

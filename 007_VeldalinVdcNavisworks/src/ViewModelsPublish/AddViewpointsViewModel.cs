@@ -477,17 +477,17 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             }
 
             // The button is enabled only for 1 to 200 checked viewpoints. Groups are not counted.
-            AddViewpointButtonEnabled = count > 0 && count <= 200;
+            AddViewpointButtonEnabled = count > 0 && count <= Helpers.Constants.MaxViewpoints;
 
             // The footer error is always removed first and re-added only when over the limit, so
             // it never appears twice and clears once the count drops.
             PubSub.Instance.Publish(Notification.MessageRemovePublish, _maxViewpointsError);
 
-            if (count > 200)
+            if (count > Helpers.Constants.MaxViewpoints)
             {
                 // The message shows the limit and how many to uncheck. For example, 205 checked
                 // formats as 200 and 5.
-                _maxViewpointsError.Message = string.Format(Resources.ErrorMaxViewpointsUncheck, 200, count - 200);
+                _maxViewpointsError.Message = string.Format(Resources.ErrorMaxViewpointsUncheck, Helpers.Constants.MaxViewpoints, count - Helpers.Constants.MaxViewpoints);
                 PubSub.Instance.Publish(Notification.MessageAddPublish, _maxViewpointsError);
             }
 

@@ -106,7 +106,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
         public RelayCommand SectionBoxWarningLearnMoreClick { get; }
         public VeldalinDrawing Drawing { get; set; }
         public List<Status> Statuses => PublishStatus.Statuses;
-        public string AddViewpointsToolTip => string.Format(Resources.ModelsMaxViewsLimit, 200);
+        public string AddViewpointsToolTip => string.Format(Resources.ModelsMaxViewsLimit, Helpers.Constants.MaxViewpoints);
 
         public bool AddViewpointsButtonEnabled
         {
@@ -606,7 +606,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 return;
             }
 
-            AddViewpointsButtonEnabled = _viewpointsToExport.Count < 200;
+            AddViewpointsButtonEnabled = _viewpointsToExport.Count < Helpers.Constants.MaxViewpoints;
 
             PubSub.Instance.Publish(Notification.MessageRemovePublish, _modelNameAlreadyInUse);
             foreach (var model in lazyLoader.BimModels)
@@ -625,7 +625,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 return;
             }
 
-            if (Status == null || Plans.Count == 0 || _viewpointsToExport.Count > 200)
+            if (Status == null || Plans.Count == 0 || _viewpointsToExport.Count > Helpers.Constants.MaxViewpoints)
             {
                 PublishButtonEnabled = false;
                 return;
@@ -1856,7 +1856,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
         /// </summary>
         private void ReBuildTree()
         {
-            // Step 1: Collect GUIDs we must keep (viewpoints + all their ancestors)
+            // Collect GUIDs we must keep (viewpoints + all their ancestors)
             var requiredGuids = Viewpoints
                 .Select(v => v.Guid)
                 .ToHashSet();

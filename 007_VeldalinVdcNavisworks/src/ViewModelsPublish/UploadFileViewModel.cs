@@ -497,7 +497,7 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             // Size is in whole megabytes, rounded down by integer division, so 5119.9 MB becomes
             // 5119 and passes the limit. A missing file counts as 0, which passes the check and
             // then fails in UploadToS3.
-            _fileSize = File.Exists(filePath) ? new FileInfo(filePath).Length / (1024 * 1024) : 0; // convert to megabytes
+            _fileSize = File.Exists(filePath) ? new FileInfo(filePath).Length / Helpers.Constants.OneMb : 0; // convert to megabytes
 
             if (_fileSize < FileSizeLimit)
             {
