@@ -68,8 +68,9 @@ namespace Veldalin.Vdc.Navisworks
         ymax = _3dA.Y;
       }
 
-      // The view is refitted around the two picked points with each bound scaled by 1.2. This
-      // scales about the origin, so the padding is only symmetric when the bounds are positive.
+      // The view is refitted around the two picked points with each bound scaled by 1.2.
+      // AdjustViewToOrthoTop divides the centre by the same 1.2, so the view stays centred on
+      // the points whatever their sign.
       var over = 1.2;
       var ptBasePointPaddingMax = new Point3D(xmax * over, ymax * over, model.Max.Z * over);
       NavisworksViews.AdjustViewToOrthoTop(new Point3D(xmin * over, ymin * over, model.Min.Z * over), ptBasePointPaddingMax);

@@ -435,8 +435,8 @@ namespace Veldalin.Vdc.Utilities.VeldalinApiObjects
         public long Id { get; set; }
 
         /// <summary>
-        /// Non-nullable, so a JSON null for a root folder fails deserialization instead of giving
-        /// 0.
+        /// Non-nullable; the service's reader ignores nulls, so a JSON null for a root folder
+        /// leaves 0.
         /// </summary>
         [JsonProperty("parent_id")]
         public long ParentId { get; set; }
