@@ -19,7 +19,7 @@ namespace Veldalin.Ditto
     public App()
     {
       _SetupLogging();
-      BugsnagHelper.Inititialize();
+      BugsnagHelper.Initialize();
     }
 
     internal StartupOptions StartupOptions { get; set; }

@@ -173,10 +173,10 @@ namespace Veldalin.Vdc.Navisworks
                 // _panes. LoadedPlugin is used, not TryLoadPlugin, so an unloaded pane is not
                 // loaded just to hide it.
                 case "Off":
-                    foreach (string paramater in parameters)
+                    foreach (string parameter in parameters)
                     {
-                        CheckedButtons[paramater] = false;
-                        var plugin = _panes[paramater].LoadedPlugin as DockPanePlugin;
+                        CheckedButtons[parameter] = false;
+                        var plugin = _panes[parameter].LoadedPlugin as DockPanePlugin;
                         if (plugin != null)
                         {
                             plugin.Visible = false;

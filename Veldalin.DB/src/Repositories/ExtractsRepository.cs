@@ -122,8 +122,8 @@ namespace Veldalin.DB.Repositories
                 context =>
                     context
                         .Templates
-                        .Where(temmplate => temmplate.ExtractRequestId == extractRequestId &&
-                                             temmplate.ToolTypeId == toolTypeId && !temmplate.IsProcessed)
+                        .Where(template => template.ExtractRequestId == extractRequestId &&
+                                             template.ToolTypeId == toolTypeId && !template.IsProcessed)
                         .Take(maxCount)
                         .ToList());
         }
@@ -160,7 +160,7 @@ namespace Veldalin.DB.Repositories
                 context =>
                     context
                         .Templates
-                        .Where(temmplate => temmplate.ExtractRequestId == extractRequestId)
+                        .Where(template => template.ExtractRequestId == extractRequestId)
                         .ToList());
         }
 

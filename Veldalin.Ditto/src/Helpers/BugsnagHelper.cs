@@ -29,7 +29,7 @@ namespace Veldalin.Ditto.Helpers
         /// <summary>
         /// Must run before any Error, Warning, Info or Fatal call, as _client is null until then.
         /// </summary>
-        public static void Inititialize()
+        public static void Initialize()
         {
             _config = new Configuration(ApiKey)
             {

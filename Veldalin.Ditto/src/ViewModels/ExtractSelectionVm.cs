@@ -86,7 +86,7 @@ namespace Veldalin.Ditto.ViewModels
         private Nito.Mvvm.NotifyTask _loadingTask;
         private BaseVm _headerViewModel;
         private string _outputDirectory;
-        private bool _isSellectAllSelected;
+        private bool _isSelectAllSelected;
         private Company _selectedCompany;
         private Project _selectedProject;
 
@@ -137,14 +137,14 @@ namespace Veldalin.Ditto.ViewModels
         public ICommand OpenDirectoryCommand { get; }
 
         public bool IsSelectAllSelected { 
-            get { return _isSellectAllSelected; } 
+            get { return _isSelectAllSelected; } 
             set { 
                 // Every tool is set on each assignment, even when the value is unchanged, so
                 // individual choices are overwritten.
-                _isSellectAllSelected = value;
+                _isSelectAllSelected = value;
                 foreach (BaseToolVm toolVm in Tools)
                 {
-                    toolVm.IsSelected = _isSellectAllSelected;
+                    toolVm.IsSelected = _isSelectAllSelected;
                 }
                 OnPropertyChanged(nameof(IsSelectAllSelected));
             } 

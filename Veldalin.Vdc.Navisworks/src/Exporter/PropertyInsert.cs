@@ -48,14 +48,14 @@ namespace Veldalin.Vdc.Navisworks.Exporter
 
                 var setVersionTable =
                     "PRAGMA user_version = '1';";
-                ExcuteCommand(setVersionTable);
+                ExecuteCommand(setVersionTable);
 
                 var createStringTable =
                     "create table if not exists properties(object INT, category INT, name INT, value INT);";
                 var createStringObjectIndex =
                     "create index if not exists propobject ON properties(object);";
-                ExcuteCommand(createStringTable);
-                ExcuteCommand(createStringObjectIndex);
+                ExecuteCommand(createStringTable);
+                ExecuteCommand(createStringObjectIndex);
 
                 createStringTable =
                     "create table if not exists objects(id INT PRIMARY KEY, name INT) WITHOUT ROWID;";
@@ -63,30 +63,30 @@ namespace Veldalin.Vdc.Navisworks.Exporter
                     "create index if not exists objectid on objects(id);";
                 var createStringNameIndex =
                     "create index if not exists objectname on objects(name);";
-                ExcuteCommand(createStringTable);
-                ExcuteCommand(createStringObjectIndex);
-                ExcuteCommand(createStringNameIndex);
+                ExecuteCommand(createStringTable);
+                ExecuteCommand(createStringObjectIndex);
+                ExecuteCommand(createStringNameIndex);
 
                 createStringTable =
                     "create table if not exists strings(id INTEGER PRIMARY KEY ASC, string TEXT NOT NULL UNIQUE);";
                 createStringObjectIndex =
                     "create unique index if not exists stringindex on strings(string ASC);";
-                ExcuteCommand(createStringTable);
-                ExcuteCommand(createStringObjectIndex);
+                ExecuteCommand(createStringTable);
+                ExecuteCommand(createStringObjectIndex);
 
                 createStringTable =
                     "create table if not exists selectionsets(name TEXT, category_id INT, guid TEXT UNIQUE);";
                 createStringObjectIndex =
                     "create index if not exists iguid on selectionsets(guid);";
-                ExcuteCommand(createStringTable);
-                ExcuteCommand(createStringObjectIndex);
+                ExecuteCommand(createStringTable);
+                ExecuteCommand(createStringObjectIndex);
 
                 createStringTable =
                     "create table if not exists objectselections(selectionset_id INT, object_id INT, object_idx INT);";
                 createStringObjectIndex =
                     "create index if not exists selectionobj on objectselections(selectionset_id, object_id);";
-                ExcuteCommand(createStringTable);
-                ExcuteCommand(createStringObjectIndex);
+                ExecuteCommand(createStringTable);
+                ExecuteCommand(createStringObjectIndex);
 
                 CreateView();
             }
@@ -117,7 +117,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
                                 strings s,
                                 objects o
                             WHERE o.name = s.id";
-            ExcuteCommand(createObjectNameView);
+            ExecuteCommand(createObjectNameView);
 
             //vw_object_properties
             var createObjectPropertiesView =
@@ -135,7 +135,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
                             strings v
                         WHERE
                             p.category = c.id AND p.name = n.id AND p.value = v.id";
-            ExcuteCommand(createObjectPropertiesView);
+            ExecuteCommand(createObjectPropertiesView);
 
             // filter holds, for every row of an object, the first of that object's categories in
             // the CASE order. For example, an object with both "Element" and "Civil3D" rows gets
@@ -166,7 +166,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
                             ) AS filter
                         FROM vw_object_properties p
                         ORDER BY name ASC";
-            ExcuteCommand(createElementDetailView);
+            ExecuteCommand(createElementDetailView);
         }
         /// <summary>
         /// 插入对象名字
@@ -283,7 +283,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
         /// 执行一条SQL语句!!!必须Close或Dispose
         /// </summary>
         /// <param name="sql"></param>
-        private void ExcuteCommand(string sql)
+        private void ExecuteCommand(string sql)
         {
             // _command is replaced on every call and disposed when the block ends, so the field
             // never holds a live command once a call returns.
@@ -298,7 +298,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
         /// </summary>
         /// <param name="s"></param>
         /// <returns></returns>
-        private long ExcuteReaderOneGetId(string s)
+        private long ExecuteReaderOneGetId(string s)
         {
             using (var cmd = _mDbconnection.CreateCommand())
             {
@@ -343,7 +343,7 @@ namespace Veldalin.Vdc.Navisworks.Exporter
             long tresult = 0;
             try
             {
-                tresult = ExcuteReaderOneGetId(s);
+                tresult = ExecuteReaderOneGetId(s);
                 if (tresult == -1)
                 {
                     using (var cmd = _mDbconnection.CreateCommand())

@@ -53,8 +53,8 @@ namespace Veldalin.Vdc.Pipes.Services
         /// </summary>
         public void GetIssues(long companyId, long projectId, List<CoordinationIssueFilterItem> sources)
         {
-            var commaSeperatedCoordinationFilesIds = string.Join(",", sources.Select(i => i.Id).ToList());
-            LogHelper.Log.Debug($"{nameof(CoordinationIssuesService)}.{nameof(GetIssues)} project {projectId}, company {companyId}, sources [{commaSeperatedCoordinationFilesIds}]");
+            var commaSeparatedCoordinationFileIds = string.Join(",", sources.Select(i => i.Id).ToList());
+            LogHelper.Log.Debug($"{nameof(CoordinationIssuesService)}.{nameof(GetIssues)} project {projectId}, company {companyId}, sources [{commaSeparatedCoordinationFileIds}]");
             // OperationContext.Current is tied to the incoming call's thread. It is captured here
             // because the callback and error handlers may run after an await on another thread,
             // where Current is no longer set.

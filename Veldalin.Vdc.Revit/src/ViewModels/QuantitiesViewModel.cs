@@ -30,7 +30,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
         /// </summary>
         public void OnNextClick()
         {
-            ConvertoJSON();
+            ConvertToJSON();
             ExportJSON();
         }
         public void ViewChange(PluginView view)
@@ -43,7 +43,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
         /// <summary>
         /// Processes the collected quantities and parameters, creating the necesary format for them to be exported as a JSON file. 
         /// </summary>
-        public void ConvertoJSON()
+        public void ConvertToJSON()
         {
             quantJSON.Clear();
 
