@@ -75,11 +75,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         public void OnGetBimFile(BimFile association, bool success)
         {
             // shut down pipe
-            if (_clients.ContainsKey(Method.OnGetBimFile))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetBimFile]);
-            }
-            _clients.Remove(Method.OnGetBimFile);
+            PipeFactory.EnsureClose(_clients, Method.OnGetBimFile);
 
             // publish
             PubSub.Instance.Publish(Notification.OnGetBimFile, association, success);
@@ -109,11 +105,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             }
 
             // shut down pipe
-            if (_clients.ContainsKey(Method.OnPostBimFile))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimFile]);
-            }
-            _clients.Remove(Method.OnPostBimFile);
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimFile);
 
             // publish the event using the notification queue
             PubSub.Instance.Publish(Notification.OnPostBimFile, association, success);
@@ -166,11 +158,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         public void OnDeleteBimFile(bool success)
         {
             // shut down pipe
-            if (_clients.ContainsKey(Method.OnDeleteBimFile))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnDeleteBimFile]);
-            }
-            _clients.Remove(Method.OnDeleteBimFile);
+            PipeFactory.EnsureClose(_clients, Method.OnDeleteBimFile);
 
             // publish
             PubSub.Instance.Publish(Notification.OnDeleteBimFile, success);

@@ -44,11 +44,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         }
         public void OnGetBimLevels(BimLevel[] bimLevel, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetBimLevels))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetBimLevels]);
-            }
-            _clients.Remove(Method.OnGetBimLevels);
+            PipeFactory.EnsureClose(_clients, Method.OnGetBimLevels);
 
             PubSub.Instance.Publish(Notification.OnGetBimLevels, bimLevel, success);
         }
@@ -73,11 +69,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnDeleteLevel(long levelId, bool success)
         {
-            if (_clients.ContainsKey(Method.OnDeleteBimLevel))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnDeleteBimLevel]);
-            }
-            _clients.Remove(Method.OnDeleteBimLevel);
+            PipeFactory.EnsureClose(_clients, Method.OnDeleteBimLevel);
 
             PubSub.Instance.Publish(Notification.OnDeleteBimLevel, levelId, success);
         }
@@ -101,11 +93,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimLevel(BimLevel bimLevel, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimLevel))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimLevel]);
-            }
-            _clients.Remove(Method.OnPostBimLevel);
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimLevel);
 
             PubSub.Instance.Publish(Notification.OnPostBimLevel, bimLevel, success);
         }
@@ -128,11 +116,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPatchBimLevel(BimLevel bimLevel, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPatchBimLevel))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPatchBimLevel]);
-            }
-            _clients.Remove(Method.OnPatchBimLevel);
+            PipeFactory.EnsureClose(_clients, Method.OnPatchBimLevel);
 
             PubSub.Instance.Publish(Notification.OnPatchBimLevel, bimLevel, success);
         }
@@ -157,11 +141,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimLevels(BimLevel[] levels, BimLevel[] errors, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimLevels))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimLevels]);
-            }
-            _clients.Remove(Method.OnPostBimLevels);
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimLevels);
 
             // The service answer carries the saved levels and the rejected ones separately.
             PubSub.Instance.Publish(Notification.OnPostBimLevels, levels, errors, success);

@@ -59,11 +59,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             // Close and remove before publishing, so a subscriber that starts another delete of
             // the same kind finds the slot free.
-            if (_clients.ContainsKey(Method.OnDeleteModelRevisionPlan))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnDeleteModelRevisionPlan]);
-            }
-            _clients.Remove(Method.OnDeleteModelRevisionPlan);
+            PipeFactory.EnsureClose(_clients, Method.OnDeleteModelRevisionPlan);
 
             PubSub.Instance.Publish(Notification.OnDeleteBimModelRevisionPlan, bimModelRevisionPlanId, success);
         }
@@ -91,11 +87,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetBimModelRevisionPlans(BimModelRevisionPlan[] bimModelRevisionPlans, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetBimModelRevisionPlans))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetBimModelRevisionPlans]);
-            }
-            _clients.Remove(Method.OnGetBimModelRevisionPlans);
+            PipeFactory.EnsureClose(_clients, Method.OnGetBimModelRevisionPlans);
 
             PubSub.Instance.Publish(Notification.OnGetBimModelRevisionPlans, bimModelRevisionPlans, success);
         }
@@ -125,11 +117,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         public void OnGetBimModelRevisionPlansByLevelId(BimModelRevisionPlan[] bimModelRevisionPlans,
             long[] ids, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetBimModelRevisionPlansById))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetBimModelRevisionPlansById]);
-            }
-            _clients.Remove(Method.OnGetBimModelRevisionPlansById);
+            PipeFactory.EnsureClose(_clients, Method.OnGetBimModelRevisionPlansById);
 
             PubSub.Instance.Publish(Notification.OnGetBimModelRevisionPlansByLevelId, bimModelRevisionPlans, ids,
                 success);
@@ -166,11 +154,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimModelRevisionPlans(BimModelRevisionPlan[] plans, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimModelRevisionPlans))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimModelRevisionPlans]);
-            }
-            _clients.Remove(Method.OnPostBimModelRevisionPlans);
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimModelRevisionPlans);
 
             // Two notification shapes share one name: with caller types it carries callers, plans
             // and success; without them only success.

@@ -71,11 +71,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetBimModels(BimModel[] bimModels, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetBimModels))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetBimModels]);
-                _clients.Remove(Method.OnGetBimModels);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetBimModels);
 
             PubSub.Instance.Publish(Notification.OnGetBimModels, bimModels, success);
         }
@@ -111,11 +107,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             // Guarded, so a callback with no registered pipe still publishes
             // instead of throwing.
-            if (_clients.ContainsKey(Method.OnPatchBimModelRevision))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPatchBimModelRevision]);
-                _clients.Remove(Method.OnPatchBimModelRevision);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPatchBimModelRevision);
 
             PubSub.Instance.Publish(Notification.OnPatchBimModelRevision, bimModel, success);
         }
@@ -141,11 +133,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimModel(BimModel bimModel, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimModel))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimModel]);
-                _clients.Remove(Method.OnPostBimModel);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimModel);
 
             PubSub.Instance.Publish(Notification.OnPostBimModel, bimModel, success);
         }
@@ -170,11 +158,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimModelRevision(BimModelRevision bimModel, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimModelRevision))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimModelRevision]);
-                _clients.Remove(Method.OnPostBimModelRevision);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimModelRevision);
 
             PubSub.Instance.Publish(Notification.OnPostBimModelRevision, bimModel, success);
         }
@@ -202,11 +186,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimGeometryFileBundle(BimGeometryFileBundle bimGeometryFileBundle, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimGeometryFileBundle))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimGeometryFileBundle]);
-                _clients.Remove(Method.OnPostBimGeometryFileBundle);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimGeometryFileBundle);
 
             PubSub.Instance.Publish(Notification.OnPostBimGeometryFileBundle, bimGeometryFileBundle, success);
         }
@@ -232,11 +212,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnDeleteBimModel(bool success)
         {
-            if (_clients.ContainsKey(Method.OnDeleteBimModel))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnDeleteBimModel]);
-                _clients.Remove(Method.OnDeleteBimModel);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnDeleteBimModel);
 
             PubSub.Instance.Publish(Notification.OnDeleteBimModel, success);
         }

@@ -71,24 +71,21 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             // Guarded lookup: the pipe may never have been added because
             // creation failed.
-            if (_clients.TryGetValue(Method.OnDeleteBimPlan, out var client)) PipeFactory.EnsureClose(client);
-            _clients.Remove(Method.OnDeleteBimPlan);
+            PipeFactory.EnsureClose(_clients, Method.OnDeleteBimPlan);
 
             PubSub.Instance.Publish(Notification.OnDeleteBimPlan, bimPlanId, success);
         }
 
         public void OnPostBimPlan(BimPlan bimplan, bool success)
         {
-            if (_clients.TryGetValue(Method.OnPostBimPlan, out var client)) PipeFactory.EnsureClose(client);
-            _clients.Remove(Method.OnPostBimPlan);
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimPlan);
 
             PubSub.Instance.Publish(Notification.OnPostBimPlan, bimplan, success);
         }
 
         public void OnPostBimPlans(BimPlan[] plans, BimPlan[] errors, bool success)
         {
-            if (_clients.TryGetValue(Method.OnPostBimPlans, out var client)) PipeFactory.EnsureClose(client);
-            _clients.Remove(Method.OnPostBimPlans);
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimPlans);
 
             // Saved and rejected plans are published separately along with the overall flag.
             PubSub.Instance.Publish(Notification.OnPostBimPlans, plans, errors, success);

@@ -86,9 +86,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostNestedBimViewFolders(BimViewFolder[] bimViewFolders, bool success)
         {
-            if (_clients.TryGetValue(Method.OnPostNestedBimViewFolders, out var client))
-                PipeFactory.EnsureClose(client);
-            _clients.Remove(Method.OnPostNestedBimViewFolders);
+            PipeFactory.EnsureClose(_clients, Method.OnPostNestedBimViewFolders);
             PubSub.Instance.Publish(Notification.OnPostNestedBimViewFolders, bimViewFolders, success);
         }
 

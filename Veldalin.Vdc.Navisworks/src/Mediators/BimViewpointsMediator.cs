@@ -31,11 +31,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetBimModelRevisionViewpoints(BimModelRevisionViewpoint[] bimModelRevisionViewpoints, bool success)
         {
-            if (_clients.TryGetValue(Method.OnGetBimModelRevisionViewpoints, out var client))
-            {
-                PipeFactory.EnsureClose(client);
-            }
-            _clients.Remove(Method.OnGetBimModelRevisionViewpoints);
+            PipeFactory.EnsureClose(_clients, Method.OnGetBimModelRevisionViewpoints);
             PubSub.Instance.Publish(Notification.OnGetBimModelRevisionViewpoints, bimModelRevisionViewpoints, success);
         }
 
@@ -64,11 +60,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimViewpoint(BimViewpoint bimViewpoint, bool success)
         {
-            if (_clients.TryGetValue(Method.OnPostBimViewpoint, out var client))
-            {
-                PipeFactory.EnsureClose(client);
-            }
-            _clients.Remove(Method.OnPostBimViewpoint);
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimViewpoint);
             // The published payload differs by whether callers were recorded: with callers it is
             // (callers, viewpoint, success), otherwise (viewpoint, success). Subscribers must
             // accept both shapes.
@@ -108,11 +100,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimViewpoints(BimViewpoint[] bimViewpoints, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimViewpoints))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimViewpoints]);
-            }
-            _clients.Remove(Method.OnPostBimViewpoints);
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimViewpoints);
             PubSub.Instance.Publish(Notification.OnPostBimViewpoints, bimViewpoints, success);
         }
 
@@ -138,11 +126,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimViewpointAssociation(bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimViewpointAssociation))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimViewpointAssociation]);
-            }
-            _clients.Remove(Method.OnPostBimViewpointAssociation);
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimViewpointAssociation);
             if (_callers.ContainsKey(Method.OnPostBimViewpointAssociation))
             {
                 PubSub.Instance.Publish(Notification.OnPostBimViewpointAssociation, _callers[Method.OnPostBimViewpointAssociation], success);
@@ -180,11 +164,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostBimModelRevisionViewpointsAssociation(BimModelRevisionViewpointAssociation[] bimModelRevisionViewpointAssociations, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimModelRevisionViewpointsAssociation))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimModelRevisionViewpointsAssociation]);
-            }
-            _clients.Remove(Method.OnPostBimModelRevisionViewpointsAssociation);
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimModelRevisionViewpointsAssociation);
             if (_callers.ContainsKey(Method.OnPostBimModelRevisionViewpointsAssociation))
             {
                 // The returned associations are not forwarded, only the callers and the success
@@ -220,11 +200,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnDeleteBimViewpointAssociation(VeldalinItem veldalinItem, bool success)
         {
-            if (_clients.ContainsKey(Method.OnDeleteBimViewpointAssociation))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnDeleteBimViewpointAssociation]);
-            }
-            _clients.Remove(Method.OnDeleteBimViewpointAssociation);
+            PipeFactory.EnsureClose(_clients, Method.OnDeleteBimViewpointAssociation);
             if (_callers.ContainsKey(Method.OnDeleteBimViewpointAssociation))
             {
                 PubSub.Instance.Publish(Notification.OnDeleteBimViewpointAssociation, _callers[Method.OnDeleteBimViewpointAssociation], veldalinItem, success);

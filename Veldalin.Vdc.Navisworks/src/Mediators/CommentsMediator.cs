@@ -111,11 +111,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostComment(VeldalinComment comment, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostComment))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostComment]);
-            }
-            _clients.Remove(Method.OnPostComment);
+            PipeFactory.EnsureClose(_clients, Method.OnPostComment);
             // Listeners get a null comment when posting failed before reaching the service.
             PubSub.Instance.Publish(Notification.OnPostComment, comment, success);
         }

@@ -51,11 +51,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="success"></param>
         public void OnGetCompanies(VeldalinCompany[] companies, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetCompanies))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetCompanies]);
-            }
-            _clients.Remove(Method.OnGetCompanies);
+            PipeFactory.EnsureClose(_clients, Method.OnGetCompanies);
             PubSub.Instance.Publish(Notification.OnGetCompanies, companies, success);
         }
 
@@ -80,11 +76,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="success"></param>
         public void OnGetCompany(VeldalinCompany company, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetCompany))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetCompany]);
-            }
-            _clients.Remove(Method.OnGetCompany);
+            PipeFactory.EnsureClose(_clients, Method.OnGetCompany);
             PubSub.Instance.Publish(Notification.OnGetCompany, company, success);
         }
 
@@ -111,11 +103,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="success"></param>
         public void OnGetTrades(VeldalinTrade[] trades, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetTrades))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetTrades]);
-            }
-            _clients.Remove(Method.OnGetTrades);
+            PipeFactory.EnsureClose(_clients, Method.OnGetTrades);
             PubSub.Instance.Publish(Notification.OnGetTrades, trades, success);
         }
     }

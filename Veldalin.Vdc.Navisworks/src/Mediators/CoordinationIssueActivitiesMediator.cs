@@ -37,11 +37,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetIssueFeed(VeldalinActivity[] activities, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetIssueFeed))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetIssueFeed]);
-            }
-            _clients.Remove(Method.OnGetIssueFeed);
+            PipeFactory.EnsureClose(_clients, Method.OnGetIssueFeed);
             PubSub.Instance.Publish(Notification.OnGetIssueFeed, activities, success);
         }
 
@@ -68,11 +64,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetProjectFeed(VeldalinActivity[] activities, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetProjectFeed))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetProjectFeed]);
-            }
-            _clients.Remove(Method.OnGetProjectFeed);
+            PipeFactory.EnsureClose(_clients, Method.OnGetProjectFeed);
             PubSub.Instance.Publish(Notification.OnGetProjectFeed, activities, success);
         }
 
@@ -102,11 +94,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnSelectFeed(VeldalinActivity[] activities, bool success)
         {
-            if (_clients.ContainsKey(Method.OnSelectFeed))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnSelectFeed]);
-            }
-            _clients.Remove(Method.OnSelectFeed);
+            PipeFactory.EnsureClose(_clients, Method.OnSelectFeed);
             PubSub.Instance.Publish(Notification.OnSelectFeed, activities, success);
         }
 

@@ -59,21 +59,13 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// </summary>
         public void OnGetDrawings(VeldalinDrawing[] drawings, bool success, bool areaEnable)
         {
-            if (_clients.ContainsKey(Method.OnGetDrawings))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetDrawings]);
-            }
-            _clients.Remove(Method.OnGetDrawings);
+            PipeFactory.EnsureClose(_clients, Method.OnGetDrawings);
             PubSub.Instance.Publish(Notification.OnGetDrawings, drawings, success, areaEnable);
         }
 
         public void OnGetDrawingAreas(VeldalinDrawingArea[] areas, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetDrawingAreas))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetDrawingAreas]);
-            }
-            _clients.Remove(Method.OnGetDrawingAreas);
+            PipeFactory.EnsureClose(_clients, Method.OnGetDrawingAreas);
             PubSub.Instance.Publish(Notification.OnGetDrawingAreas, areas, success);
         }
 

@@ -90,11 +90,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             {
                 // The guard lets this callback run even when no client was stored, as happens on
                 // the error path from GetIssue.
-                if (_clients.ContainsKey(Method.OnGetIssue))
-                {
-                    PipeFactory.EnsureClose(_clients[Method.OnGetIssue]);
-                    _clients.Remove(Method.OnGetIssue);
-                }
+                PipeFactory.EnsureClose(_clients, Method.OnGetIssue);
             }
             catch (Exception exception)
             {
@@ -124,11 +120,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetIssues(CoordinationIssue[] issues,  bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetIssues))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetIssues]);
-                _clients.Remove(Method.OnGetIssues);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetIssues);
 
             PubSub.Instance.Publish(Notification.OnGetIssues, issues, success);
         }
@@ -149,11 +141,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnSelectIssues(CoordinationIssue[] issues, bool success)
         {
-            if (_clients.ContainsKey(Method.OnSelectIssues))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnSelectIssues]);
-                _clients.Remove(Method.OnSelectIssues);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnSelectIssues);
 
             PubSub.Instance.Publish(Notification.OnSelectIssues, issues, success);
         }
@@ -188,11 +176,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
             // Closing happens after publishing. The guard covers the case where the pipe was never
             // stored.
-            if (_clients.ContainsKey(Method.OnPostIssue))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostIssue]);
-                _clients.Remove(Method.OnPostIssue);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPostIssue);
         }
 
         public void PatchIssue(long companyId, long projectId, CoordinationIssuePatch issue)
@@ -221,11 +205,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                 PubSub.Instance.Publish(Notification.MessageAdd, _updated);
             }
 
-            if (_clients.ContainsKey(Method.OnPatchIssue))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPatchIssue]);
-                _clients.Remove(Method.OnPatchIssue);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPatchIssue);
         }
 
         public void DeleteIssue(long companyId, CoordinationIssue issue)
@@ -256,11 +236,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                 PubSub.Instance.Publish(Notification.MessageAdd, _deleted);
             }
 
-            if (_clients.ContainsKey(Method.OnDeleteIssue))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnDeleteIssue]);
-                _clients.Remove(Method.OnDeleteIssue);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnDeleteIssue);
         }
 
         public void FilterIssueAssignee(long companyId, long projectId, long bimfileId)
@@ -367,11 +343,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
             // under the same key; otherwise the Add would throw.
             if (_waitingToSyncIssues.Count > 0)
             {
-                if (_clients.ContainsKey(Method.OnSyncIssues))
-                {
-                    PipeFactory.EnsureClose(_clients[Method.OnSyncIssues]);
-                    _clients.Remove(Method.OnSyncIssues);
-                }
+                PipeFactory.EnsureClose(_clients, Method.OnSyncIssues);
 
                 SyncIssues(_companyId, _projectId, _waitingToSyncIssues.Take(_takeAmount).ToArray());
             }
@@ -389,11 +361,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                     PubSub.Instance.Publish(Notification.MessageAdd, _synced);
                 }
 
-                if (_clients.ContainsKey(Method.OnSyncIssues))
-                {
-                    PipeFactory.EnsureClose(_clients[Method.OnSyncIssues]);
-                    _clients.Remove(Method.OnSyncIssues);
-                }
+                PipeFactory.EnsureClose(_clients, Method.OnSyncIssues);
             }
         }
 
@@ -413,11 +381,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetAssignees(CoordinationIssueUser[] users, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetAssignees))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetAssignees]);
-                _clients.Remove(Method.OnGetAssignees);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetAssignees);
 
             var _users = new VeldalinUser[] { };
 
@@ -453,11 +417,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetAssigneeCompanies(CoordinationIssueCompany[] companies, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetAssigneeCompanies))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetAssigneeCompanies]);
-                _clients.Remove(Method.OnGetAssigneeCompanies);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetAssigneeCompanies);
 
             VeldalinCompany[] _companies = new VeldalinCompany[] { };
 
@@ -493,11 +453,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         {
             PubSub.Instance.Publish(Notification.OnLinkItem, linkedItem, success);
 
-            if (_clients.ContainsKey(Method.OnLinkItem))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnLinkItem]);
-                _clients.Remove(Method.OnLinkItem);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnLinkItem);
         }
 
         public void ExportPdf(long companyId, long projectId, long coordinationIssueFileId)
@@ -531,11 +487,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                 PubSub.Instance.Publish(Notification.MessageAdd, _exportFailed);
             }
 
-            if (_clients.ContainsKey(Method.OnExportPdf))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnExportPdf]);
-                _clients.Remove(Method.OnExportPdf);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnExportPdf);
         }
 
         /// <summary>
@@ -564,44 +516,28 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnPostIssueAssignment(CoordinationIssueAssignment coordinationIssueAssignment, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostIssueAssignment))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostIssueAssignment]);
-                _clients.Remove(Method.OnPostIssueAssignment);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPostIssueAssignment);
 
             PubSub.Instance.Publish(Notification.OnPostIssueAssignment, coordinationIssueAssignment, success);
         }
 
         public void OnGetFilterAssignees(CoordinationIssueFilterItem[] items, bool success)
         {
-            if (_clients.ContainsKey(Method.OnFilterIssueAssignee))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnFilterIssueAssignee]);
-                _clients.Remove(Method.OnFilterIssueAssignee);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnFilterIssueAssignee);
 
             PubSub.Instance.Publish(Notification.OnGetFilterAssignees, items, success);
         }
 
         public void OnGetFilterLocations(CoordinationIssueFilterItem[] items, bool success)
         {
-            if (_clients.ContainsKey(Method.OnFilterIssueLocation))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnFilterIssueLocation]);
-                _clients.Remove(Method.OnFilterIssueLocation);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnFilterIssueLocation);
 
             PubSub.Instance.Publish(Notification.OnGetFilterLocations, items, success);
         }
 
         public void OnGetFilterSources(CoordinationIssueFilterItem[] items, bool success)
         {
-            if (_clients.ContainsKey(Method.OnFilterIssueSource))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnFilterIssueSource]);
-                _clients.Remove(Method.OnFilterIssueSource);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnFilterIssueSource);
 
             PubSub.Instance.Publish(Notification.OnGetFilterSources, items, success);
         }

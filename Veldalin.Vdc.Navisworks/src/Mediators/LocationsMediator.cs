@@ -34,10 +34,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetLocations(VeldalinLocation[] locations, bool success)
         {
-            LocationsServiceClient client;
-            if (_clients.TryGetValue(Method.OnGetLocations, out client))
-                PipeFactory.EnsureClose(client);
-            _clients.Remove(Method.OnGetLocations);
+            PipeFactory.EnsureClose(_clients, Method.OnGetLocations);
             PubSub.Instance.Publish(Notification.OnGetLocations,locations,success);
         }
 

@@ -43,12 +43,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         public void OnCheckTokenFileExists(bool exists)
         {
             // shut down pipe
-            OAuthServiceClient client;
-            if (_clients.TryGetValue(Method.OnCheckTokenFileExists, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnCheckTokenFileExists);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnCheckTokenFileExists);
 
             // publish
             PubSub.Instance.Publish(Notification.OnCheckTokenFileExists, exists);
@@ -75,12 +70,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         public void OnRefresh(VeldalinOAuthToken token, bool success)
         {
             // shut down pipe
-            OAuthServiceClient client;
-            if (_clients.TryGetValue(Method.OnRefresh, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnRefresh);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnRefresh);
             // TrySetResult tolerates a second completion; callers get null on failure, since
             // success is not passed on.
             _taskCompletionSource.TrySetResult(token);

@@ -56,12 +56,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="success"></param>
         public void OnGetProject(VeldalinProject project, bool success)
         {
-            ProjectServiceClient client;
-            if (_clients.TryGetValue(Method.OnGetProject, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnGetProject);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetProject);
             PubSub.Instance.Publish(Notification.OnGetProject, project, success);
         }
 
@@ -103,12 +98,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// <param name="success"></param>
         public void OnGetProjects(VeldalinProject[] projects, bool success)
         {
-            ProjectServiceClient client;
-            if (_clients.TryGetValue(Method.OnGetProjects, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnGetProjects);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetProjects);
 
             // ensure it's not null
             if (_company != null)
@@ -148,12 +138,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetProjectConfiguration(VeldalinProjectConfiguration config, bool success)
         {
-            ProjectServiceClient client;
-            if (_clients.TryGetValue(Method.OnGetProjectConfiguration, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnGetProjectConfiguration);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetProjectConfiguration);
             PubSub.Instance.Publish(Notification.OnGetProjectConfiguration, config, success);
         }
     }

@@ -43,11 +43,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetRfiManagers(VeldalinRfiUser[] users, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetRfiManagers))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetRfiManagers]);
-            }
-            _clients.Remove(Method.OnGetRfiManagers);
+            PipeFactory.EnsureClose(_clients, Method.OnGetRfiManagers);
             PubSub.Instance.Publish(Notification.OnGetRfiManagers, users, success);
         }
 
@@ -84,11 +80,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
                 PubSub.Instance.Publish(Notification.MessageAdd, _created);
             }
 
-            if (_clients.ContainsKey(Method.OnCreateRfi))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnCreateRfi]);
-            }
-            _clients.Remove(Method.OnCreateRfi);
+            PipeFactory.EnsureClose(_clients, Method.OnCreateRfi);
             PubSub.Instance.Publish(Notification.OnPostRfi, rfi, success);
         }
 
@@ -108,21 +100,13 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetRfi(VeldalinRfi rfi, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetRfi))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetRfi]);
-            }
-            _clients.Remove(Method.OnGetRfi);
+            PipeFactory.EnsureClose(_clients, Method.OnGetRfi);
             PubSub.Instance.Publish(Notification.OnGetRfi, rfi, success);
         }
 
         public void OnGetRfis(VeldalinRfi[] rfis, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetRfis))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetRfis]);
-            }
-            _clients.Remove(Method.OnGetRfis);
+            PipeFactory.EnsureClose(_clients, Method.OnGetRfis);
             PubSub.Instance.Publish(Notification.OnGetRfis, rfis, success);
         }
 

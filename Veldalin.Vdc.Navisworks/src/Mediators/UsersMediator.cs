@@ -39,12 +39,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
         public void OnGetUser(VeldalinUser user, bool success)
         {
-            UserServiceClient client;
-            if (_clients.TryGetValue(Method.OnGetUser, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnGetUser);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetUser);
             PubSub.Instance.Publish(Notification.OnGetUser, user, success);
         }
     }

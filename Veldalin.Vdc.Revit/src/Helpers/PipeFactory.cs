@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using Veldalin.Vdc.Revit.AnalyticsService;
@@ -169,6 +170,19 @@ namespace Veldalin.Vdc.Revit.Helpers
 			{
 				try { pipe.Abort(); } catch { }
 			}
+		}
+
+		/// <summary>
+		/// Closes and forgets the pipe kept under key in a mediator's clients. A key with no pipe, as when
+		/// creating the pipe failed, is passed over.
+		/// </summary>
+		public static void EnsureClose<TKey, TPipe>(Dictionary<TKey, TPipe> clients, TKey key) where TPipe : ICommunicationObject
+		{
+			if (clients.TryGetValue(key, out var pipe))
+			{
+				EnsureClose(pipe);
+			}
+			clients.Remove(key);
 		}
 	}
 }

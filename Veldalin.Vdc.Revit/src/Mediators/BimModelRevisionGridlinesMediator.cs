@@ -61,10 +61,7 @@ namespace Veldalin.Vdc.Revit.Mediators
       BimModelRevisionGridline[] bimModelRevisionGridlines,
       bool success)
     {
-      BimModelRevisionGridlinesServiceClient client;
-      if (_clients.TryGetValue(Method.OnGetBimModelRevisionGridlines, out client))
-        PipeFactory.EnsureClose(client);
-      _clients.Remove(Method.OnGetBimModelRevisionGridlines);
+      PipeFactory.EnsureClose(_clients, Method.OnGetBimModelRevisionGridlines);
       PubSub.Instance.Publish(Notification.OnGetBimModelRevisionGridlines,
                               bimModelRevisionGridlines,
                               success);
@@ -107,10 +104,7 @@ namespace Veldalin.Vdc.Revit.Mediators
       BimModelRevisionGridline bimModelRevisionGridline,
       bool success)
     {
-      BimModelRevisionGridlinesServiceClient client;
-      if (_clients.TryGetValue(Method.OnPostBimModelRevisionGridline, out client))
-        PipeFactory.EnsureClose(client);
-      _clients.Remove(Method.OnPostBimModelRevisionGridline);
+      PipeFactory.EnsureClose(_clients, Method.OnPostBimModelRevisionGridline);
       PubSub.Instance.Publish(Notification.OnPostBimModelRevisionGridline,
                               bimModelRevisionGridline,
                               success);
@@ -160,10 +154,7 @@ namespace Veldalin.Vdc.Revit.Mediators
     {
       // Closes the pipe opened by DeleteBimModelRevisionGridline and frees the slot for another
       // delete.
-      BimModelRevisionGridlinesServiceClient client;
-      if (_clients.TryGetValue(Method.OnDeleteBimModelRevisionGridline, out client))
-        PipeFactory.EnsureClose(client);
-      _clients.Remove(Method.OnDeleteBimModelRevisionGridline);
+      PipeFactory.EnsureClose(_clients, Method.OnDeleteBimModelRevisionGridline);
 
       PubSub.Instance.Publish(Notification.OnDeleteBimModelRevisionGridLine,
                               bimModelRevisionGridlineId,

@@ -53,11 +53,7 @@ namespace Veldalin.Vdc.Revit.Mediators
         {
             // Guarded because a callback can arrive without a stored client, for example when
             // creating the pipe threw before Add ran.
-            if (_clients.ContainsKey(Method.OnDeleteBimModel))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnDeleteBimModel]);
-                _clients.Remove(Method.OnDeleteBimModel);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnDeleteBimModel);
 
             PubSub.Instance.Publish(Notification.OnDeleteBimModel, success);
         }
@@ -83,11 +79,7 @@ namespace Veldalin.Vdc.Revit.Mediators
         {
             // Guarded because no client may be stored under this key, for example when
             // creating the pipe threw before Add ran.
-            if (_clients.ContainsKey(Method.OnGetBimModels))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetBimModels]);
-                _clients.Remove(Method.OnGetBimModels);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetBimModels);
 
             PubSub.Instance.Publish(Notification.OnGetBimModels, bimModels, success);
         }
@@ -111,11 +103,7 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetProjectBimModels(BimModel[] bimModels, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetProjectBimModels))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetProjectBimModels]);
-                _clients.Remove(Method.OnGetProjectBimModels);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetProjectBimModels);
 
             PubSub.Instance.Publish(Notification.OnGetProjectBimModels, bimModels, success);
         }
@@ -139,11 +127,7 @@ namespace Veldalin.Vdc.Revit.Mediators
         }
         public void OnPostBimModel(BimModel bimModel, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimModel))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimModel]);
-                _clients.Remove(Method.OnPostBimModel);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimModel);
 
             PubSub.Instance.Publish(Notification.OnPostBimModel, bimModel, success);
         }
@@ -167,11 +151,7 @@ namespace Veldalin.Vdc.Revit.Mediators
         }
         public void OnPostBimModelRevision(BimModelRevision bimModel, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimModelRevision))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimModelRevision]);
-                _clients.Remove(Method.OnPostBimModelRevision);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimModelRevision);
 
             PubSub.Instance.Publish(Notification.OnPostBimModelRevision, bimModel, success);
         }
@@ -195,11 +175,7 @@ namespace Veldalin.Vdc.Revit.Mediators
         }
         public void OnPatchBimModelRevision(BimModelRevision bimModel, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPatchBimModelRevision))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPatchBimModelRevision]);
-                _clients.Remove(Method.OnPatchBimModelRevision);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPatchBimModelRevision);
 
             PubSub.Instance.Publish(Notification.OnPatchBimModelRevision, bimModel, success);
         }
@@ -223,11 +199,7 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnPostBimGeometryFileBundle(BimGeometryFileBundle bimGeometryFileBundle, bool success)
         {
-            if (_clients.ContainsKey(Method.OnPostBimGeometryFileBundle))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostBimGeometryFileBundle]);
-                _clients.Remove(Method.OnPostBimGeometryFileBundle);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnPostBimGeometryFileBundle);
 
             PubSub.Instance.Publish(Notification.OnPostBimGeometryFileBundle, bimGeometryFileBundle, success);
         }

@@ -51,12 +51,7 @@ namespace Veldalin.Vdc.Revit.Mediators
         {
             // Close and remove the client before publishing, so a subscriber that issues a new
             // GetCompanies can register its own client.
-            CompanyServiceClient client;
-            if (_clients.TryGetValue(Method.OnGetCompanies, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnGetCompanies);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetCompanies);
 
             PubSub.Instance.Publish(Notification.OnGetCompanies, companies, success);
         }
@@ -80,12 +75,7 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetCompany(VeldalinCompany company, bool success)
         {
-            CompanyServiceClient client;
-            if (_clients.TryGetValue(Method.OnGetCompany, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnGetCompany);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetCompany);
 
             PubSub.Instance.Publish(Notification.OnGetCompany, company, success);
         }
@@ -110,12 +100,7 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetTrades(VeldalinTrade[] trades, bool success)
         {
-            CompanyServiceClient client;
-            if (_clients.TryGetValue(Method.OnGetTrades, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnGetTrades);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetTrades);
 
             PubSub.Instance.Publish(Notification.OnGetTrades, trades, success);
         }

@@ -40,11 +40,7 @@ namespace Veldalin.Vdc.Revit.Mediators
         {
             // Unguarded lookup. This assumes PostLocation stored a client before the service
             // replied.
-            if (_clients.ContainsKey(Method.OnPostLocation))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnPostLocation]);
-            }
-            _clients.Remove(Method.OnPostLocation);
+            PipeFactory.EnsureClose(_clients, Method.OnPostLocation);
 
             PubSub.Instance.Publish(Notification.OnPostLocation, location, success);
         }
@@ -65,11 +61,7 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetLocations(VeldalinLocation[] locations, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetLocations))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetLocations]);
-            }
-            _clients.Remove(Method.OnGetLocations);
+            PipeFactory.EnsureClose(_clients, Method.OnGetLocations);
 
             // A null locations array with success set to false signals the failure path.
             PubSub.Instance.Publish(Notification.OnGetLocations, locations, success);

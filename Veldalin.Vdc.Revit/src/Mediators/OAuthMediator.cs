@@ -39,11 +39,7 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnCheckTokenFileExists(bool exists)
         {
-            if (_clients.ContainsKey(Method.OnCheckTokenFileExists))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnCheckTokenFileExists]);
-            }
-            _clients.Remove(Method.OnCheckTokenFileExists);
+            PipeFactory.EnsureClose(_clients, Method.OnCheckTokenFileExists);
 
             PubSub.Instance.Publish(Notification.OnCheckTokenFileExists, exists);
         }

@@ -44,11 +44,7 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetProject(VeldalinProject project, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetProject))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetProject]);
-            }
-            _clients.Remove(Method.OnGetProject);
+            PipeFactory.EnsureClose(_clients, Method.OnGetProject);
 
             PubSub.Instance.Publish(Notification.OnGetProject, project, success);
         }
@@ -76,11 +72,7 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnGetProjects(VeldalinProject[] projects, bool success)
         {
-            if (_clients.ContainsKey(Method.OnGetProjects))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetProjects]);
-            }
-            _clients.Remove(Method.OnGetProjects);
+            PipeFactory.EnsureClose(_clients, Method.OnGetProjects);
 
             PubSub.Instance.Publish(Notification.OnGetProjects, projects, success);
         }
@@ -91,11 +83,7 @@ namespace Veldalin.Vdc.Revit.Mediators
         public void OnGetProjectConfiguration(VeldalinProjectConfiguration config, bool success)
         {
             // The callback is declared before its request method.
-            if (_clients.ContainsKey(Method.OnGetProjectConfiguration))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnGetProjectConfiguration]);
-            }
-            _clients.Remove(Method.OnGetProjectConfiguration);
+            PipeFactory.EnsureClose(_clients, Method.OnGetProjectConfiguration);
 
             PubSub.Instance.Publish(Notification.OnGetProjectConfiguration, config, success);
         }

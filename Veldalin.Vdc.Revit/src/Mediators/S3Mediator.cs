@@ -124,12 +124,7 @@ namespace Veldalin.Vdc.Revit.Mediators
 
         public void OnUploadPaths(Dictionary<string, string> uuids, bool success)
         {
-            S3ServiceClient client;
-            if (_clients.TryGetValue(Method.OnUploadPaths, out client))
-            {
-                PipeFactory.EnsureClose(client);
-            }
-            _clients.Remove(Method.OnUploadPaths);
+            PipeFactory.EnsureClose(_clients, Method.OnUploadPaths);
 
             PubSub.Instance.Publish(Notification.OnUploadPaths, uuids, success);
         }

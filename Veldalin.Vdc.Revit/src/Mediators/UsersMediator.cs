@@ -45,12 +45,7 @@ namespace Veldalin.Vdc.Revit.Mediators
         public void OnGetUser(VeldalinUser user, bool success)
         {
             // The client is absent if CreateUserPipe failed before it was stored.
-            UserServiceClient client;
-            if (_clients.TryGetValue(Method.OnGetUser, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnGetUser);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetUser);
 
             PubSub.Instance.Publish(Notification.OnGetUser, user, success);
         }

@@ -48,11 +48,7 @@ namespace Veldalin.Vdc.Mediators
         /// </summary>
         public void OnCheckTokenFileExists(bool exists)
         {
-            if (_clients.ContainsKey(Method.OnCheckTokenFileExists))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnCheckTokenFileExists]);
-            }
-            _clients.Remove(Method.OnCheckTokenFileExists);
+            PipeFactory.EnsureClose(_clients, Method.OnCheckTokenFileExists);
 
             Pubsub.Publish(Notification.OnCheckTokenFileExists, exists);
         }
@@ -74,11 +70,7 @@ namespace Veldalin.Vdc.Mediators
 
         public void OnAccess(VeldalinOAuthToken token, bool success)
         {
-            if (_clients.ContainsKey(Method.OnAccess))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnAccess]);
-            }
-            _clients.Remove(Method.OnAccess);
+            PipeFactory.EnsureClose(_clients, Method.OnAccess);
 
             // Subscribers cast a to VeldalinOAuthToken and b to bool, so both must be passed in
             // that order.
@@ -102,11 +94,7 @@ namespace Veldalin.Vdc.Mediators
 
         public void OnRefresh(VeldalinOAuthToken token, bool success)
         {
-            if (_clients.ContainsKey(Method.OnRefresh))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnRefresh]);
-            }
-            _clients.Remove(Method.OnRefresh);
+            PipeFactory.EnsureClose(_clients, Method.OnRefresh);
 
             Pubsub.Publish(Notification.OnOAuthRefresh, token, success);
         }
@@ -127,11 +115,7 @@ namespace Veldalin.Vdc.Mediators
         }
         public void OnLogout(VeldalinOAuthToken token, bool success)
         {
-            if (_clients.ContainsKey(Method.OnLogout))
-            {
-                PipeFactory.EnsureClose(_clients[Method.OnLogout]);
-            }
-            _clients.Remove(Method.OnLogout);
+            PipeFactory.EnsureClose(_clients, Method.OnLogout);
 
             Pubsub.Publish(Notification.OnLogout, token, success);
         }

@@ -47,12 +47,7 @@ namespace Veldalin.Vdc.Mediators
 
         public void OnGetUser(VeldalinUser user, bool success)
         {
-            UserServiceClient client;
-            if (_clients.TryGetValue(Method.OnGetUser, out client))
-            {
-                PipeFactory.EnsureClose(client);
-                _clients.Remove(Method.OnGetUser);
-            }
+            PipeFactory.EnsureClose(_clients, Method.OnGetUser);
 
             Pubsub.Publish(Notification.OnGetUser, user, success);
         }
