@@ -81,9 +81,10 @@ namespace Veldalin.Vdc.Navisworks.Converters
             {
                 var accessToken = OAuthHelper.Instance.AccessToken;
                 var webRequest = WebRequest.Create(uri);
-                // The current user's token is sent to whatever http or https host the bound URI
-                // names.
-                webRequest.Headers.Add(HttpRequestHeader.Authorization, $"Bearer {accessToken}");
+                if (OAuthHelper.SendsTokenTo(uri.AbsoluteUri))
+                {
+                    webRequest.Headers.Add(HttpRequestHeader.Authorization, $"Bearer {accessToken}");
+                }
                 using (var webResponse = webRequest.GetResponse())
                 using (var stream = webResponse.GetResponseStream())
                 using (var dataStream = new MemoryStream())

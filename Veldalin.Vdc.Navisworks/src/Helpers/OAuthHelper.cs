@@ -1,5 +1,6 @@
 using Veldalin.Vdc.Navisworks.Mediators;
 using Veldalin.Vdc.Utilities;
+using Veldalin.Vdc.Utilities.Helpers;
 using Veldalin.Vdc.Utilities.Logging;
 using Veldalin.Vdc.Utilities.VeldalinApiObjects;
 using System;
@@ -28,6 +29,13 @@ namespace Veldalin.Vdc.Navisworks.Helpers
         /// Returns empty rather than null before the first token arrives.
         /// </summary>
         public string AccessToken => _token?.AccessToken ?? string.Empty;
+
+        /// <summary>
+        /// The bearer token is sent only over https to the host of the configured ApiUrl.
+        /// </summary>
+        public static bool SendsTokenTo(string url) =>
+            Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.Scheme == Uri.UriSchemeHttps
+            && uri.Host == new Uri(new SettingsHelper().ApiUrl).Host;
 
         private async Task GetToken()
 		{

@@ -419,7 +419,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
                 using (var client = new WebClient())
                 {
-                    client.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + accessToken);
+                    if (OAuthHelper.SendsTokenTo(_drawing.PngUrl))
+                    {
+                        client.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + accessToken);
+                    }
                     // Both files are saved under fixed names in the snap folder, replacing the
                     // previous drawing's image.
                     client.DownloadFile(_drawing.PngUrl, _fullImagePath);

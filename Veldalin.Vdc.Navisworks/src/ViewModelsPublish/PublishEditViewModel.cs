@@ -1319,8 +1319,8 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 };
 
                 // When the snapshot path is not a local file, it is treated as the published image
-                // URL. It is downloaded with the bearer token into a temp file named by the new
-                // uuid, so the upload always reads a local file.
+                // URL. It is downloaded, with the bearer token when it is on the API host, into a
+                // temp file named by the new uuid, so the upload always reads a local file.
                 if (!File.Exists(HomeViewpointSnapshotPath))
                 {
                     var authToken = OAuthHelper.Instance.AccessToken;
@@ -1329,7 +1329,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
 
                     using (var client = new WebClient())
                     {
-                        client.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + authToken);
+                        if (OAuthHelper.SendsTokenTo(HomeViewpointSnapshotPath))
+                        {
+                            client.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + authToken);
+                        }
                         try
                         {
                             client.DownloadFile(HomeViewpointSnapshotPath, tempFileName);

@@ -485,8 +485,8 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                 };
 
                 // A missing local file means the path is the URL of a previously saved home
-                // snapshot, set in OnPostBimViewpoint. It is downloaded with the bearer token so
-                // it can be uploaded again under a new name.
+                // snapshot, set in OnPostBimViewpoint. It is downloaded, with the bearer token when
+                // it is on the API host, so it can be uploaded again under a new name.
                 if (!File.Exists(HomeViewpointSnapshotPath))
                 {
                     var token = OAuthHelper.Instance.AccessToken;
@@ -494,7 +494,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
                     var tempFile = Path.Combine(Path.GetTempPath(), newHome + ".png");
                     using (WebClient client = new WebClient())
                     {
-                        client.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + token);
+                        if (OAuthHelper.SendsTokenTo(HomeViewpointSnapshotPath))
+                        {
+                            client.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + token);
+                        }
                         try
                         {
                             client.DownloadFile(HomeViewpointSnapshotPath, tempFile);
