@@ -14,6 +14,8 @@ namespace Quarivel.Updater.Operations
     /// </summary>
     public class CompareAndUpdateServiceOperation : Operation<PerformUpdateQuarivelState>
     {
+        private static readonly TimeSpan ServiceStopTimeout = TimeSpan.FromMinutes(1);
+
         public override PerformUpdateQuarivelState Consume(PerformUpdateQuarivelState state)
         {
             var sourceServiceFilePath = _TempServiceFilePath(state);
@@ -37,9 +39,9 @@ namespace Quarivel.Updater.Operations
                 // Wait for the service to be stopped
                 using (var serviceController = new ServiceController(state.ServiceName))
                 {
-                    // There is no timeout, so this blocks until the service reaches Stopped. The
-                    // file must not be locked when it is copied.
-                    serviceController.WaitForStatus(ServiceControllerStatus.Stopped);
+                    // The file must not be locked when it is copied. A service that is not
+                    // Stopped within the timeout fails the update instead of blocking it forever.
+                    serviceController.WaitForStatus(ServiceControllerStatus.Stopped, ServiceStopTimeout);
                 }
 
                 // Replace the service with the new one
