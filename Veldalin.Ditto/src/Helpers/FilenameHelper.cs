@@ -44,7 +44,7 @@ namespace Veldalin.Ditto.Helpers
         }
 
         /// <summary>
-        /// Expects a rooted path, because the first segment is skipped as the root. For example,
+        /// Expects a rooted path; the root is kept as it is. For example,
         /// "C:\Docs \Plans.\a?b" becomes "C:\Docs\Plans\a_b". Empty segments are dropped, and
         /// trailing dots and spaces are removed.
         /// </summary>
@@ -63,7 +63,8 @@ namespace Veldalin.Ditto.Helpers
             var pathRoot = Path2.GetPathRoot(pathName);
             var safePath = pathRoot;
             // The handlers join segments with a backslash, which is not the separator under Mono.
-            foreach (var directory in pathName.Split(Path2.DirectorySeparatorChar, '\\').Skip(1))
+            // Only the segments after the root are added, so a share's server and name stay once.
+            foreach (var directory in pathName.Substring(pathRoot.Length).Split(Path2.DirectorySeparatorChar, '\\'))
             {
                 if (string.IsNullOrWhiteSpace(directory))
                     continue;
@@ -76,7 +77,8 @@ namespace Veldalin.Ditto.Helpers
         
         /// <summary>
         /// The first claim of a path returns it unchanged and records it in FilesToDownload. Later
-        /// claims get "_1", "_2" and so on, taking the first suffix not yet in FilesModified. For
+        /// claims, and claims of a path already handed out with a suffix, get "_1", "_2" and so on,
+        /// taking the first suffix not yet in FilesModified or FilesToDownload. For
         /// example, "C:\X\Plan.pdf" twice gives "C:\X\Plan.pdf", then "C:\X\Plan_1.pdf".
         /// </summary>
         public static string RenameFileNameIfDuplicate(string directoryName, string outputFileName, out bool isFileNameChanged)
@@ -87,7 +89,8 @@ namespace Veldalin.Ditto.Helpers
 
             string filePath = Path2.Combine(directoryName, outputFileName);
 
-            if (FilesToDownload.Contains(filePath))
+            // A path is taken when it was claimed as it stands or handed out with a suffix.
+            if (FilesToDownload.Contains(filePath) || FilesModified.Contains(filePath))
             {
                 directoryName = GetSafePathName(directoryName);
                 outputFileName = GetSafeFilename(outputFileName);
@@ -110,7 +113,7 @@ namespace Veldalin.Ditto.Helpers
                         throw new VeldalinException($"Error resolving duplicate files name Directory - {directoryName}, File - {outputFileName} ", HttpStatusCode.InternalServerError);
                     }
 
-                } while (FilesModified.Contains(filePath));
+                } while (FilesModified.Contains(filePath) || FilesToDownload.Contains(filePath));
 
                 isFileNameChanged = true;
                 // Suffixed paths are recorded only here, while FilesToDownload keeps the original
