@@ -13,6 +13,12 @@ namespace Veldalin.Vdc.Navisworks.Mediators
     { 
         private const LogHelper.Project Project = LogHelper.Project.NAVIS;
 
+        /// <summary>
+        /// Failures in a row: reporting a failure logs through this same logger, so the count is
+        /// kept here, where that nested call sees it, and cleared by the next message sent.
+        /// </summary>
+        private int _failedAttempts;
+
         public LoggerMediator()
         {
             try
@@ -70,12 +76,13 @@ namespace Veldalin.Vdc.Navisworks.Mediators
 
                 serviceClient = PipeFactory.CreateLogPipe();
                 log(serviceClient, message);
+                _failedAttempts = 0;
             }
             catch (Exception e)
             {
                 if (ConnectivityChecks.VdcService())
                 {
-                    LogMediatorException(e, ++failedAttempts);
+                    LogMediatorException(e, ++_failedAttempts);
                 }
             }
             finally
