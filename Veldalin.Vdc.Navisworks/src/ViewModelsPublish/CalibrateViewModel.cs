@@ -425,6 +425,8 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             int bh = bmp.Height;
 
             DrawPickingOnImage(savePath, bmp, bw, bh, p1, p2);
+            // Releases Thumb.png, which the next drawing's download rewrites.
+            bmp.Dispose();
             // A second copy is kept for upload, so deleting or replacing DrawingSnapshot does not
             // remove the file that Done sends.
             _uploadS3Path = Path.Combine(SettingsHelper.GetAddSheetSnapPath(), Guid.NewGuid().ToString());
@@ -686,7 +688,10 @@ namespace Veldalin.Vdc.Navisworks.ViewModelsPublish
             }
             else
             {
-                _logger.Verbose("CalibrateViewModel OnUploadDrawingSnapshot failure case not handled!");
+                // As with a failed upload, the pane leaves its loading state and Done can be
+                // clicked again.
+                _logger.Verbose("CalibrateViewModel OnPostBimPlan failed.");
+                IsLoading = false;
             }
         }
 
