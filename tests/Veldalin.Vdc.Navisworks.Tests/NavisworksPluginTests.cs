@@ -275,6 +275,31 @@ namespace Veldalin.Vdc.Navisworks.Tests
             Assert.Equal(0, filters.Assignees.Single().Data.Id);
         }
 
+        // A failed step of a reassign shows the update error and leaves the form.
+        [Fact]
+        public void ReassignStepFailuresShowTheErrorAndLeaveTheForm()
+        {
+            NewDocument(Units.Meters);
+            var loader = new LazyLoader();
+            loader.OnGetBimFile(new BimFile { Id = 9, CompanyId = 1, ProjectId = 2 }, true);
+            var reassign = new ReassignViewModel(loader, Utilities.Logging.LogHelper.Log);
+            PubSub.Instance.Subscribe(reassign);
+            var recorder = new Recorder();
+            var failures = new Action[] { () => reassign.OnPostBimViewpoint(null, false), () => reassign.OnPostComment(null, false), () => reassign.OnPostBimViewpointAssociation(false) };
+
+            foreach (var fail in failures)
+            {
+                PubSub.Instance.Publish(Notification.ViewChange, PluginView.Details);
+                PubSub.Instance.Publish(Notification.ViewChange, PluginView.Reassign);
+                reassign.UpdateButtonLoading = true;
+                fail();
+                Assert.False(reassign.UpdateButtonLoading);
+            }
+
+            Assert.Equal(failures.Length, recorder.Events.Count(e => e == "MessageAdd"));
+            Assert.All(recorder.Payloads, p => Assert.Equal(FooterItemIcon.Error, ((FooterItemViewModel)p[0]).Icon));
+        }
+
         // The calibrate tool is loaded as the host loads it, started over PubSub, then picks two
         // points on a box in the stand-in's view and reports plan and screen positions.
         [Fact]

@@ -383,6 +383,11 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                 // known when the comment is linked.
                 mediator.PostIssueAssignment(lazyLoader.BimFile.CompanyId, lazyLoader.BimFile.ProjectId, lazyLoader.CurrentIssue.Id, Assignee.Id);
             }
+            else
+            {
+                PubSub.Instance.Publish(Notification.MessageAdd, _issueFailed);
+                MoveBackToView();
+            }
         }
 
         public void OnPostIssueAssignment(CoordinationIssueAssignment issueAssignment, bool success)
@@ -439,6 +444,11 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                             ItemType = "Comment"
                         });
                 }
+            }
+            else
+            {
+                PubSub.Instance.Publish(Notification.MessageAdd, _issueFailed);
+                MoveBackToView();
             }
         }
 
@@ -517,6 +527,11 @@ namespace Veldalin.Vdc.Navisworks.ViewModels
                 UpdateButtonLoading = false;
                 PubSub.Instance.Publish(Notification.MessageAdd, _issueUpdated);
                 PubSub.Instance.Publish(Notification.AddActivity, activityAssignment);
+                MoveBackToView();
+            }
+            else
+            {
+                PubSub.Instance.Publish(Notification.MessageAdd, _issueFailed);
                 MoveBackToView();
             }
         }
