@@ -219,6 +219,12 @@ namespace Autodesk.Revit.DB
         private readonly List<Parameter> _parameters = new List<Parameter>();
 
         public IEnumerator GetEnumerator() => _parameters.GetEnumerator();
+
+        public bool Insert(Parameter parameter)
+        {
+            _parameters.Add(parameter);
+            return true;
+        }
     }
 
     /// <summary>The elements a command was given.</summary>

@@ -88,6 +88,8 @@ namespace Autodesk.Revit.UI
 
             _host.VisibilityChanged?.Invoke(this, new DockableFrameVisibilityChangedEventArgs(_id, true));
         }
+
+        public void Hide() => _host.VisibilityChanged?.Invoke(this, new DockableFrameVisibilityChangedEventArgs(_id, false));
     }
 
     public class UIDocument

@@ -360,8 +360,13 @@ namespace Veldalin.Vdc.Revit.ViewModels
                 if (grid.LevelId.IntegerValue != -1)
                 {
                     // First throws if the level is not among the collected ones; OnAddGridsClick
-                    // catches that and shows the export error.
-                    elevationFromLevel = revisionLevels.First(level => level.Id == grid.LevelId).Elevation;
+                    // catches that and shows the export error. The elevation has the same base as
+                    // the levels list above.
+                    elevationFromLevel = revisionLevels.First(level => level.Id == grid.LevelId).ProjectElevation;
+                    if (!IsInternal)
+                    {
+                        elevationFromLevel += translation;
+                    }
                 }
 
                 var item = new
@@ -487,6 +492,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
             catch (Exception ex)
             {
                 LogHelper.Log.Error(ex.Message, ex);
+                bimModelWrapper.IsCommandExecuting = false;
                 PubSub.Instance.Publish(Notification.MessageAdd, _failedToAddGrids);
             }
         }

@@ -280,8 +280,8 @@ namespace Veldalin.Vdc.Revit.ViewModels
         /// </summary>
         private void PaneVisibilityChanged(object sender, DockableFrameVisibilityChangedEventArgs args)
         {
-            // only react when the pane is _hidden_
-            if (!args.DockableFrameShown)
+            // only react when this plug-in's pane is _hidden_
+            if (!args.DockableFrameShown && args.PaneId.Guid == App.PaneId.Guid)
             {
                 Reset();
             }

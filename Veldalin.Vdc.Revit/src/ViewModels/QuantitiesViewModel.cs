@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Newtonsoft.Json;
 using Veldalin.Vdc.Revit.Helpers;
 using Veldalin.Vdc.Utilities;
 using System.Collections.Generic;
@@ -59,8 +60,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
             foreach (string quant in _quants)
             {
                 quantJSON.Append("{");
-                // Values are appended as collected, so a value that contains " | " is split into
-                // extra pieces here.
+                // Text values are escaped by JsonText, so a " | " is only ever a separator.
                 var pairs = quant.Split(new[] { " | " }, System.StringSplitOptions.None);
 
                 foreach (var pair in pairs)
@@ -94,8 +94,9 @@ namespace Veldalin.Vdc.Revit.ViewModels
         {
             string fileName = @"C:\dev\quants.json";
 
-            // File.WriteAllText creates the file or overwrites it, and throws if the directory
-            // does not exist.
+            // File.WriteAllText creates the file or overwrites it; the directory is created first
+            // when it does not exist.
+            new FileInfo(fileName).Directory.Create();
             File.WriteAllText(fileName, quantJSON.ToString());
         }
         /// <summary>
@@ -146,7 +147,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
             {
                 StringBuilder info = new StringBuilder();
 
-                info.Append($"Name:\"{element.Name}\" | ID:\"{element.Id}\"");
+                info.Append($"\"Name\":{JsonText(element.Name)} | \"ID\":\"{element.Id}\"");
                 
                 // Elements with no type return an invalid id here, GetElement gives null, and the
                 // Family pair is left out for them.
@@ -154,12 +155,12 @@ namespace Veldalin.Vdc.Revit.ViewModels
                 {
                     // The as-cast yields null when the type element is not an ElementType, and
                     // reading FamilyName on it then throws.
-                    info.Append(" | Family:\"" + (doc.GetElement(element.GetTypeId()) as ElementType).FamilyName + "\"");
+                    info.Append(" | \"Family\":" + JsonText((doc.GetElement(element.GetTypeId()) as ElementType).FamilyName));
                 }
                 
                 // Category is read without a null check, so this relies on every element passing
                 // the category filter having one.
-                info.Append(" | Category:\"" + element.Category.Name + "\"");
+                info.Append(" | \"Category\":" + JsonText(element.Category.Name));
 
                 foreach (Autodesk.Revit.DB.Parameter para in element.Parameters)
                 {
@@ -167,16 +168,15 @@ namespace Veldalin.Vdc.Revit.ViewModels
                     // those names keeps duplicate keys out of the object.
                     if (!para.Definition.Name.Equals("Category") && !para.Definition.Name.Equals("Family")) // Parameters to avoid
                     {
-                        info.Append(" | \"" + para.Definition.Name +"\"");
+                        info.Append(" | " + JsonText(para.Definition.Name));
 
                         // Adds the value of the parameter according to its storage type
                         switch (para.StorageType)
                         {
                             case StorageType.Double:
-                                // AsValueString gives the display-formatted value with units, left
-                                // unquoted, so the output is JSON only when that text happens to
-                                // be a bare number.
-                                info.Append(":" + para.AsValueString());
+                                // AsValueString gives the display-formatted value with units, so
+                                // it is written as a string.
+                                info.Append(":" + JsonText(para.AsValueString()));
                                 break;
                             case StorageType.ElementId:
                                 ElementId idVal = para.AsElementId();
@@ -185,7 +185,7 @@ namespace Veldalin.Vdc.Revit.ViewModels
                                 // their number in quotes.
                                 if (idVal.IntegerValue >= 0)
                                 {
-                                    info.Append(":\"" + doc.GetElement(idVal).Name + "\"");
+                                    info.Append(":" + JsonText(doc.GetElement(idVal).Name));
                                 }
                                 else
                                 {
@@ -213,15 +213,12 @@ namespace Veldalin.Vdc.Revit.ViewModels
                                     break;
                                 }
                             case StorageType.String:
-                                // String values are inserted without escaping, and a null string
-                                // yields "".
-                                info.Append(":\"" + para.AsString() + "\"");
+                                // A null string yields "".
+                                info.Append(":" + JsonText(para.AsString()));
                                 break;
                             case StorageType.None:
                             default:
-                                // This value is unquoted text, so a parameter with no storage type
-                                // makes the output invalid JSON.
-                                info.Append(":Unexposed parameter");
+                                info.Append(":\"Unexposed parameter\"");
                                 break;
                         }
                     }
@@ -231,6 +228,12 @@ namespace Veldalin.Vdc.Revit.ViewModels
                 _quants.Add(info.ToString());
             }
         }
+        /// <summary>
+        /// The text as a quoted JSON string, "" for null. Its "|" is escaped too, so that
+        /// ConvertToJSON's split on " | " leaves the value whole.
+        /// </summary>
+        private static string JsonText(string text) => JsonConvert.ToString(text ?? string.Empty).Replace("|", "\\u007c");
+
         #region INotifyPropertyChanged
 
         public event PropertyChangedEventHandler PropertyChanged;

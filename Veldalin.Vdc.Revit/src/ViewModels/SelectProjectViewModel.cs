@@ -236,9 +236,9 @@ namespace Veldalin.Vdc.Revit.ViewModels
 
         private void PaneVisibilityChanged(object sender, DockableFrameVisibilityChangedEventArgs args)
         {
-            // Hiding the dockable pane discards the selection. Showing it again does not reload
-            // companies by itself; that happens in ViewChange.
-            if (!args.DockableFrameShown) Reset();
+            // Hiding this plug-in's dockable pane discards the selection. Showing it again does
+            // not reload companies by itself; that happens in ViewChange.
+            if (!args.DockableFrameShown && args.PaneId.Guid == App.PaneId.Guid) Reset();
         }
 
         #region INotifyPropertyChanged
