@@ -67,7 +67,7 @@ namespace Veldalin.Vdc.Navisworks.Mediators
         /// Failures are logged only when the service is reachable, so a stopped service doesn't
         /// cause a flood of error reports.
         /// </summary>
-        private void Log(Action<LogServiceClient, string> log, string message, int failedAttempts = 0)
+        private void Log(Action<LogServiceClient, string> log, string message)
         {
             LogServiceClient serviceClient = null;
 
