@@ -35,14 +35,16 @@ namespace Veldalin.Vdc.Revit.BimGridlinesService
 		{
 		}
 
-		public void PostBimGridline(string bimGridlineData)
+		public void PostBimGridline(long companyId, long projectId,
+			Veldalin.Vdc.Utilities.VeldalinApiObjects.BimGridline bimGridline)
 		{
-			base.Channel.PostBimGridline(bimGridlineData);
+			base.Channel.PostBimGridline(companyId, projectId, bimGridline);
 		}
 
-		public System.Threading.Tasks.Task PostBimGridlineAsync(string bimGridlineData)
+		public System.Threading.Tasks.Task PostBimGridlineAsync(long companyId, long projectId,
+			Veldalin.Vdc.Utilities.VeldalinApiObjects.BimGridline bimGridline)
 		{
-			return base.Channel.PostBimGridlineAsync(bimGridlineData);
+			return base.Channel.PostBimGridlineAsync(companyId, projectId, bimGridline);
 		}
 	}
 }

@@ -35,14 +35,38 @@ namespace Veldalin.Vdc.Revit.BimModelRevisionGridlinesService
 		{
 		}
 
-		public void PostBimModelRevisionGridline(string bimModelRevisionGridlineData)
+		public void GetBimModelRevisionGridlines(long companyId, long projectId, long[] bimModelRevisionIds)
 		{
-			base.Channel.PostBimModelRevisionGridline(bimModelRevisionGridlineData);
+			base.Channel.GetBimModelRevisionGridlines(companyId, projectId, bimModelRevisionIds);
 		}
 
-		public System.Threading.Tasks.Task PostBimModelRevisionGridlineAsync(string bimModelRevisionGridlineData)
+		public System.Threading.Tasks.Task GetBimModelRevisionGridlinesAsync(long companyId, long projectId,
+			long[] bimModelRevisionIds)
 		{
-			return base.Channel.PostBimModelRevisionGridlineAsync(bimModelRevisionGridlineData);
+			return base.Channel.GetBimModelRevisionGridlinesAsync(companyId, projectId, bimModelRevisionIds);
+		}
+
+		public void PostBimModelRevisionGridline(long companyId, long projectId,
+			Veldalin.Vdc.Utilities.VeldalinApiObjects.BimModelRevisionGridlineAssociation bimModelRevisionGridlineAssociation)
+		{
+			base.Channel.PostBimModelRevisionGridline(companyId, projectId, bimModelRevisionGridlineAssociation);
+		}
+
+		public System.Threading.Tasks.Task PostBimModelRevisionGridlineAsync(long companyId, long projectId,
+			Veldalin.Vdc.Utilities.VeldalinApiObjects.BimModelRevisionGridlineAssociation bimModelRevisionGridlineAssociation)
+		{
+			return base.Channel.PostBimModelRevisionGridlineAsync(companyId, projectId, bimModelRevisionGridlineAssociation);
+		}
+
+		public void DeleteBimModelRevisionGridline(long companyId, long projectId, long bimModelRevisionGridlineId)
+		{
+			base.Channel.DeleteBimModelRevisionGridline(companyId, projectId, bimModelRevisionGridlineId);
+		}
+
+		public System.Threading.Tasks.Task DeleteBimModelRevisionGridlineAsync(long companyId, long projectId,
+			long bimModelRevisionGridlineId)
+		{
+			return base.Channel.DeleteBimModelRevisionGridlineAsync(companyId, projectId, bimModelRevisionGridlineId);
 		}
 	}
 }

@@ -42,5 +42,25 @@ namespace Veldalin.Vdc.Revit.CompanyService
 		{
 			return base.Channel.GetCompaniesAsync();
 		}
+
+		public void GetCompany(long companyId)
+		{
+			base.Channel.GetCompany(companyId);
+		}
+
+		public System.Threading.Tasks.Task GetCompanyAsync(long companyId)
+		{
+			return base.Channel.GetCompanyAsync(companyId);
+		}
+
+		public void GetTrades(long companyId)
+		{
+			base.Channel.GetTrades(companyId);
+		}
+
+		public System.Threading.Tasks.Task GetTradesAsync(long companyId)
+		{
+			return base.Channel.GetTradesAsync(companyId);
+		}
 	}
 }

@@ -30,14 +30,14 @@ namespace Veldalin.Vdc.Revit.LaunchDarklyService
 		{
 		}
 
-		public Veldalin.Vdc.Utilities.Result<bool> GetFlagValue(string flagName)
+		public bool GetValue(string flag, string login, string hostApp)
 		{
-			return base.Channel.GetFlagValue(flagName);
+			return base.Channel.GetValue(flag, login, hostApp);
 		}
 
-		public System.Threading.Tasks.Task<Veldalin.Vdc.Utilities.Result<bool>> GetFlagValueAsync(string flagName)
+		public System.Threading.Tasks.Task<bool> GetValueAsync(string flag, string login, string hostApp)
 		{
-			return base.Channel.GetFlagValueAsync(flagName);
+			return base.Channel.GetValueAsync(flag, login, hostApp);
 		}
 	}
 }

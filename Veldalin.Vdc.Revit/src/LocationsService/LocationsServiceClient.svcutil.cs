@@ -43,14 +43,16 @@ namespace Veldalin.Vdc.Revit.LocationsService
 			return base.Channel.GetLocationsAsync(companyId, projectId);
 		}
 
-		public void PostLocation(string locationData)
+		public void PostLocation(long companyId, long projectId,
+			Veldalin.Vdc.Utilities.VeldalinApiObjects.VeldalinLocationPost location)
 		{
-			base.Channel.PostLocation(locationData);
+			base.Channel.PostLocation(companyId, projectId, location);
 		}
 
-		public System.Threading.Tasks.Task PostLocationAsync(string locationData)
+		public System.Threading.Tasks.Task PostLocationAsync(long companyId, long projectId,
+			Veldalin.Vdc.Utilities.VeldalinApiObjects.VeldalinLocationPost location)
 		{
-			return base.Channel.PostLocationAsync(locationData);
+			return base.Channel.PostLocationAsync(companyId, projectId, location);
 		}
 	}
 }
